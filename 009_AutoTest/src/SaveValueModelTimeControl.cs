@@ -1,0 +1,16 @@
+using System.Windows.Forms;
+using XmlUtilities;
+
+namespace AutoTest
+{
+    public partial class SaveValueModelTimeControl : UserControl
+    {
+        /// <summary>
+        /// Model time needs no settings, so this panel is empty.
+        /// </summary>
+        public SaveValueModelTimeControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using nVe.ViewModels.NodeViewModels._LogicNodes;
+using nVe.ViewModels.NodeViewModels._CommissiningNodes;
+using System.Windows.Controls;
+
+namespace nVe.UserControls
+{
+    /// <summary>
+    /// Interaction logic for PortSetCfgLadderLogic.xaml
+    /// </summary>
+    public partial class PortSetCfgLadderLogic : UserControl
+    {
+        /// <summary>
+        /// Ladder-logic panel: setting name text and an IP list, both declared in XAML.
+        /// </summary>
+        public PortSetCfgLadderLogic()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using nVe.ViewModel.Command;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+
+namespace nVe.Views.Dialogs
+{
+    /// <summary>
+    /// Interaction logic for DlgAddNodeView.xaml
+    /// </summary>
+    public partial class DlgAddNodeView : Utils.CommandWindow
+    {
+        public DlgAddNodeView()
+        {
+            InitializeComponent();
+            windowsChrome.MaximizeButton.Visibility = Visibility.Collapsed;
+            windowsChrome.RestoreButton.Visibility = Visibility.Collapsed;
+            windowsChrome.MinimizeButton.Visibility = Visibility.Collapsed;
+            // The size follows the main view's zoom. For example, 400 wide at a scale of 1.25
+            // becomes 500.
+            var MainViewModel = nVe.ViewModel.ViewModelLocator.Main;
+            this.Width = this.Width * MainViewModel.TransformScale;
+            this.Height = this.Height * MainViewModel.TransformScale;
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Once registered, class handlers apply to every TextBox in the application, not only
+            // to this window's.
+            EventManager.RegisterClassHandler(typeof(TextBox), UIElement.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
+            EventManager.RegisterClassHandler(typeof(TextBox), UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
+        }
+
+        /// <summary>
+        /// Select the whole content so that typing replaces the old value.
+        /// </summary>
+        void TextBox_GotFocus(object sender, RoutedEventArgs e)
+        {
+            (sender as TextBox).SelectAll();
+        }
+
+        /// <summary>
+        /// A click on an unfocused box only focuses it. Marking the click handled stops it from
+        /// placing the caret and clearing the selection made on focus. Clicks inside a box that
+        /// already has focus pass through.
+        /// </summary>
+        void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            TextBox tb = (TextBox)sender;
+            if (!tb.IsKeyboardFocusWithin) {
+                tb.Focus();
+                e.Handled = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using zenvoLin.Utils;
+using zenvoLin.ViewModel;
+using zenvoLin.ViewModel.NodeTypes;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace zenvoLin.Views.Dialogs;
+
+/// <summary>
+/// Interaction logic for DlgAboutView.xaml
+/// </summary>
+public partial class DlgAboutView : CommandWindow {
+    public DlgAboutView() {
+        InitializeComponent();
+        // Only the close button stays visible.
+        windowsChrome.MaximizeButton.Visibility = Visibility.Collapsed;
+        windowsChrome.RestoreButton.Visibility = Visibility.Collapsed;
+        windowsChrome.MinimizeButton.Visibility = Visibility.Collapsed;
+        var vm = ViewModelLocator.Main;
+        // Scales the XAML size by the main view model factor. A size left unset stays NaN, so the
+        // dialog then keeps sizing to its content.
+        Width *= vm.TransformScale;
+        Height *= vm.TransformScale;
+    }
+
+    #region Main Command Button Stuff
+
+    private void Button_Click(object sender, RoutedEventArgs e) {
+        Close();
+    }
+    #endregion
+
+}

@@ -1,0 +1,24 @@
+using zenvoLin.Utils;
+using zenvoLin.ViewModel;
+using System.Windows;
+
+namespace zenvoLin.Views.Dialogs;
+
+/// <summary>
+/// Interaction logic for DlgOkCancelView.xaml
+/// </summary>
+public partial class DlgOkCancelView : CommandWindow {
+    public DlgOkCancelView() {
+        InitializeComponent();
+        // Only the close button stays visible.
+        windowsChrome.MaximizeButton.Visibility = Visibility.Collapsed;
+        windowsChrome.RestoreButton.Visibility = Visibility.Collapsed;
+        windowsChrome.MinimizeButton.Visibility = Visibility.Collapsed;
+        var vm = ViewModelLocator.Main;
+        // Scales the XAML size by the main view model factor. The dialog is then kept above other
+        // windows.
+        Width *= vm.TransformScale;
+        Height *= vm.TransformScale;
+        Topmost = true;
+    }
+}
