@@ -18,7 +18,9 @@ namespace GAPAPI {
         NOT_LICENSED = 7,
         SECURITY_LOCKOUT = 8,
         PROJECT_ARCHIVE_LOCKED = 9,
-        NOT_SUPPORTED = 10
+        NOT_SUPPORTED = 10,
+        Success = SUCCESS,
+        InvokeError = EXCEPTION
     }
 
     public enum Status {
