@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
 
 namespace GAPAPI
 {
@@ -63,7 +65,21 @@ namespace GAPAPI
         /// </summary>
         /// <param name="serviceName"></param>
         /// <returns></returns>
-        public static string Uri(string serviceName, int processId) => $"net.pipe://localhost/GAP/{serviceName}/{processId}";
+        public static string Uri(string serviceName, int processId) => NetTcp ? $"net.tcp://127.0.0.1:{10000 + processId % 20000}/GAP/{serviceName}/{processId}" : $"net.pipe://localhost/GAP/{serviceName}/{processId}";
+
+        /// <summary>
+        /// True when the environment variable GAP_API_TRANSPORT is "net.tcp": GAP and its clients then
+        /// talk over net.tcp on 127.0.0.1, port 10000 + processId % 20000, where named pipes are not
+        /// available (Mono). Otherwise the named pipe is used.
+        /// </summary>
+        public static bool NetTcp => Environment.GetEnvironmentVariable("GAP_API_TRANSPORT") == "net.tcp";
+
+        /// <summary>
+        /// The binding for Uri(): net.tcp or the named pipe, either without transport security.
+        /// </summary>
+        public static Binding Binding(long maxReceivedMessageSize) => NetTcp
+            ? new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = maxReceivedMessageSize }
+            : new NetNamedPipeBinding(NetNamedPipeSecurityMode.None) { MaxReceivedMessageSize = maxReceivedMessageSize };
 
         /// <summary>
         /// Returns true if the supplied named is a GAP 4 template file

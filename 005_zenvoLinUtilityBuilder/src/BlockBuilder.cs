@@ -6,6 +6,7 @@ namespace zenvoLin.Utility.Builder
     using System.IO;
     using System.Linq;
     using GapApi;
+    using nVe.Utility;
 
     /// <summary>
     /// Class to build GAP blocks from list of ecel Block descriptions

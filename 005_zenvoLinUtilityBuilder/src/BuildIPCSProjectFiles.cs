@@ -6,6 +6,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using nVe.Utility;
 
 namespace zenvoLin.Utility.Builder
 {

@@ -6,6 +6,7 @@ namespace zenvoLin.Utility.Builder
     using System.Data;
     using System.Text;
     using zenvoLin.Utility.Spreadsheet;
+    using nVe.Utility;
 
     /// <summary>
     /// Class to make categories/blocks fit Micronet standards and be unique

@@ -8,8 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 
-using IOSpreadsheet;
-using NetSimUtilities;
+using nVe.Utility;
 using zenvoLin.Utility.GapApi;
 using zenvoLin.Utility.Spreadsheet;
 

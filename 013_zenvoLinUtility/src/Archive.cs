@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using Microsoft.VisualBasic.FileIO;
+using nVe.Utility;
 
 namespace zenvoLin.Utility
 {

@@ -8,7 +8,7 @@ using System.Drawing;
 using System.Data;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
-using NetSimUtilities;
+using nVe.Utility;
 using System.Globalization;
 
 namespace zenvoLin.Utility.Spreadsheet

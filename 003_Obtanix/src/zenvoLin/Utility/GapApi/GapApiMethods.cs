@@ -6,7 +6,7 @@ using System.IO;
 using System.ServiceModel;
 using System.Threading;
 using GAPAPI;
-using NetSimUtilities;
+using nVe.Utility;
 using VWF;
 
 namespace zenvoLin.Utility.GapApi
@@ -92,7 +92,9 @@ namespace zenvoLin.Utility.GapApi
                 // WaitForInputIdle waits up to 300 s (300 * 1000 ms) for the GAP window to become
                 // idle. On timeout the throw goes to the catch, which returns false with the
                 // message.
-                if (!_gapProcess.WaitForInputIdle(gapOpenWaitSeconds * 1000))
+                // Over net.tcp (Mono, no window messages) there is no input-idle state; the Ping
+                // wait in CreateApiClient below waits for GAP instead.
+                if (!API.NetTcp && !_gapProcess.WaitForInputIdle(gapOpenWaitSeconds * 1000))
                     throw new Exception("Gave up waiting for GAP to open. Try again after GAP finishes opening");
 
                 // create the API
@@ -608,8 +610,10 @@ namespace zenvoLin.Utility.GapApi
             InstalledGaps ig;
             // An install counts only when both the folder and the exe exist. GetGetProgramPath
             // checks only the folder.
-            bool hasGap3 = Directory.Exists(gapExePath + @"\GAP3") && File.Exists(gapExePath + @"\GAP3\GAP.Exe");
-            bool hasGap4 = Directory.Exists(gapExePath + @"\GAP4") && File.Exists(gapExePath + @"\GAP4\GAP4.Exe");
+            // The file names are spelled as GapPath starts them; ".Exe" missed them on case-sensitive
+            // file systems.
+            bool hasGap3 = Directory.Exists(gapExePath + @"\GAP3") && File.Exists(gapExePath + @"\GAP3\GAP.exe");
+            bool hasGap4 = Directory.Exists(gapExePath + @"\GAP4") && File.Exists(gapExePath + @"\GAP4\GAP4.exe");
 
             if (hasGap3 && hasGap4)
                 ig = InstalledGaps.Both;
@@ -862,10 +866,7 @@ namespace zenvoLin.Utility.GapApi
         private static IAPI CreateApiClient(string uri, bool giveUpQuick = false)
         {
             // Every call replaces _cf, so only the most recent factory is held.
-            _cf = new ChannelFactory<IAPI>(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
-            {
-                MaxReceivedMessageSize = 1024 * 1024 * 4
-            }, new EndpointAddress(uri));
+            _cf = new ChannelFactory<IAPI>(API.Binding(1024 * 1024 * 4), new EndpointAddress(uri));
             // retry every 500 ms up to 2000 times while GAP starts, unless giveUpQuick is true, then stop after three tries
             int attempts = 0;
             // Normal mode allows up to 2000 tries with 500 ms between them, about 1000 s of
@@ -1084,7 +1085,9 @@ namespace zenvoLin.Utility.GapApi
                 int gapOpenWaitSeconds = 60;
                 // The wait here is 60 s, shorter than the 300 s that OpenGap allows for opening a
                 // project.
-                if (!_gapProcess.WaitForInputIdle(gapOpenWaitSeconds * 1000))
+                // Over net.tcp (Mono, no window messages) there is no input-idle state; the Ping
+                // wait in CreateApiClient below waits for GAP instead.
+                if (!API.NetTcp && !_gapProcess.WaitForInputIdle(gapOpenWaitSeconds * 1000))
                     throw new Exception("Gave up waiting for GAP to open. Try again after GAP finishes opening");
 
                 // create the API

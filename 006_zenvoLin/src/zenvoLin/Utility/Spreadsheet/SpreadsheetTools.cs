@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using zenvoLin.Utility;
+using nVe.Utility;
 using zenvoLin.Utility.EgdTools;
 using zenvoLin.Utility.GapApi;
 using zenvoLin.Utility.Spreadsheet;
@@ -527,7 +527,7 @@ namespace zenvoLin.Utility.Spreadsheet
                     {
                         // The spreadsheets are read in order, and the position of each list in the
                         // All* lists is its CE number, starting at 1.
-                        rtn = XlsxReadWrite.ReadExcel(spreadsheetFile, tabList, tabDT, tabGeneral, 200);
+                        XlsxReadWrite.ReadExcel(spreadsheetFile, tabList, tabDT, tabGeneral, 200);
                     }
                     catch (Exception e)
                     {

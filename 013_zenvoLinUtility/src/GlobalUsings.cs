@@ -1,0 +1,2 @@
+// CellData.CellStyle holds an EPPlus ExcelStyle; XlsxUtils names that type CellStyle.
+global using CellStyle = OfficeOpenXml.Style.ExcelStyle;
