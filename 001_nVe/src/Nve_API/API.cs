@@ -1,7 +1,4 @@
-using BpcCommunication.MessageStructs.Runtime;
-using BpcCommunication.MessageStructs.Runtime.RunControl;
 using nVe.DataServices;
-using nVe.DataServices.ObtanixTemplates;
 using nVe.Utils;
 using System;
 using System.Collections.Generic;
@@ -16,15 +13,13 @@ using System.Windows.Threading;
 using VWF;
 using VWF.AT;
 using VWF.AT.Config;
-using VWF.AT.Game;
 using static VWF.VWF;
-using static VWF.VWF_Common;
-using static VWF.VWF_DataLog;
+using VWF.VWF_Common;
+using VWF_Common = VWF.VWF_Common;
 
 namespace Nve_API
 {
-    using static VWF.BpcClientInterface;
-    using static VWF.VWF_Model;
+    using VWF.VWF_Model;
 
     internal class API
     {
@@ -212,7 +207,18 @@ namespace Nve_API
             }
             ProjectNameWithPath = projectWithPath;
             VWF.RET_CODE retCode = VWF.RET_CODE.Ok;
-            var result = NativeMethodAccessors.OpenProject(ProjectNameWithPath, ref projectName, ref projectDescription);
+            // Opened through the ConfigDataService, which makes the native open: a native open alone
+            // left the ConfigDataService without a project, so GetProjectNodes on load complete
+            // failed with "No Project is Loaded".
+            var result = false;
+            string name = projectName, description = projectDescription;
+            CDS.OpenProject(ProjectNameWithPath, (prj, error) =>
+            {
+                result = prj != null;
+                if (prj != null) { name = prj.Name; description = prj.Description; }
+            });
+            projectName = name;
+            projectDescription = description;
             // The status is checked before the open result: any state above Off after the call is
             // reported as busy even if the open succeeded.
             if (NativeMethodAccessors.GetNveStatus() > NveStatus.Off)
@@ -917,9 +923,9 @@ namespace Nve_API
                                 {
                                     if (error != null)
                                     {
-                                        // A config read error is handled with shouldExit set,
-                                        // which can end the process.
-                                        NveException.HandleCfgDataException(error, shouldExit: true);
+                                        // A config read error is logged and shown to the user
+                                        // (NveException's second argument is bShowMessage).
+                                        NveException.HandleCfgDataException(error, true);
                                     }
                                     else
                                     {

@@ -12,6 +12,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Text;
 
 using VWF;
+using VWF_Common = VWF.VWF_Common;
 using NetSimErrorType = nVe.Utils.NveException;
 
 namespace nVe.DataServices

@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using System;
+using VWF;
 
 namespace nVe.DataServices
 {

@@ -1,11 +1,11 @@
-using nVe.ViewModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace nVe.DataServices
 {
     /// <summary>
     /// Derived class with a bool member to store whether an IP address has been enabled by the user
     /// </summary>
-    public class IPSetting : NveVMBase
+    public class IPSetting : ObservableRecipient
     {
         /// <summary>
         /// This is set while an nVe is being constructed. The next actual change to Enabled clears

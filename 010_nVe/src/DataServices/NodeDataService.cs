@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
 using CommunityToolkit.Mvvm.Messaging;
-using nVe.Messaging;
 using nVe.Utils;
 using VWF;
 using VWF.AT;

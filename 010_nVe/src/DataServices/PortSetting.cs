@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using nVe.Utils;
+using VWF;
 
 namespace nVe.DataServices
 {

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using nVe.Utils;
 using VWF;
+using VWF_Common = VWF.VWF_Common;
 
 namespace nVe.DataServices
 {
@@ -115,7 +116,7 @@ namespace nVe.DataServices
         {
             // Load previous saved startup args from project file
             // Save to this node instance, clients must request the settings via GetStartupSetting
-            StartupArgs = ConfigDataService.GetProjectNodeSetting(NodeID, "nve_startup_arguments");
+            StartupArgs = ConfigDataService.GetProjectNodeSetting(NodeID, "nve_startup_arguments", "");
         }
 
         /// <summary>

@@ -8,6 +8,8 @@ namespace nVe.DataServices
     /// </summary>
     public class NodeSection
     {
+        public const string SECTION_NAME_STARTUP = "startup";
+
         #region NodeSection constructors
         public NodeSection(uint nid, uint sectionNumber, string sectionName)
         {

@@ -2,9 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using nVe.Utils;
-using static nVe.Utils.NveUserCfg;
-using nVe.Types;
-using Microsoft.Extensions.DependencyInjection;
 using nVe.DataServices;
 
 namespace nVe.DataServices
@@ -47,7 +44,7 @@ namespace nVe.DataServices
 
             // Loads settings before the read so the cached flag reflects the configuration file.
             LoadNodeSettings();
-            _nodeManualStart = GetSettingBool("startup", "nodemanualstart", out perr);
+            _nodeManualStart = GetSettingBool("startup", "nodemanualstart", ref perr);
             if (perr != null) NveException.HandleCfgDataException(perr, true);
             return _nodeManualStart;
         }
@@ -67,7 +64,7 @@ namespace nVe.DataServices
             if (Sections.Count == 0) return _nodeModelExe; //can't get it
 
             LoadNodeSettings();  //should already be loaded
-            _nodeModelExe = GetSetting("startup", "model", out perr);
+            _nodeModelExe = GetSetting("startup", "model", ref perr);
             if (perr != null) NveException.HandleCfgDataException(perr, true);
             return _nodeModelExe;
         }

@@ -1,4 +1,3 @@
-using Microsoft.Extensions.DependencyInjection;
 using nVe.DataServices;
 using nVe.Utils;
 using System;
@@ -80,7 +79,7 @@ namespace nVe.DataServices
             // returned.
             if( Sections.Count == 0 ) return _nodeDll;
 
-            _nodeDll = GetSetting("startup", "control_dll", out perr);
+            _nodeDll = GetSetting("startup", "control_dll", ref perr);
             if (perr != null) NveException.HandleCfgDataException(perr, true);
             return _nodeDll;
         }
@@ -100,7 +99,7 @@ namespace nVe.DataServices
             NveException perr = null;
             if (Sections.Count == 0) return _nodeIOXls; 
 
-            _nodeIOXls = GetSetting("startup", "dynamic_io_file", out perr);
+            _nodeIOXls = GetSetting("startup", "dynamic_io_file", ref perr);
             if (perr != null) NveException.HandleCfgDataException(perr, true);
             return _nodeIOXls;
         }
@@ -124,7 +123,7 @@ namespace nVe.DataServices
             NveException perr = null;
             if (Sections.Count == 0) return _nodeVarUpdateRate;
 
-            _nodeVarUpdateRate = GetSetting("startup", "variable_update_rate", out perr);
+            _nodeVarUpdateRate = GetSetting("startup", "variable_update_rate", ref perr);
             if (perr != null) NveException.HandleCfgDataException(perr, true);
             return _nodeVarUpdateRate;
         }
@@ -153,7 +152,7 @@ namespace nVe.DataServices
 
             // Read errors are ignored here; on failure the returned value is whatever GetSetting
             // gives back.
-            _nodeIPs = GetSetting("startup", "ips", out perr);
+            _nodeIPs = GetSetting("startup", "ips", ref perr);
             return _nodeIPs;
         }
         public override void SetNodeIPs(string nodeIPs)
@@ -171,7 +170,7 @@ namespace nVe.DataServices
 
             // A read error leaves the previous cached instance; a non-numeric setting makes
             // Convert.ToInt32 throw.
-            string setting =  GetSetting("startup", "control_instance", out perr);
+            string setting =  GetSetting("startup", "control_instance", ref perr);
             if (perr == null)
             {
                 //convert to int
