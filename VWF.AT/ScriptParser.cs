@@ -58,6 +58,34 @@ namespace VWF.AT
             ["VERIFY"] = () => new VerifyCommand(string.Empty, ErrorAction.STOPALL, null, "1", string.Empty),
             ["CALL"] = () => new CallCommand(string.Empty, ErrorAction.STOPALL, null),
             ["SUBROUTINE"] = () => new SubroutineCommand(null),
+            ["RUN"] = () => new RunCommand("0"),
+            ["LOAD"] = () => new LoadCommand(string.Empty, false),
+            ["SAVE"] = () => new SaveCommand(string.Empty),
+            ["CLEAR_SW"] = () => new ClearSwCommand(ClearOperation.ALL, string.Empty, string.Empty, VarTypes.INPUTSWITCH, "1"),
+            ["DELETE_DLOGS"] = () => new DeleteDlogsCommand("1"),
+            ["REMOVETASK"] = () => new RemoveTaskCommand(string.Empty, false, "1"),
+            ["MODBUS_FORCE"] = () => new ModbusForceCommand(string.Empty, "AW", false, "1", null, "1"),
+            ["NETSIM"] = () => new NetSimCommand(NetSimOperation.RUN, "1"),
+            ["IF"] = () => new IfCommand(null, "1"),
+            ["ELSEIF"] = () => new ElseIfCommand(null, "1"),
+            ["ELSE"] = () => new ElseCommand(),
+            ["ENDIF"] = () => new EndifCommand(),
+            ["LOOP"] = () => new LoopIntegerCommand("1", "1", "I", "1"),
+            ["LOOP_COLLECTION"] = () => new LoopCollectionCommand(string.Empty),
+            ["ENDLOOP"] = () => new EndLoopCommand(),
+            ["BREAKLOOP"] = () => new BreakLoopCommand(),
+            ["LOCALVARIABLE"] = () => new LocalVariableCommand(string.Empty, string.Empty, false, string.Empty),
+            ["SETVAR_FILE"] = () => new SetVarFileCommand(string.Empty, "1"),
+            ["SAVE_VALUE"] = () => new SaveValueCommand(SaveValueOperation.MODEL_TIME, string.Empty, string.Empty, null, "1"),
+            ["TABLE"] = () => new TableCommand(string.Empty, string.Empty, string.Empty, VarTypes.GAPBLOCK, string.Empty, string.Empty, VarTypes.GAPBLOCK,
+                false, true, string.Empty, string.Empty, false, null, "1", OvrdTypes.OVERRIDE),
+            ["VERIFY_BAND"] = () => new VerifyBandCommand(string.Empty, string.Empty, VarTypes.GAPBLOCK, null, "0", "0", "0", ErrorAction.STOPALL, "1"),
+            ["CHECK_TIME"] = () => new CheckTimeCommand("MODEL TIME", string.Empty, string.Empty, VarTypes.GAPBLOCK, "0", "0", "0", "0", ErrorAction.STOPALL, "1"),
+            ["CHECKEVENT"] = () => new CheckEventCommand(string.Empty, null, ErrorAction.STOPALL, "1"),
+            ["TOGGLE"] = () => new ToggleCommand(string.Empty, string.Empty, VarTypes.INPUTSWITCH, null, "0", "1"),
+            ["LOCKSTEP"] = () => new LockStepCommand(false),
+            ["LOG"] = () => new LogCommand(LogOperation.MSG, string.Empty, string.Empty, string.Empty, VarTypes.GAPBLOCK, "1"),
+            ["MSGBOX"] = () => new MsgBoxCommand(MsgBoxType.YESNO, ErrorAction.STOPALL, string.Empty),
         };
 
         public CommandList Commands { get; private set; } = new CommandList();
@@ -128,7 +156,8 @@ namespace VWF.AT
                     Logger.Instance.LogTextWithLineNumber($"Unknown command \"{name}\"", LogType.LOG_ERROR, false, line, fileName);
                     return false;
                 }
-                var cmd = make();
+                // NETSIM steps are of the class of their operation.
+                var cmd = name.Equals("NETSIM", StringComparison.OrdinalIgnoreCase) ? NetSimCommand.MakeForOperation(step.GetAttribute("Operation")) : make();
                 cmd.ReadXml(step);
                 if (infoUpdateType != SwitchInfoUpdateType.SWITCHINFOUPDATE_NONE) { UpdateSwitchInfo(cmd, infoUpdateType); }
                 Commands.Add(cmd);

@@ -36,6 +36,16 @@ namespace VWF.AT
         /// </summary>
         public bool BypassMessageBox { get; set; }
 
+        /// <summary>
+        /// Lock-step mode (LOCKSTEP step): the model is frozen and WaitModelTime advances it.
+        /// </summary>
+        public bool InLockStep { get; set; }
+
+        /// <summary>
+        /// Model time a wait advances the model by in lock-step mode.
+        /// </summary>
+        public const int LockStepMs = 20;
+
         bool Headless { get; set; }
 
         /// <summary>
@@ -171,6 +181,8 @@ namespace VWF.AT
             }
             finally
             {
+                ATTasks.RemoveAll();
+                InLockStep = false;
                 var message = result == ExecResult.Pass ? $"Script \"{name}\" completed" : $"Script \"{name}\" stopped";
                 Logger.Instance.LogText(message, LogType.LOG_START_END);
                 lock (_lock)
@@ -224,6 +236,7 @@ namespace VWF.AT
                 {
                     r = StepFailed(cmd, $"{cmd.CmdName}: {e.Message}");
                 }
+                ATTasks.Tick(this);
                 cmd.CmdState = r == ExecResult.Pass ? CommandState.Passed : CommandState.Failed;
                 Row(name, pc, cmd.CmdState, false);
                 if (r == ExecResult.Stop || StopAllRequested) { return ExecResult.Stop; }
@@ -273,7 +286,8 @@ namespace VWF.AT
         /// </summary>
         public bool WaitModelTime()
         {
-            Thread.Sleep(20);
+            if (!InLockStep || !NativeMethodAccessors.SingleStep(LockStepMs)) { Thread.Sleep(20); }
+            ATTasks.Tick(this);
             return !StopAllRequested;
         }
 
@@ -309,6 +323,16 @@ namespace VWF.AT
             if (LocalVariableManager.StripBrackets(text) != text.Trim() && LocalVariableManager.Instance.GetVariable(text, out var local)) { text = local; }
             if (!int.TryParse(text, out var n) || n < 1) { throw new ATException($"invalid control number \"{controlNumber}\""); }
             return n;
+        }
+
+        /// <summary>
+        /// Engine node id of a step's control number.
+        /// </summary>
+        internal static uint NodeId(string controlNumber)
+        {
+            var nid = NativeMethodAccessors.ATNodeId(ControlNumber(controlNumber));
+            if (nid == 0) { throw new ATException($"no control node {controlNumber}"); }
+            return nid;
         }
 
         internal static EnControlVar Kind(VarTypes type)

@@ -21,6 +21,18 @@ namespace VWF.AT
         /// </summary>
         readonly HashSet<string> _locals = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>
+        /// Blocks (IF, ELSEIF, ELSE, LOOP steps) open at the step being checked, innermost last.
+        /// </summary>
+        readonly List<BaseCommand> _blocks = new List<BaseCommand>();
+
+        /// <summary>
+        /// The innermost block open at the step being checked (null at the top level).
+        /// </summary>
+        public BaseCommand OpenBlock => _blocks.LastOrDefault();
+
+        public bool InLoop => _blocks.Any(b => b is LoopCommand);
+
         public List<LogData> GetErrorSummary() => _errors;
 
         /// <summary>
@@ -56,6 +68,7 @@ namespace VWF.AT
         public bool ValidateCommands(string name, CommandList cl)
         {
             _locals.Clear();
+            _blocks.Clear();
             var depth = 0;
             for (var i = 0; i < cl.Count; i++)
             {
@@ -70,6 +83,8 @@ namespace VWF.AT
                     depth = 0;
                 }
                 depth += cmd.IndentAfter;
+                if (cmd.IndentBefore < 0 && _blocks.Count > 0) { _blocks.RemoveAt(_blocks.Count - 1); }
+                if (cmd.IndentAfter > 0) { _blocks.Add(cmd); }
                 if (cmd.Var0Type == VarTypes.LOCALSTRING && !string.IsNullOrEmpty(cmd.Var0)) { _locals.Add(LocalVariableManager.StripBrackets(cmd.Var0)); }
                 if (!string.IsNullOrEmpty(cmd.LocalVarName) && cmd.Id != CommandId.CMD_VERIFY) { _locals.Add(LocalVariableManager.StripBrackets(cmd.LocalVarName)); }
             }
@@ -101,8 +116,12 @@ namespace VWF.AT
         /// </summary>
         public void NoteLocal(string name) => _locals.Add(LocalVariableManager.StripBrackets(name));
 
+        /// <summary>
+        /// MODEL TIME is known too: the runner sets it to the model time before each step.
+        /// </summary>
         public bool LocalVariableKnown(string name) =>
-            _locals.Contains(LocalVariableManager.StripBrackets(name)) || LocalVariableManager.Instance.IsVariableKnown(name);
+            _locals.Contains(LocalVariableManager.StripBrackets(name)) || LocalVariableManager.Instance.IsVariableKnown(name) ||
+            LocalVariableManager.StripBrackets(name).Equals("MODEL TIME", StringComparison.OrdinalIgnoreCase);
 
         /// <summary>
         /// A constant is a number or T/F/TRUE/FALSE; a local variable must be set before or known;

@@ -82,5 +82,86 @@ namespace VWF
         {
             lock (Engine.Lock) return AtControlNodes().Count();
         }
+
+        /// <summary>
+        /// Node id of AT control number n; 0 when there is no such node.
+        /// </summary>
+        public static uint ATNodeId(int controlNumber)
+        {
+            lock (Engine.Lock) return AtControlNode(controlNumber)?.Nid ?? 0;
+        }
+
+        /// <summary>
+        /// Ends the override of a switch of a node, by name; it keeps its value.
+        /// </summary>
+        public static bool ATClearOverride(uint nid, EnControlVar kind, string name)
+        {
+            lock (Engine.Lock)
+            {
+                var v = Engine.Node(nid) is EngineNode n && n.Vars.TryGetValue(kind, out var list)
+                    ? list.FirstOrDefault(x => x.Name.Equals(name, StringComparison.OrdinalIgnoreCase)) : null;
+                if (v == null) return false;
+                v.Override = 0;
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Forces a Modbus register (channel, function type AR/AW/BR/BW, repeat number) of a node to
+        /// a value: the force is kept, enabled, in the node's Modbus force list (GetNodeModbusForce).
+        /// </summary>
+        public static bool ATModbusForce(uint nid, string modbus, string type, string repeatNumber, double value)
+        {
+            lock (Engine.Lock)
+            {
+                if (Engine.Node(nid) == null) return false;
+                var index = 1;
+                for (var r = Record(nid, "ModbusForces", index); r != null; r = Record(nid, "ModbusForces", ++index))
+                    if (r.Length >= 4 && r[0] == modbus && r[2] == type && r[3] == repeatNumber) break;
+                var v = value.ToString("R", CultureInfo.InvariantCulture);
+                return SetRecord(nid, "ModbusForces", index, modbus, "AT", type, repeatNumber, v, "1",
+                    ((int)Math.Round(value)).ToString(CultureInfo.InvariantCulture), "TRUE");
+            }
+        }
+
+        /// <summary>
+        /// Leaves force mode on a Modbus channel (ALL_COMMS: every channel): its forces are disabled.
+        /// </summary>
+        public static bool ATModbusExitForce(uint nid, string modbus)
+        {
+            lock (Engine.Lock)
+            {
+                if (Engine.Node(nid) == null) return false;
+                var index = 1;
+                for (var r = Record(nid, "ModbusForces", index); r != null; r = Record(nid, "ModbusForces", ++index))
+                {
+                    if (r.Length < 8 || (modbus != "ALL_COMMS" && r[0] != modbus)) continue;
+                    r[7] = "FALSE";
+                    SetRecord(nid, "ModbusForces", index, r);
+                }
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Sets up a node's data log from a configuration file: the file, the rate (ms) and the
+        /// file options are kept in the node's DataLogConfig section. False when the file is missing.
+        /// </summary>
+        public static bool ATDataLogConfig(uint nid, string configFile, int rateMs, bool timeZero, bool noCat, bool noField, bool commentOnly)
+        {
+            lock (Engine.Lock)
+            {
+                var n = Engine.Node(nid);
+                if (n == null || !System.IO.File.Exists(configFile) || rateMs <= 0) return false;
+                var s = n.Cfg.Section("DataLogConfig", true);
+                IniFile.Set(s, "file", configFile);
+                IniFile.Set(s, "rate_ms", rateMs.ToString(CultureInfo.InvariantCulture));
+                IniFile.Set(s, "time_zero", timeZero ? "1" : "0");
+                IniFile.Set(s, "no_category", noCat ? "1" : "0");
+                IniFile.Set(s, "no_field_name", noField ? "1" : "0");
+                IniFile.Set(s, "comment_only", commentOnly ? "1" : "0");
+                return true;
+            }
+        }
     }
 }
