@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using GAP;
 using Common.TextBoxAscii;
 namespace AutoTest
 {

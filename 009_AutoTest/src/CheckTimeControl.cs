@@ -6,7 +6,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Common.TextBoxAscii;
-using GAP;
 namespace AutoTest
 {
 	/// <summary>

@@ -7,13 +7,12 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using Ascii.Common;
 using Common.TextBoxAscii;
 #endregion
 
 namespace AutoTest
 {
-	public class ControlVarSelector : System.Windows.Forms.Form
+	public partial class ControlVarSelector : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.TabPage InSw;
 		private System.Windows.Forms.Label controlNumberText;

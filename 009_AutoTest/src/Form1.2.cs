@@ -830,7 +830,7 @@ namespace AutoTest
 			uint scriptsClosed = 0;
 			foreach (TabPage page in tabs.TabPages)
 			{
-				TabPage.TabPageCollection sfTabs = tabs.TabPages;
+				TabControl.TabPageCollection sfTabs = tabs.TabPages;
 				saveOp = CloseScriptHelper(sfTabs.IndexOf(page), saveOp);
 				if (saveOp == FileSaveOptions.CANCEL_OPTION)
 				{

@@ -392,7 +392,7 @@ namespace AutoTest
       /// "-rc" and "-re" run it and then close or exit when it finishes. Example: AT.exe a.xml -lf
       /// out.log -rc.
       /// </summary>
-      private void Form1_Load(object sender, EventArgs e)
+      private unsafe void Form1_Load(object sender, EventArgs e)
       {
          m_DelegateOpenFile = PerformFileOpen;
          string arg;

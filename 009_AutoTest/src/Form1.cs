@@ -75,7 +75,6 @@ namespace AutoTest
         /// </summary>
         public static Form1 staticForm1;
         public FindResults m_findAllBreakpointsResultsDlg;
-        private delegate void DelegateOpenFile(string fileName);
         private Form1.DelegateOpenFile m_DelegateOpenFile;
         unsafe private ScriptRunner* m_scriptRunner; // Execution control of the all the running scripts
         private string m_logFileName;  // The log file name we want to save with the Test Results

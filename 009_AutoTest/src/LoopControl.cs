@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel.Design.Serialization;
-using XmlReader;
 
 namespace AutoTest
 {

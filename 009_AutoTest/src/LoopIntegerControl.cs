@@ -3,7 +3,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using XmlReader;
 
 namespace AutoTest
 {

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Collections;            // For IList
 using System.Collections.Generic;    // For List<>
 using System.IO;                    // For Directory
-using Ookii.Dialogs;                // Ookii.Dialogs.WinForms
 using Common.TextBoxAscii;            // TextBoxAscii
 
 namespace AutoTest

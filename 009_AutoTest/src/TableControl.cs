@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using AutoScrollPanelControl;
 using Common.TextBoxAscii;
 using Ookii.Dialogs.WinForms;
 using std;
