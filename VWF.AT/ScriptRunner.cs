@@ -367,12 +367,18 @@ namespace VWF.AT
                 if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var d)) { return d; }
                 throw new ATException($"local variable \"{name}\" holds \"{text}\", not a number");
             }
+            MessageSent?.Invoke(this, EventArgs.Empty);
             if (!NativeMethodAccessors.ATGetVarValue(ControlNumber(controlNumber), Kind(type), name, out var value))
             {
                 throw new ATException($"unknown variable \"{name}\" on control node {controlNumber}");
             }
             return value;
         }
+
+        /// <summary>
+        /// Raised for each message sent to a control node.
+        /// </summary>
+        public event EventHandler MessageSent;
 
         public void SetValue(string name, VarTypes type, string controlNumber, double value, OvrdTypes ovrdType)
         {
@@ -381,6 +387,7 @@ namespace VWF.AT
                 LocalVariableManager.Instance.SetVariable(name, AT_Utils.FormatValue(value));
                 return;
             }
+            MessageSent?.Invoke(this, EventArgs.Empty);
             if (!NativeMethodAccessors.ATSetVarValue(ControlNumber(controlNumber), Kind(type), name, value, ovrdType == OvrdTypes.BIAS))
             {
                 throw new ATException($"unknown variable \"{name}\" on control node {controlNumber}");

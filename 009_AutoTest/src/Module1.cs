@@ -188,6 +188,17 @@ namespace AutoTest
         }
 
         /// <summary>
+        /// Counts AT messages sent to the nodes.
+        /// </summary>
+        private static void Runner_MessageSent(object sender, EventArgs e)
+        {
+            if (scriptRunner != null)
+            {
+                scriptRunner->m_totalSent++;
+            }
+        }
+
+        /// <summary>
         /// Starts communications with the simulation (ADS): unless the engine already has one,
         /// the project named in the communication setup is opened in the engine and its nodes
         /// started.
@@ -196,6 +207,8 @@ namespace AutoTest
         {
             VWF.VWF_Model.vwfLibInterface.NodeMessageEvent -= vwfLibInterface_NodeMessageEvent;
             VWF.VWF_Model.vwfLibInterface.NodeMessageEvent += vwfLibInterface_NodeMessageEvent;
+            Runner(sr).MessageSent -= Runner_MessageSent;
+            Runner(sr).MessageSent += Runner_MessageSent;
             string project = ComSetup.AdsProjectFile;
             string name = string.Empty, description = string.Empty;
             if (NativeMethodAccessors.GetNodeCount() == 0 && project.Length > 0 && File.Exists(project))
