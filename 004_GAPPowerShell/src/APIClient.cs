@@ -68,10 +68,7 @@ namespace GAPPowerShell
         /// the binding at this point, which is why changing the limit requires calling this method
         /// again.
         /// </summary>
-        private void CreateChannelFactory() => _channelFactory = new ChannelFactory<IAPI>(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
-        {
-            MaxReceivedMessageSize = _maxReceivedMessageSize
-        }, new EndpointAddress(_uri));
+        private void CreateChannelFactory() => _channelFactory = new ChannelFactory<IAPI>(API.Binding(_maxReceivedMessageSize), new EndpointAddress(_uri));
 
         /// <summary>
         /// Makes a new channel for each call. The timeout is set on the channel rather than the

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Text;
 using nVe.Utility;
@@ -53,7 +52,8 @@ namespace zenvoLin.Utility.Builder
 
             #endregion
 
-            string executableFolder = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            // The program's folder; the main module is the runtime itself under Mono.
+            string executableFolder = AppDomain.CurrentDomain.BaseDirectory;
 
             #region copy and rename the xrefin xrefout files
 

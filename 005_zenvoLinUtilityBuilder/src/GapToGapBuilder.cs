@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -800,7 +799,8 @@ namespace zenvoLin.Utility.Builder
 
             // The XREFIN_XREFOUT.xlsx and IO_Starter.xlsx templates are read from the executable's
             // directory and copied over any existing files.
-            var exePath = System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            // The program's folder; the main module is the runtime itself under Mono.
+            var exePath = AppDomain.CurrentDomain.BaseDirectory;
 
             var interfaceFileWithPath = SetInterfaceFile(tabFolders, interfaceName);
 
@@ -1260,7 +1260,8 @@ namespace zenvoLin.Utility.Builder
 
             var inputModelVarsIndex = 0;
 
-            var exePath = System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            // The program's folder; the main module is the runtime itself under Mono.
+            var exePath = AppDomain.CurrentDomain.BaseDirectory;
             var interfaceFileWithPath = Path.Combine(tabFolder, "__zenvoLin_Auto_Gen__", interfaceName); // XREFIN_XREFOUT
 
             try

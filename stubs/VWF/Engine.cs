@@ -5,7 +5,8 @@
 //   [Project]  name=, description=, any other project settings
 //   [Node1] .. [NodeN]  nodename=, nodetype= (an EvwNodeType name), description=, configfile= (node file,
 //               relative to the project folder), any other project node settings
-// Node file (configfile, *.nvenode), an ini file whose sections are the node's settings; the sections
+// Node file (configfile, *.nvenode), an ini file whose sections are the node's settings; [Node] nodetype=
+// (written when the engine creates the node) lets AddNodeToProject add the file; the sections
 // GapVars, InSw, OutSw, XrefIn, XrefOut list the node's variables as name=value[,type[,access]].
 using System;
 using System.Collections.Generic;
@@ -89,6 +90,7 @@ namespace VWF
         public string Type = "REAL";
         public string Access = "";
         public int Override;
+        public string Extra = "";
     }
 
     internal class EngineNode

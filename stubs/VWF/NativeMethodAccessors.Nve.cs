@@ -112,6 +112,58 @@ namespace VWF
 
         public static bool SetNodeBreakpointConjunction(uint nid, string conjunction) => SetRecord(nid, "BreakpointConjunction", 1, conjunction);
 
+        /// <summary>
+        /// In run mode the node's enabled breakpoints (GAP variable, rule, value) are checked: when they hit
+        /// (all of them for AND, any for OR) the project freezes and the node reports MsgDynIOBreakpointHit
+        /// with the 0-based position of the first hit; hit auto-disable breakpoints are then switched off
+        /// and MsgDynIOBreakpointDisabled reported.
+        /// </summary>
+        private static void CheckBreakpoints(EngineNode n)
+        {
+            var bps = n?.Cfg.Section("Breakpoints", false);
+            if (bps == null || GetRunState() != 1) return;
+            var records = bps.Select(kv => kv.Value.Split('|')).ToList();
+            var enabled = records.Select(r => r.Length >= 6 && IsOn(r[4])).ToList();
+            var hits = records.Select((r, i) => enabled[i] && BreakpointHit(n, r)).ToList();
+            var all = Record(n.Nid, "BreakpointConjunction", 1)?[0] == "AND";
+            if (!hits.Contains(true) || (all && enabled.Where((e, i) => e && !hits[i]).Any())) return;
+            Engine.SetRunMode(false);
+            Engine.Raise(CtrlMssg.MsgDynIOBreakpointHit, n.Nid, hits.IndexOf(true));
+            var disabled = false;
+            for (var i = 0; i < records.Count; i++)
+            {
+                if (!hits[i] || !IsOn(records[i][5])) continue;
+                records[i][4] = "FALSE";
+                bps[i] = new KeyValuePair<string, string>(bps[i].Key, string.Join("|", records[i]));
+                disabled = true;
+            }
+            if (disabled) Engine.Raise(CtrlMssg.MsgDynIOBreakpointDisabled, n.Nid);
+        }
+
+        /// <summary>
+        /// A number other than 0, or text starting with T (TRUE, True).
+        /// </summary>
+        private static bool IsOn(string s) =>
+            double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d != 0 : s.StartsWith("T", StringComparison.OrdinalIgnoreCase);
+
+        private static bool BreakpointHit(EngineNode n, string[] r)
+        {
+            var v = n.Vars[EnControlVar.GAP].FirstOrDefault(x => x.Name == r[0]);
+            if (v == null) return false;
+            var value = double.TryParse(v.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : IsOn(v.Value) ? 1 : 0;
+            double.TryParse(r[2], NumberStyles.Float, CultureInfo.InvariantCulture, out var limit);
+            switch (r[1])
+            {
+                case "=": return value == limit;
+                case "!=": return value != limit;
+                case ">": return value > limit;
+                case ">=": return value >= limit;
+                case "<": return value < limit;
+                case "<=": return value <= limit;
+                default: return false;
+            }
+        }
+
         public static bool SupportsModbusTLS(uint nid) => StartupSetting(Engine.Node(nid), "modbus_tls") == "1";
         #endregion
 
@@ -220,6 +272,39 @@ namespace VWF
             {
                 message = e.Message;
             }
+        }
+
+        /// <summary>
+        /// The node's dynamic I/O from its I/O spreadsheet: each row of the Gap Inputs tab becomes an
+        /// input switch, each row of Gap Outputs an output switch, named "Description - Rules" with the
+        /// GAP block name as its extra; the node then reports MsgDynIOLoadComplete.
+        /// </summary>
+        private static bool LoadDynamicIo(uint nid, string file)
+        {
+            var n = Engine.Node(nid);
+            if (n == null || !File.Exists(file)) return false;
+            try
+            {
+                foreach (var tab in new[] { ("Gap Inputs", EnControlVar.SWIN), ("Gap Outputs", EnControlVar.SWOUT) })
+                {
+                    var dt = new DataTable();
+                    XlsxReadWrite.ReadExcel(file, tab.Item1, true, dt);
+                    n.Vars[tab.Item2] = dt.Rows.Cast<DataRow>().Where(r => r["Description"].ToString().Trim().Length > 0)
+                        .Select(r => new EngineVar
+                        {
+                            Name = r["Description"].ToString().Trim() + " - " + r["Rules"].ToString().Trim(),
+                            Value = "0",
+                            Extra = r["GAP Block Name"].ToString().Trim()
+                        }).ToList();
+                }
+            }
+            catch (Exception e)
+            {
+                NLogE("Couldn't load the dynamic I/O of node " + nid + ": " + e.Message);
+                return false;
+            }
+            Engine.Raise(CtrlMssg.MsgDynIOLoadComplete, nid, 0, file);
+            return true;
         }
         #endregion
 

@@ -74,14 +74,16 @@ namespace VWF
         public static bool ValidateEgdCSpreadsheet(string ioFile, string cfgPath, out string errorMessage)
         {
             errorMessage = string.Empty;
-            var interfaceFile = SpreadsheetTools.GetInterfaceFile(ioFile, ref errorMessage);
+            // ioFile is relative to cfgPath (the node file's folder)
+            var interfaceFile = SpreadsheetTools.GetInterfaceFile(nVe.Utility.NetSimUtils.CombinePathClean(cfgPath, ioFile), ref errorMessage);
             return SpreadsheetTools.ValidateEgdCSpreadsheet(ioFile, cfgPath, interfaceFile, ref errorMessage);
         }
 
         public static bool ValidateEgdMSpreadsheet(string ioFile, string cfgPath, int modelNumber, out string errorMessage)
         {
             errorMessage = string.Empty;
-            var interfaceFile = SpreadsheetTools.GetInterfaceFile(ioFile, ref errorMessage);
+            // ioFile is relative to cfgPath (the node file's folder)
+            var interfaceFile = SpreadsheetTools.GetInterfaceFile(nVe.Utility.NetSimUtils.CombinePathClean(cfgPath, ioFile), ref errorMessage);
             return SpreadsheetTools.ValidateEgdMSpreadsheet(ioFile, cfgPath, interfaceFile, modelNumber, ref errorMessage);
         }
 
@@ -144,11 +146,20 @@ namespace VWF
             var dir = Engine.ProjectDir;
             var files = new List<string> { Path.GetFileName(Engine.ProjectFile) };
             files.AddRange(Engine.Nodes.Where(n => File.Exists(n.CfgPath)).Select(n => Relative(dir, n.CfgPath)));
-            if (snapshotFiles && Directory.Exists(Path.Combine(dir, "Snapshots")))
-                files.AddRange(Directory.GetFiles(Path.Combine(dir, "Snapshots")).Select(f => Relative(dir, f)));
+            if (ipMap && CreateIpMapFile(Path.Combine(dir, "IpMap.csv"), out errorMessage)) files.Add("IpMap.csv");
+            // the parts the options select, by extension: legacy scripts in the project folder only
+            var all = Directory.GetFiles(dir, "*.*", SearchOption.AllDirectories);
+            void Add(bool on, IEnumerable<string> from, params string[] exts)
+            {
+                if (on) files.AddRange(from.Where(f => exts.Contains(Path.GetExtension(f).ToLowerInvariant()) && !f.EndsWith("__nce_boot.nsi", StringComparison.OrdinalIgnoreCase)).Select(f => Relative(dir, f)));
+            }
+            Add(legacyFiles, Directory.GetFiles(dir), ".ps1", ".bat");
+            Add(snapshotFiles, all, ".nsi");
+            Add(extraModels, all, ".exe");
+            Add(toolkitFiles, all, ".wtool", ".wset", ".wbind");
+            Add(controlAssistantFiles, all, ".ws", ".ts", ".wwi", ".gs");
             if (gapFiles != null) files.AddRange(gapFiles.Where(File.Exists).Select(f => Relative(dir, f)));
-            return Archive.ArchiveProjectFiles(archiveName, Path.GetDirectoryName(dir), Path.GetFileName(dir),
-                files.Select(f => Path.Combine(Path.GetFileName(dir), f)).ToList(), ref errorMessage);
+            return Archive.ArchiveProjectFiles(archiveName, dir, Path.GetFileName(dir), files.Distinct().ToList(), ref errorMessage);
         }
 
         private static string Relative(string dir, string path) =>

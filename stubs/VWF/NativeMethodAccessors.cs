@@ -118,6 +118,7 @@ namespace VWF
             if (nodes.Count == 0 && nid != 0) return false;
             foreach (var n in nodes)
             {
+                Engine.Raise(CtrlMssg.MsgKeyNodeGracefulShutdown, n.Nid);
                 n.Running = false;
                 Engine.Raise(CtrlMssg.MsgKeyNodeShutdown, n.Nid);
             }
@@ -134,6 +135,7 @@ namespace VWF
         {
             if (Engine.Status != NveStatus.Running) return false;
             Engine.SetRunMode(true);
+            foreach (var n in Engine.Nodes.ToList()) CheckBreakpoints(n);
             return true;
         }
 
@@ -253,6 +255,7 @@ namespace VWF
                 NLogE(error);
                 return false;
             }
+            _nodeFlags.Clear();
             name = IniFile.Get(Engine.ProjectSection, "name") ?? Path.GetFileNameWithoutExtension(path);
             description = IniFile.Get(Engine.ProjectSection, "description") ?? string.Empty;
             Engine.Status = NveStatus.Off;
@@ -267,6 +270,7 @@ namespace VWF
             Engine.Project = null;
             Engine.ProjectFile = null;
             Engine.Nodes.Clear();
+            _nodeFlags.Clear();
             Engine.Status = NveStatus.Closed;
             Engine.Raise(CtrlMssg.MsgKeyPrjClosed, 0, 0, name);
             return true;
@@ -390,8 +394,10 @@ namespace VWF
             IniFile.Set(sec, "nodetype", type.ToString());
             IniFile.Set(sec, "configfile", cfgFile ?? string.Empty);
             var node = Engine.AddNode(nid, sec);
-            if (startup.Length > 0 && node.CfgPath.Length > 0)
+            if (node.CfgPath.Length > 0)
             {
+                // the node file records its type, so AddNodeToProject can add it to a project again
+                IniFile.Set(node.Cfg.Section("Node", true), "nodetype", type.ToString());
                 var s = node.Cfg.Section(NodeStartup, true);
                 for (var i = 0; i + 1 < startup.Length; i += 2) IniFile.Set(s, startup[i], startup[i + 1] ?? string.Empty);
                 Engine.SaveNode(node);
@@ -495,7 +501,9 @@ namespace VWF
                     return EvmReturnCodes.ERRVMCFGISMISSING;
                 }
             }
-            return EvmReturnCodes.EVMSUCCESS;
+            // snapshot files with the old extension ask for UpdateNsiExt
+            var snaps = Path.Combine(dir, "Snapshots");
+            return Directory.Exists(snaps) && Directory.GetFiles(snaps, "*.snp").Length > 0 ? EvmReturnCodes.ERRDLLREQNEWEXT : EvmReturnCodes.EVMSUCCESS;
         }
 
         /// <summary>
@@ -633,18 +641,19 @@ namespace VWF
             var v = Engine.Node(nid)?.Var(EnControlVar.GAP, index);
             if (v == null || v.Access != "*") return false;
             v.Value = value;
+            CheckBreakpoints(Engine.Node(nid));
             return true;
         }
 
         public static bool GetGapInSw(uint nid, int index, out string entry, out string value, out int ovrd, out string extra)
         {
-            extra = string.Empty;
+            extra = Engine.Node(nid)?.Var(EnControlVar.SWIN, index)?.Extra ?? string.Empty;
             return GetVar(nid, EnControlVar.SWIN, index, out entry, out value, out ovrd);
         }
 
         public static bool GetGapOutSw(uint nid, int index, out string entry, out string value, out int ovrd, out string extra)
         {
-            extra = string.Empty;
+            extra = Engine.Node(nid)?.Var(EnControlVar.SWOUT, index)?.Extra ?? string.Empty;
             return GetVar(nid, EnControlVar.SWOUT, index, out entry, out value, out ovrd);
         }
 
@@ -664,24 +673,37 @@ namespace VWF
         public static bool SetGapXrefInByIndex(uint nid, int index, string value, int ovrd) => SetValue(nid, EnControlVar.XREFIN, index, value, ovrd);
         public static bool SetGapXrefOutByIndex(uint nid, int index, string value, int ovrd) => SetValue(nid, EnControlVar.XREFOUT, index, value, ovrd);
 
-        private static EnControlVar IoKind(string ioType) =>
-            Enum.TryParse(ioType, true, out EnControlVar k) ? k : EnControlVar.NOT_SET;
+        private static readonly EnControlVar[] IoKinds = { EnControlVar.SWIN, EnControlVar.SWOUT, EnControlVar.XREFIN, EnControlVar.XREFOUT };
 
         /// <summary>
-        /// Overrides (freezes) every switch of ioType ("SWIN", "SWOUT", "XREFIN", "XREFOUT") at its value.
+        /// The switches ioType names on node nid (0: every node): "SWIN", "SWOUT", "XREFIN", "XREFOUT",
+        /// nVe's "INSW", "OUTSW", "XREFINSW", "XREFOUTSW", or "ALL"; null for an unknown node or type.
+        /// </summary>
+        private static List<EngineVar> IoSwitches(uint nid, string ioType)
+        {
+            var nodes = Engine.Nodes.Where(n => nid == 0 || n.Nid == nid).ToList();
+            var type = (ioType ?? string.Empty).ToUpperInvariant();
+            var kinds = type == "ALL" ? IoKinds : IoKinds.Where(k => type == k.ToString() ||
+                type == (k == EnControlVar.SWIN ? "INSW" : k == EnControlVar.SWOUT ? "OUTSW" : k + "SW")).ToArray();
+            if (nodes.Count == 0 || kinds.Length == 0) return null;
+            return nodes.SelectMany(n => kinds.SelectMany(k => n.Vars[k])).ToList();
+        }
+
+        /// <summary>
+        /// Overrides (freezes) every switch of ioType at its value.
         /// </summary>
         public static bool FreezeAllIoSwitches(uint nid, string ioType)
         {
-            var n = Engine.Node(nid);
-            if (n == null || !n.Vars.TryGetValue(IoKind(ioType), out var list)) return false;
+            var list = IoSwitches(nid, ioType);
+            if (list == null) return false;
             foreach (var v in list) v.Override = 1;
             return true;
         }
 
         public static bool ClearAllIoSwitches(uint nid, string ioType)
         {
-            var n = Engine.Node(nid);
-            if (n == null || !n.Vars.TryGetValue(IoKind(ioType), out var list)) return false;
+            var list = IoSwitches(nid, ioType);
+            if (list == null) return false;
             foreach (var v in list) v.Override = 0;
             return true;
         }
@@ -735,7 +757,12 @@ namespace VWF
         }
 
         public static bool LoadTc(uint nid, string filename) => LoadValues(nid, filename, EnControlVar.GAP);
-        public static bool LoadDIO(uint nid, string filename) => LoadValues(nid, filename, EnControlVar.SWIN, EnControlVar.SWOUT);
+        /// <summary>
+        /// An .xlsx file is the node's I/O spreadsheet (dynamic I/O), others name=value lines.
+        /// </summary>
+        public static bool LoadDIO(uint nid, string filename) =>
+            string.Equals(Path.GetExtension(filename), ".xlsx", StringComparison.OrdinalIgnoreCase)
+                ? LoadDynamicIo(nid, filename) : LoadValues(nid, filename, EnControlVar.SWIN, EnControlVar.SWOUT);
 
         /// <summary>
         /// The node's EE (saved tunables) file beside its node file.
@@ -864,8 +891,19 @@ namespace VWF
         /// 1 while the node's dll is loaded: from start until UnloadDll.
         /// </summary>
         public static int GetDllLoadStatus(uint cid) => Engine.Node(cid)?.Running == true && Flag(cid, "dllunloaded") == 0 ? 1 : 0;
-        public static bool UnloadDll(uint nid) => Engine.Node(nid)?.Running == true && SetFlag(nid, "dllunloaded", 1);
-        public static bool ReloadDll(uint nid) => Engine.Node(nid)?.Running == true && SetFlag(nid, "dllunloaded", 0);
+        public static bool UnloadDll(uint nid) => SetDllLoaded(nid, false);
+        public static bool ReloadDll(uint nid) => SetDllLoaded(nid, true);
+
+        /// <summary>
+        /// A running node's dll state changes and the node reports its new state (MsgStateChange).
+        /// </summary>
+        private static bool SetDllLoaded(uint nid, bool loaded)
+        {
+            if (Engine.Node(nid)?.Running != true) return false;
+            SetFlag(nid, "dllunloaded", loaded ? 0 : 1);
+            Engine.Raise(CtrlMssg.MsgStateChange, nid);
+            return true;
+        }
 
         public static bool GetAtInfo(out uint port, out string ip)
         {
@@ -906,13 +944,11 @@ namespace VWF
         public static bool GetMR_B(uint cid, uint slot, out string value) => (value = Diag(cid, MrName('B', slot))) != null;
 
         /// <summary>
-        /// Requests that slot shows GAP variable index: the slot takes its value.
+        /// Requests mode index (0 to num_mr_r/i/b - 1) for the slot: the slot takes it.
         /// </summary>
-        public static bool SetMrReq(uint cid, int index, char kind, uint slot)
-        {
-            var v = Engine.Node(cid)?.Var(EnControlVar.GAP, index);
-            return v != null && ChangeNodeCfgSetting(cid, "Diagnostics", MrName(kind, slot), v.Value);
-        }
+        public static bool SetMrReq(uint cid, int index, char kind, uint slot) =>
+            index >= 0 && index < DiagInt(cid, "num_mr_" + char.ToLowerInvariant(kind)) &&
+            ChangeNodeCfgSetting(cid, "Diagnostics", MrName(kind, slot), index.ToString(CultureInfo.InvariantCulture));
 
         public static int GetNumMrR(uint cid) => DiagInt(cid, "num_mr_r");
         public static int GetNumMrI(uint cid) => DiagInt(cid, "num_mr_i");
@@ -1013,11 +1049,13 @@ namespace VWF
         public static string GetEgdProducerValue(uint nid, int index, out string varType) => EgdValue(nid, "Producers", index, out varType);
         public static string GetEgdConsumerValue(uint nid, int index, out string varType) => EgdValue(nid, "Consumers", index, out varType);
 
+        /// <summary>
+        /// index counts from 0, as GetEgdProducer / GetEgdConsumer do.
+        /// </summary>
         private static string EgdValue(uint nid, string section, int index, out string varType)
         {
             var list = Egd(nid, section);
-            var i = index - 1;
-            var parts = i >= 0 && i < list.Count ? list[i].Value.Split(',') : new[] { string.Empty };
+            var parts = index >= 0 && index < list.Count ? list[index].Value.Split(',') : new[] { string.Empty };
             varType = parts.Length > 1 ? parts[1] : "REAL";
             return parts[0];
         }

@@ -108,7 +108,11 @@ namespace nVe.DataServices
             // The item is built even after a failure, so the callback always receives one. Its
             // control instance is counted after the add: with two control nodes already present, a
             // newly added control node gets 3.
-            NodeItem item = GetNodeItem(nid, ref eAdd);
+            // The item's own error goes through eItem, so a failed add keeps its message instead of
+            // the item error that replaced it.
+            NetSimErrorType eItem = null;
+            NodeItem item = GetNodeItem(nid, ref eItem);
+            eAdd = eAdd ?? eItem;
             item.SetNodeControlInstance(GetNumberOfControlNodes());
             callback(item, eAdd);
         }
@@ -450,7 +454,8 @@ namespace nVe.DataServices
                     SearchOption.TopDirectoryOnly))
                 {
                     var fileInfo = new FileInfo(file);
-                    if (fileInfo.Extension.Equals("nsi", StringComparison.CurrentCultureIgnoreCase))
+                    // Extension includes the dot; compared with "nsi" it never matched.
+                    if (fileInfo.Extension.Equals(".nsi", StringComparison.CurrentCultureIgnoreCase))
                     {
                         if (fileInfo.Name.Replace(fileInfo.Extension, "").Equals("__nce_boot",
                                 StringComparison.CurrentCultureIgnoreCase))

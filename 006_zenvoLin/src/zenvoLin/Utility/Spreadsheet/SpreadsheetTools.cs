@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -350,7 +349,8 @@ namespace zenvoLin.Utility.Spreadsheet
             {
                 // The template must sit next to the running executable under the name
                 // IO_starter.xlsx.
-                string processingPath = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), "IO_starter.xlsx");
+                // The program's folder; the main module is the runtime itself under Mono.
+                string processingPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IO_starter.xlsx");
                 // An existing model spreadsheet is overwritten.
                 File.Copy(processingPath, modelSpreadsheetWithPath, true);
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -107,8 +106,8 @@ namespace zenvoLin.Utility.Spreadsheet
                 }
 
                 // Create a copy of the starter file. We'll add sheets to this.
-                string exePath = Process.GetCurrentProcess().MainModule.FileName;
-                string starterFile = Path.Combine(Path.GetDirectoryName(exePath), "IO_Starter.xlsx");
+                // The program's folder; the main module is the runtime itself under Mono.
+                string starterFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IO_Starter.xlsx");
                 // The output always starts from the starter workbook next to the executable,
                 // overwriting any file at the target path. The sheets below are then added to that
                 // copy.

@@ -1,0 +1,506 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using nVe.DataServices;
+using nVe.Utils;
+using OfficeOpenXml;
+using VWF;
+using VWF.VWF_Common;
+using Xunit;
+
+namespace DataServices.Tests
+{
+    /// <summary>
+    /// ConfigDataService as nVe's view models call it, through the engine stand-in, on project folders
+    /// written in the engine's project format.
+    /// </summary>
+    public class ConfigDataServiceTests
+    {
+        const string Gap = "[startup]\ncontrol_dll=gap1.dll\ndynamic_io_file=io.xlsx\n";
+        const EvwNodeType GapType = EvwNodeType.VWF_GAP_NODE, Obtanix = EvwNodeType.VWF_OBTANIXMODEL_NODE;
+
+        /// <summary>
+        /// MainViewModel.OpenNveProjectFile: the project opens without error.
+        /// </summary>
+        static ConfigDataService Open(TestProject p)
+        {
+            var cds = new ConfigDataService();
+            cds.OpenProject(p.File, (item, e) => Assert.Null(e));
+            return cds;
+        }
+
+        static NodeItem[] Nodes(ConfigDataService cds)
+        {
+            NodeItem[] nodes = null;
+            cds.GetProjectNodes((n, e) => { Assert.Null(e); nodes = n; });
+            return nodes;
+        }
+
+        [Fact]
+        public void CreateProject_SettingsAndDescription_SavedAndReadBackOnOpen()
+        {
+            using (var p = new TestProject())
+            {
+                // DlgProjectOverviewViewModel.CreateNewProject, then SaveProjectSettings and SaveNveProjectFile
+                var cds = new ConfigDataService();
+                ProjectItem told = null;
+                cds.GetProject((item, e) => told = item);
+                var prj = new ProjectItem("Line1", p.Dir, "First line") { FilePath = Path.Combine(p.Dir, "Line1.nveprj") };
+                NveException ex = null;
+                cds.CreateProject(prj, ref ex);
+                Assert.Null(ex);
+                Assert.Same(prj, told);
+                Assert.Equal("no", cds.GetProjectSetting("ShowInfo", "no", "Show info logs"));
+                cds.UpdateProjectSetting("ShowInfo", "yes", e => Assert.Null(e));
+                cds.UpdateProjectDescr("Second line", e => Assert.Null(e));
+                cds.SaveProject(e => Assert.Null(e));
+                cds.CloseProject(e => Assert.Null(e));
+
+                cds.OpenProject(prj.FilePath, (item, e) => Assert.Equal("Line1", item.Name));
+                Assert.Equal("Second line", cds.GetProjectDescr());
+                Assert.Equal("yes", cds.GetProjectSetting("ShowInfo", "no", "Show info logs"));
+
+                cds.CreateProject(null, ref ex);
+                Assert.Equal("Project cannot be null", ex.Message);
+                ex = null;
+                cds.CloseProject(e => { });
+                cds.CreateProject(prj, ref ex);
+                Assert.Equal("failed to create: " + p.Dir, ex.Message);
+            }
+        }
+
+        [Fact]
+        public void OpenProject_MissingOrMalformedFile_IsReported()
+        {
+            using (var p = new TestProject())
+            {
+                var cds = new ConfigDataService();
+                foreach (var file in new[] { Path.Combine(p.Dir, "None.nveprj"), p.Write("Bad.nveprj", "[Node1]\nnodename=GAP1\n") })
+                {
+                    NveException err = null;
+                    cds.OpenProject(file, (item, e) => { Assert.Null(item); err = e; });
+                    Assert.Equal("Failed to load project: " + file + ". Refer to the LogView for details", err.Message);
+                }
+                Assert.Equal("Project File is invalid", Assert.Throws<NveException>(() => cds.GetProjectDescr()).Message);
+                cds.GetProject((item, e) => Assert.Equal("No Project is Loaded", e.Message));
+            }
+        }
+
+        [Fact]
+        public void OpenProject_LoadsTypedNodes_CountsAndFirstNodes()
+        {
+            using (var p = new TestProject().Node("Model1", Obtanix, "[startup]\nmodel=model1.exe\n")
+                .Node("EGD1", EvwNodeType.VWF_EGD_NODE).Node("GAP1", GapType, Gap))
+            {
+                var cds = Open(p);
+                var nodes = Nodes(cds);
+                Assert.Equal(new[] { typeof(ObtanixNode), typeof(EgdControlNode), typeof(GapNode) }, nodes.Select(n => n.GetType()));
+                Assert.Equal("gap1.dll", nodes[2].GetNodeDll());
+                Assert.Equal(1, cds.GetNumberOfNodes(GapType));
+                Assert.Equal(2, cds.GetNumberOfControlNodes());
+                Assert.Equal("GAP1", cds.GetFirstGAPNode().NodeName);
+                Assert.Equal("EGD1", cds.GetFirstControlNode().NodeName);
+                // OpenProject makes each node's instance its node number
+                Assert.Equal("3", cds.GetProjectNodeSetting(3, "instance", ""));
+            }
+        }
+
+        [Fact]
+        public void Licence_LevelNone_RefusesAProjectOfSeveralOrNonGapNodes()
+        {
+            // MainViewModel.OpenNveProjectFile closes a project with more than one node below Nve,
+            // or with a non-GAP node below Pro; the engine's level is None.
+            bool refresh = false;
+            var level = (LicenseLevel)NativeMethodAccessors.VWFVerifyLicense(ref refresh, out _, out _);
+            using (var p = new TestProject().Node("GAP1", GapType, Gap).Node("Model1", Obtanix))
+            {
+                var cds = Open(p);
+                var nodes = Nodes(cds);
+                Assert.True(level < LicenseLevel.Nve && nodes.Length > 1);
+                Assert.True(level < LicenseLevel.Pro && nodes.Any(n => n.NodeType != GapType));
+                cds.CloseProject(e => Assert.Null(e));
+                cds.GetProject((item, e) => Assert.Equal("No Project is Loaded", e.Message));
+            }
+        }
+
+        [Fact]
+        public void SaveAsProject_CopiesProjectAndNodeFileUnderTheNewName()
+        {
+            using (var p = new TestProject().Node("GAP1", GapType, Gap))
+            {
+                var cds = Open(p);
+                var copy = Path.Combine(p.Dir, "Copy.nveprj");
+                cds.SaveAsProject(copy, e => Assert.Null(e));
+                cds.GetProject((item, e) => Assert.Equal(copy, item.FilePath));
+                Assert.Equal("Copy", cds.GetProjectSetting("name", "", ""));
+                Assert.Equal("Copy.nvenode", cds.GetProjectNodeSetting(1, "configfile", ""));
+                Assert.Contains("control_dll=gap1.dll", File.ReadAllText(Path.Combine(p.Dir, "Copy.nvenode")));
+                Assert.Contains("configfile=GAP1.nvenode", File.ReadAllText(p.File));
+
+                NveException err = null;
+                cds.SaveAsProject(Path.Combine(p.Dir, "NoDot"), e => err = e);
+                Assert.Equal("Invalid project file name: NoDot", err.Message);
+            }
+        }
+
+        [Fact]
+        public void DeleteProject_RemovesProjectAndNodeFiles_NotWhileOpen()
+        {
+            using (var p = new TestProject().Node("GAP1", GapType, Gap))
+            {
+                var cds = Open(p);
+                cds.DeleteProject(p.File, e => Assert.Equal("Failed to delete " + p.File + " or a configuration file for one of the nodes", e.Message));
+                // MainViewModel.DeleteNveProjectFile closes the open project first
+                cds.CloseProject(e => Assert.Null(e));
+                cds.DeleteProject(p.File, e => Assert.Null(e));
+                Assert.False(File.Exists(p.File) || File.Exists(Path.Combine(p.Dir, "GAP1.nvenode")));
+            }
+        }
+
+        [Fact]
+        public void ValidateProject_MissingNodeFileReplaced_LegacySnapshotsRenamed()
+        {
+            using (var p = new TestProject().Node("GAP1", GapType, Gap))
+            {
+                // MainViewModel.OpenNveProjectFile's validation loop
+                var cds = new ConfigDataService();
+                var moved = Path.Combine(p.Dir, "Moved.nvenode");
+                File.Move(Path.Combine(p.Dir, "GAP1.nvenode"), moved);
+                string failed = "";
+                Assert.Equal(EvmReturnCodes.ERRVMCFGISMISSING, cds.ValidateProject(p.File, ref failed));
+                Assert.Equal("GAP1", failed);
+                Assert.False(cds.ReplaceConfigFile(p.File, "GAP9", moved));
+                Assert.True(cds.ReplaceConfigFile(p.File, "GAP1", moved));
+
+                p.Write("Snapshots/Start.snp", "[Snapshot]\ntime=0\n");
+                Assert.Equal(EvmReturnCodes.ERRDLLREQNEWEXT, cds.ValidateProject(p.File, ref failed));
+                Assert.Equal(EvmReturnCodes.EVMSUCCESS, cds.UpdateNsiExt(p.File));
+                Assert.True(File.Exists(Path.Combine(p.Dir, "Snapshots", "Start.nsi")));
+                Assert.Equal(EvmReturnCodes.EVMSUCCESS, cds.ValidateProject(p.File, ref failed));
+            }
+        }
+
+        [Fact]
+        public void NodeSectionsAndSettings_UpdatedSavedAndReloaded()
+        {
+            using (var p = new TestProject().Node("GAP1", GapType, Gap))
+            {
+                var cds = Open(p);
+                // NodeItemViewModel reads the sections, NodeSectionViewModel their settings
+                NodeSection[] sections = null;
+                cds.GetSections(new GapNode(cds) { NodeID = 1 }, (s, e) => { Assert.Null(e); sections = s; });
+                Assert.Equal("startup", sections.Single().SectionName);
+                cds.GetSettings(sections[0], (s, e) => Assert.Equal(new[] { "control_dll=gap1.dll", "dynamic_io_file=io.xlsx" },
+                    s.Select(x => x.SettingName + "=" + x.Value)));
+                NveException ex = null;
+                Assert.Equal("dynamic_io_file", cds.GetNodeSetting(1, 1, 2, "startup", ref ex).SettingName);
+                Assert.Equal("250", cds.GetNodeSettingEx(1, "startup", "variable_update_rate", "250", "int", "", "ms", "0", "1000", ref ex).Value);
+
+                // PortSettingViewModel changes a setting; GapNode saves and reloads its node file
+                Assert.Null(cds.UpdateNodeSetting(1, "startup", "control_dll", "gap2.dll"));
+                cds.UpdateNodeSetting(1, "startup", "start_coms", "1", e => Assert.Null(e));
+                cds.SaveProjectNode(1, e => Assert.Null(e));
+                var file = Path.Combine(p.Dir, "GAP1.nvenode");
+                var text = File.ReadAllText(file);
+                Assert.Contains("control_dll=gap2.dll", text);
+                Assert.Contains("variable_update_rate=250", text);
+                File.WriteAllText(file, text.Replace("gap2.dll", "gap3.dll"));
+                cds.ReLoadCfgFile(1, e => Assert.Null(e));
+                Assert.Equal("gap3.dll", cds.GetNodeSettingEx(1, "startup", "control_dll", "", "", "", "", "", "", ref ex).Value);
+
+                cds.GetSections(new GapNode(cds), (s, e) => Assert.Equal("Node ID is not set.", e.Message));
+                cds.GetSettings(new NodeSection(1, 0, "startup"), (s, e) => Assert.Equal("Section number is not valid", e.Message));
+                Assert.Equal("Failed to change: 9 section: startup setting: x value: 1", cds.UpdateNodeSetting(9, "startup", "x", "1").Message);
+                cds.ReLoadCfgFile(9, e => Assert.Equal("Could not load project node config", e.Message));
+            }
+        }
+
+        [Fact]
+        public void UpdateNode_WritesNameDescriptionStartupArgsAndSettings()
+        {
+            using (var p = new TestProject().Node("GAP1", GapType, Gap))
+            {
+                // DlgNodePropertiesViewModel edits the node and calls UpdateNode
+                var cds = Open(p);
+                var node = cds.GetFirstGAPNode();
+                node.NodeName = "Boiler";
+                node.Description = "Boiler control";
+                node.SetInternalMode();
+                node.SetNodeDll("boiler.dll");
+                cds.UpdateNode(node, e => Assert.Null(e));
+                Assert.Equal("Boiler", cds.GetProjectNodeSetting(1, "nodename", ""));
+                Assert.Equal("Boiler control", cds.GetProjectNodeSetting(1, "description", ""));
+                Assert.Contains("nve_startup_arguments=-i", File.ReadAllText(p.File));
+                Assert.Contains("control_dll=boiler.dll", File.ReadAllText(Path.Combine(p.Dir, "GAP1.nvenode")));
+
+                cds.UpdateNode(null, e => Assert.Equal("Cannot update Node. No node is specified", e.Message));
+                cds.UpdateProjectNodeSetting(9, "num_ips", "2", e => Assert.Equal("Cannot update project setting: num_ips for node (9).", e.Message));
+            }
+        }
+
+        [Fact]
+        public void CreateProjectNode_EachNodeKind_SavedWithTheProject()
+        {
+            using (var p = new TestProject())
+            {
+                var cds = Open(p);
+                // DlgAddNodeViewModel: a typed item of the chosen kind, filled from the dialog's fields
+                NodeItem Item(NodeItem n, string name)
+                {
+                    n.NodeName = name;
+                    n.Description = name + " node";
+                    n.XCfg = Path.Combine(p.Dir, name + ".nvenode");
+                    return n;
+                }
+                var gap = Item(new GapNode(cds), "GAP1");
+                gap.SetNodeDll("gap1.dll");
+                gap.SetNodeIOXls("io.xlsx");
+                var uc = Item(new UserControlNode(cds), "UC1");
+                uc.SetNodeDll("uc1.dll");
+                var obx = Item(new ObtanixNode(cds), "OBX1");
+                obx.SetNodeModelExe("plant.exe");
+                var ext = Item(new ExternalModelNode(cds), "EXT1");
+                ext.SetNodeModelExe("sim.exe");
+                ext.SetNodeModelExeArguments("-fast");
+                var egdm = Item(new EgdModelNode(cds), "EGDM1");
+                egdm.SetNodeEgdDefinition("egd.xlsx");
+                uint id = 0;
+                foreach (var n in new[] { gap, uc, Item(new EgdControlNode(cds), "EGDC1"), obx, ext, egdm })
+                    cds.CreateProjectNode(n, (ni, e) =>
+                    {
+                        Assert.Null(e);
+                        Assert.Equal(n.GetType(), ni.GetType());
+                        Assert.Equal(++id, ni.NodeID);
+                    });
+                Assert.Contains("control_dll=gap1.dll", File.ReadAllText(gap.XCfg));
+                Assert.Contains("model=plant.exe", File.ReadAllText(obx.XCfg));
+                Assert.Contains("model_args=-fast", File.ReadAllText(ext.XCfg));
+                Assert.Contains("egd_definition=egd.xlsx", File.ReadAllText(egdm.XCfg));
+                Assert.Equal("OBX1 node", cds.GetProjectNodeSetting(4, "description", ""));
+
+                cds.CloseProject(e => { });
+                cds = Open(p);
+                Assert.Equal(new[] { "GAP1", "UC1", "EGDC1", "OBX1", "EXT1", "EGDM1" }, Nodes(cds).Select(n => n.NodeName));
+                Assert.Equal(3, cds.GetNumberOfControlNodes());
+
+                cds.CreateProjectNode(null, (ni, e) => Assert.Equal("Node to add was not specified", e.Message));
+                cds.CreateProjectNode(Item(new GapNode(cds), "GAP1"), (ni, e) => Assert.Equal("Failed to Add node: " + gap.XCfg, e.Message));
+            }
+        }
+
+        [Fact]
+        public void RemoveProjectNode_ThenAddProjectNode_AddsItsNodeFileBack()
+        {
+            using (var p = new TestProject().Node("Model1", Obtanix))
+            {
+                var cds = Open(p);
+                var gap = new GapNode(cds) { NodeName = "GAP1", XCfg = Path.Combine(p.Dir, "GAP1.nvenode") };
+                gap.SetNodeDll("gap1.dll");
+                cds.CreateProjectNode(gap, (ni, e) => Assert.Null(e));
+                // MainViewModel's remove node command, then DlgAddNodeViewModel.AddExistingXcfNode on its file
+                cds.RemoveProjectNode(cds.GetFirstGAPNode(), e => Assert.Null(e));
+                Assert.Equal(0, cds.GetNumberOfNodes(GapType));
+                cds.AddProjectNode(Path.Combine(p.Dir, "GAP1.nvenode"), "GAP1", (ni, e) =>
+                {
+                    Assert.Null(e);
+                    Assert.IsType<GapNode>(ni);
+                    Assert.Equal(2u, ni.NodeID);
+                });
+                Assert.Equal("gap1.dll", cds.GetFirstGAPNode().GetNodeDll());
+
+                cds.AddProjectNode("", "X", (ni, e) => Assert.Equal("Failed to Add node. Configuration file name is empty", e.Message));
+                cds.AddProjectNode(Path.Combine(p.Dir, "None.nvenode"), "X", (ni, e) => Assert.Equal("Failed to Add node: " + Path.Combine(p.Dir, "None.nvenode"), e.Message));
+                cds.RemoveProjectNode(new NodeItem(cds) { NodeID = 9, XCfg = "x" }, e => Assert.Equal("Failed to Remove node (9) :x", e.Message));
+            }
+        }
+
+        [Fact]
+        public void ChangeNodeOrder_MovesTheNode_ResetProjectNodesClearsTheCache()
+        {
+            using (var p = new TestProject().Node("A", GapType).Node("B", GapType).Node("C", GapType))
+            {
+                // MainTreeViewModel's drag and drop of a node
+                var cds = Open(p);
+                Assert.True(cds.ChangeNodeOrder(3, 1));
+                Assert.Equal(new[] { "C", "A", "B" }, Nodes(cds).Select(n => n.NodeName));
+                Assert.Equal("1", cds.GetProjectNodeSetting(1, "instance", ""));
+                Assert.False(cds.ChangeNodeOrder(1, 9));
+                cds.ResetProjectNodes(e => Assert.Null(e));
+                cds.GetProject((prj, e) => Assert.Empty(prj.NodeItems));
+                new ConfigDataService().ResetProjectNodes(e => Assert.Equal("no project is loaded", e.Message));
+            }
+        }
+
+        [Fact]
+        public void IpNumbers_SetPerSlotAndReadBack_AvailableIPs()
+        {
+            using (var p = new TestProject().Node("GAP1", GapType).Node("Model1", Obtanix))
+            {
+                // DlgIPSettingsViewModel
+                var cds = Open(p);
+                cds.UpdateProjectNodeSetting(1, "num_ips", "2", e => Assert.Null(e));
+                Assert.Equal(2, cds.GetNumIpsSupported(1));
+                Assert.Equal(0, cds.GetNumIpsSupported(2));
+                Assert.Contains("127.0.0.1", cds.GetAvailableIPs());
+                cds.SetIpNumbers(1, new Collection<IPSetting> { new IPSetting { IP = "127.0.0.1", Number = 1 }, new IPSetting { IP = "127.0.0.2", Number = 2 } },
+                    e => Assert.Null(e));
+                cds.GetIpNumbers(1, (ips, e) => Assert.Equal(new[] { "1 127.0.0.1", "2 127.0.0.2" }, ips.Select(i => i.Number + " " + i.IP)));
+                // the node items carry no connection state, so none counts as connected
+                Assert.Equal(0, cds.GetNumberOfConnectedNodes(new Collection<uint> { 1, 2 }));
+
+                cds.SetIpNumbers(2, new Collection<IPSetting> { new IPSetting { IP = "127.0.0.1", Number = 1 } },
+                    e => Assert.Equal("Could not update IP settings for node: 2", e.Message));
+                cds.GetIpNumbers(2, (ips, e) => Assert.Equal("Could not read IP Numbers for node: 2", e.Message));
+                cds.SetIpNumbers(1, null, e => Assert.Equal("List of IPs to set was empty", e.Message));
+            }
+        }
+
+        [Fact]
+        public void LogSettings_AnsweredByTheService_DataLogPathFollowsTheNodeSetting()
+        {
+            new ConfigDataService().GetLogRate(1, (rate, e) => Assert.Equal(0, rate));
+            using (var p = new TestProject().Node("GAP1", GapType))
+            {
+                var cds = Open(p);
+                cds.SetLogTmdFilePath(1, p.Dir, e => Assert.Null(e));
+                cds.SetLogRate(1, 10, e => Assert.Null(e));
+                cds.SetLogTimeZeroFlag(1, true, e => Assert.Null(e));
+                cds.SetLogNoCategoryFlag(1, true, e => Assert.Null(e));
+                cds.SetLogNoFieldNameFlag(1, true, e => Assert.Null(e));
+                cds.SetLogCommentOnlyFlag(1, true, e => Assert.Null(e));
+                // the service keeps none of them: fixed answers
+                cds.GetLogTmdFilePath(1, (path, e) => Assert.Equal("", path));
+                cds.GetLogRate(1, (rate, e) => Assert.Equal(5, rate));
+                cds.GetLogTimeZeroFlag(1, (f, e) => Assert.False(f));
+                cds.GetLogNoCategoryFlag(1, (f, e) => Assert.False(f));
+                cds.GetLogNoFieldNameFlag(1, (f, e) => Assert.False(f));
+                cds.GetLogCommentOnlyFlag(1, (f, e) => Assert.False(f));
+
+                Assert.Equal(Path.Combine(p.Dir, "DataLogs", "GAP1"), cds.GetDataLogPath(1));
+                cds.UpdateProjectNodeSetting(1, "datalog_path", Path.Combine(p.Dir, "Logs"), e => Assert.Null(e));
+                Assert.Equal(Path.Combine(p.Dir, "Logs"), cds.GetDataLogPath(1));
+            }
+        }
+
+        [Fact]
+        public void Archives_QuestionsFromTheProjectFiles_ArchiveHoldsTheChosenParts_LogZip()
+        {
+            using (var p = new TestProject().Node("GAP1", GapType, Gap).Node("Model1", Obtanix, "[startup]\nmodel=model1.exe\n", "Model1/Model1.nvenode"))
+            {
+                foreach (var f in new[] { "plant.gap4", "Tools/panel.wtool", "start.bat", "Model1/model1.exe", "Model1/helper.exe", "Model1/Hot.nsi" })
+                    p.Write(f, f);
+                // MainViewModel's runtime archive command, then DlgCreateRTArchiveViewModel
+                var cds = Open(p);
+                Nodes(cds);
+                var ao = new ArchiveOptions();
+                Assert.True(cds.GetRuntimeArchiveCommandQuestions(p.Dir, ao, e => Assert.Null(e)));
+                Assert.Equal(new[] { true, true, false, true, true },
+                    new[] { ao.ToolkitFiles, ao.LegacyFiles, ao.ControlAssistantFiles, ao.ExtraModels, ao.SnapshotFiles });
+                Assert.Equal(new[] { Path.Combine(p.Dir, "plant.gap4") }, ao.GapFiles);
+                ao.LegacyFiles = false;
+                var zip = Path.Combine(p.Dir, "rt.zip");
+                cds.CreateRuntimeArchive(zip, ao, e => Assert.Null(e));
+                var prefix = Path.GetFileName(p.Dir) + "/";
+                using (var z = new ZipArchive(File.OpenRead(zip)))
+                    Assert.Equal(new[] { "Demo.nveprj", "GAP1.nvenode", "Model1/Hot.nsi", "Model1/Model1.nvenode", "Model1/helper.exe", "Model1/model1.exe", "Tools/panel.wtool", "plant.gap4" },
+                        z.Entries.Select(x => x.FullName.Replace('\\', '/').Replace(prefix, "")).OrderBy(x => x, StringComparer.Ordinal));
+
+                var logs = Path.Combine(p.Dir, "logs.zip");
+                cds.CreateLogZip(logs, e => Assert.Null(e));
+                using (var z = new ZipArchive(File.OpenRead(logs)))
+                    Assert.Contains(z.Entries, x => x.Name == "nVe.log");
+
+                cds.CreateLogZip(null, e => Assert.Equal("Must specify an archive name", e.Message));
+                cds.CreateRuntimeArchive(zip, null, e => Assert.Equal("Must specify archive options", e.Message));
+                new ConfigDataService().GetRuntimeArchiveCommandQuestions(p.Dir, new ArchiveOptions(),
+                    e => Assert.Equal("Can only create an archive when a project is open", e.Message));
+            }
+        }
+
+        [Fact]
+        public void ATInfo_SetIsReadBack()
+        {
+            new ConfigDataService().GetATInfo((port, ip, e) => Assert.Equal("Cannot read AT Setting. No Project is Loaded", e.Message));
+            using (var p = new TestProject())
+            {
+                // DlgConfigATViewModel
+                var cds = Open(p);
+                cds.SetATInfo(5150, "127.0.0.1", e => Assert.Null(e));
+                cds.GetATInfo((port, ip, e) =>
+                {
+                    Assert.Null(e);
+                    Assert.Equal(5150u, port);
+                    Assert.Equal("127.0.0.1", ip);
+                });
+            }
+        }
+
+        static readonly string[] GapHeader = { "Index", "GAP Block Name", "Description", "Model Variable", "Rules", "Extra Rules", "Comment",
+            "K0", "K1", "K2", "A4", "A20", "C0", "C1", "C2", "Usage", "Group", "Units", "Desc", "GAP Block Type", "Data Type", "WX" };
+
+        static string[] GapRow(string block, string variable, string blockType)
+        {
+            var row = GapHeader.Select(h => "").ToArray();
+            row[0] = "1";
+            row[1] = block;
+            row[2] = block + " description";
+            row[3] = variable;
+            row[4] = "DIRECT";
+            row[19] = blockType;
+            row[20] = "A";
+            return row;
+        }
+
+        static string[][] General(string interfaceFile) =>
+            Enumerable.Range(0, 7).Select(i => new[] { "" }).Concat(new[] { new[] { "Interface", "", interfaceFile } }).ToArray();
+
+        static string[][] Column(params string[] values) =>
+            new[] { new[] { "Model Variable" } }.Concat(values.Select(v => new[] { v })).Concat(new[] { new[] { "END_OF_VARS" } }).ToArray();
+
+        static void Book(string file, params (string Name, string[][] Rows)[] sheets)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            using (var pck = new ExcelPackage())
+            {
+                foreach (var sheet in sheets)
+                {
+                    var ws = pck.Workbook.Worksheets.Add(sheet.Name);
+                    for (int r = 0; r < sheet.Rows.Length; r++)
+                        for (int c = 0; c < sheet.Rows[r].Length; c++)
+                            ws.Cells[r + 1, c + 1].Value = sheet.Rows[r][c];
+                }
+                pck.SaveAs(new FileInfo(file));
+            }
+        }
+
+        [Fact]
+        public void Spreadsheets_ValidatedAgainstTheirInterfaceFile()
+        {
+            using (var p = new TestProject().Node("GAP1", GapType, "[startup]\ndynamic_io_file=io.xlsx\n"))
+            {
+                Book(Path.Combine(p.Dir, "XREF.xlsx"), ("XREFIN", Column("PUMP_SPEED")), ("XREFOUT", Column("VALVE_CMD")));
+                foreach (var (file, output) in new[] { ("io.xlsx", "VALVE_CMD"), ("bad.xlsx", "VALVE_OPEN") })
+                    Book(Path.Combine(p.Dir, file), ("General", General("XREF.xlsx")), ("Gap Inputs", new[] { GapHeader, GapRow("PUMP.SPD", "pump_speed", "AI") }),
+                        ("Gap Outputs", new[] { GapHeader, GapRow("VALVE.V1", output, "AO") }));
+                string[] egdHeader = { "Index", "Model Variable", "Data Type" };
+                Book(Path.Combine(p.Dir, "defs", "egd.xlsx"), ("General", General("../XREF.xlsx")),
+                    ("Producer", new[] { egdHeader, new[] { "1", "VALVE_CMD", "A" } }), ("Consumer", new[] { egdHeader, new[] { "1", "PUMP_SPEED", "A" } }));
+                var cds = Open(p);
+                var log = Path.Combine(p.Dir, "check.log");
+
+                // DlgSpreadsheetViewModel, MainViewModel's validate command, DlgNodePropertiesViewModel's EGD checks
+                Assert.True(cds.ValidateIoSpreadsheet(log, Path.Combine(p.Dir, "io.xlsx"), out _, out _, e => Assert.Null(e)));
+                Assert.True(cds.ValidateSpreadsheets(log, out _, out _, e => Assert.Null(e)));
+                Assert.True(cds.ValidateEgdCSpreadsheet("defs/egd.xlsx", p.Dir, e => Assert.Null(e)));
+                // the control produces what a model consumes
+                Assert.False(cds.ValidateEgdMSpreadsheet("defs/egd.xlsx", p.Dir, 1, e => Assert.Contains("VALVE_CMD is not in XREFIN", e.Message)));
+
+                Assert.False(cds.ValidateIoSpreadsheet(log, Path.Combine(p.Dir, "bad.xlsx"), out bool show, out _, e => Assert.Equal("1 Error(s) exists", e.Message)));
+                Assert.True(show);
+                Assert.False(cds.ValidateEgdMSpreadsheet("defs/egd.xlsx", p.Dir, 0, e => Assert.Equal("Model number 0 is not 1 or more", e.Message)));
+            }
+        }
+    }
+}
