@@ -929,11 +929,7 @@ namespace AutoTest
          BaseCommand cmd = m_editDlg.EditCommand(null, false);
          if (cmd != null)
          {
-            int index = SelectedStep() + 1;
-            if (index == 0)
-            {
-               index = FrontScript.Count;
-            }
+            int index = InsertionIndex();
             FrontScript.Insert(index, cmd);
             ScriptChanged(index);
          }
@@ -979,6 +975,15 @@ namespace AutoTest
       }
 
       /// <summary>
+      /// Where a new step goes: after the selected step, else at the end.
+      /// </summary>
+      private int InsertionIndex()
+      {
+         int index = SelectedStep() + 1;
+         return index == 0 ? FrontScript.Count : index;
+      }
+
+      /// <summary>
       /// Inserts copies of the copied steps after the selected step.
       /// </summary>
       private void pasteStep_Click(object sender, EventArgs e)
@@ -987,11 +992,7 @@ namespace AutoTest
          {
             return;
          }
-         int index = SelectedStep() + 1;
-         if (index == 0)
-         {
-            index = FrontScript.Count;
-         }
+         int index = InsertionIndex();
          for (int i = 0; i < CopiedSteps.Count; i++)
          {
             FrontScript.Insert(index + i, (BaseCommand)CopiedSteps[i].Clone());
@@ -1075,11 +1076,7 @@ namespace AutoTest
          }
          BaseCommand cmd = VWF.AT.ScriptParser.CommandFactory["CALL"]();
          cmd.UniqueName = Path.GetFileNameWithoutExtension(tagInfo.fullPath);
-         int index = SelectedStep() + 1;
-         if (index == 0)
-         {
-            index = FrontScript.Count;
-         }
+         int index = InsertionIndex();
          FrontScript.Insert(index, cmd);
          ScriptChanged(index);
       }
