@@ -80,6 +80,25 @@ namespace VWF.AT.Tests
             cfg.UpdateScriptInstruction(start);
         }
 
+        /// <summary>
+        /// Writes the steps to a script file, reads it back (same steps) and runs it.
+        /// </summary>
+        public CommandList Run(string name, params BaseCommand[] steps)
+        {
+            var file = Path.Combine(Dir, name + ".xml");
+            var sp = new ScriptParser();
+            var cl = new CommandList();
+            cl.AddRange(steps);
+            sp.WriteFullXmlFile(file, cl, false);
+            bool upToDate = true, changed = false;
+            Assert.True(sp.LoadFile(file, ScriptParser.SwitchInfoUpdateType.SWITCHINFOUPDATE_NONE, ref upToDate, ref changed));
+            Assert.All(steps.Zip(sp.Commands, (a, b) => a.IsEqual(b)), Assert.True);
+            Prepare(name, sp.Commands);
+            ScriptRunner.Instance.StartRunning(false, false, true);
+            WaitFor(() => !ScriptRunner.Instance.Running);
+            return sp.Commands;
+        }
+
         public bool RowWas(string tab, int index, CommandState state)
         {
             lock (Rows) { return Rows.Any(r => r.TabName == tab && r.Index == index && r.State == state); }

@@ -21,22 +21,6 @@ namespace VWF.AT.Tests
             lock (f.Log) { f.Log.Clear(); }
         }
 
-        CommandList Run(string name, params BaseCommand[] steps)
-        {
-            var file = Path.Combine(_f.Dir, name + ".xml");
-            var sp = new ScriptParser();
-            var cl = new CommandList();
-            cl.AddRange(steps);
-            sp.WriteFullXmlFile(file, cl, false);
-            bool upToDate = true, changed = false;
-            Assert.True(sp.LoadFile(file, ScriptParser.SwitchInfoUpdateType.SWITCHINFOUPDATE_NONE, ref upToDate, ref changed));
-            Assert.All(steps.Zip(sp.Commands, (a, b) => a.IsEqual(b)), Assert.True);
-            AtFixture.Prepare(name, sp.Commands);
-            _sr.StartRunning(false, false, true);
-            AtFixture.WaitFor(() => !_sr.Running);
-            return sp.Commands;
-        }
-
         static BaseCommand Set(string var, VarTypes type, string calc, params string[] values) =>
             new SetVarCommand(var, "", type, AtFixture.Math(calc, values), "1", OvrdTypes.OVERRIDE);
 
@@ -60,7 +44,7 @@ namespace VWF.AT.Tests
         public void IfChainsAndLoopsTakeTheRightPathsAndBreakLoopLeavesEarly()
         {
             File.WriteAllText(Path.Combine(_f.Dir, "pts.csv"), "A,B\n1,2\n3,4\n5,6\n");
-            var cl = Run("Flow",
+            var cl = _f.Run("Flow",
                 Set("<C>", VarTypes.LOCALSTRING, null, "0"),
                 Set("<S>", VarTypes.LOCALSTRING, null, "0"),
                 Set("PUMP_SPEED", VarTypes.GAPBLOCK, null, "0"),
@@ -90,7 +74,7 @@ namespace VWF.AT.Tests
         {
             File.WriteAllText(Path.Combine(_f.Dir, "vars.csv"), "GAIN,3\nWHO,pump\n");
             _sr.BypassMessageBox = true;
-            var cl = Run("Vars",
+            var cl = _f.Run("Vars",
                 new LocalVariableCommand("", "", true, "vars"),
                 new LocalVariableCommand("WHO2", "<WHO>", false, ""),
                 Set("LEVEL", VarTypes.GAPBLOCK, null, "5"),
@@ -109,7 +93,7 @@ namespace VWF.AT.Tests
             Assert.Contains(lines, l => l.Contains("Go on?") && l.EndsWith("(bypassed)"));
 
             // Not bypassed, with nobody to answer Yes, the box fails.
-            Assert.Equal(CommandState.Failed, Run("Box", new MsgBoxCommand(MsgBoxType.YESNO, ErrorAction.CONT, "Go on?")).Single().CmdState);
+            Assert.Equal(CommandState.Failed, _f.Run("Box", new MsgBoxCommand(MsgBoxType.YESNO, ErrorAction.CONT, "Go on?")).Single().CmdState);
         }
 
         [Fact]
@@ -122,7 +106,7 @@ namespace VWF.AT.Tests
                 BaseCommand Table() => new TableCommand("T1", "", "", VarTypes.CONSTANT, "PUMP_SPEED", "", VarTypes.GAPBLOCK, true, true, "", "", false, ramp, "1", OvrdTypes.OVERRIDE);
                 BaseCommand Band(string target, string tol, string band) =>
                     new VerifyBandCommand("PUMP_SPEED", "", VarTypes.GAPBLOCK, AtFixture.Math(null, target), tol, "2", band, ErrorAction.CONT, "1");
-                var cl = Run("Timed",
+                var cl = _f.Run("Timed",
                     Set("LEVEL", VarTypes.GAPBLOCK, null, "5"),
                     new LockStepCommand(true),
                     Table(),

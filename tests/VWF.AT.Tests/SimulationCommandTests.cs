@@ -26,25 +26,6 @@ namespace VWF.AT.Tests
 
         public void Dispose() => NativeMethodAccessors.SendShutdownReq(0);
 
-        /// <summary>
-        /// Writes the steps to a script file, reads it back (same steps) and runs it.
-        /// </summary>
-        CommandList Run(string name, params BaseCommand[] steps)
-        {
-            var file = Path.Combine(_f.Dir, name + ".xml");
-            var sp = new ScriptParser();
-            var cl = new CommandList();
-            cl.AddRange(steps);
-            sp.WriteFullXmlFile(file, cl, false);
-            bool upToDate = true, changed = false;
-            Assert.True(sp.LoadFile(file, ScriptParser.SwitchInfoUpdateType.SWITCHINFOUPDATE_NONE, ref upToDate, ref changed));
-            Assert.All(steps.Zip(sp.Commands, (a, b) => a.IsEqual(b)), Assert.True);
-            AtFixture.Prepare(name, sp.Commands);
-            ScriptRunner.Instance.StartRunning(false, false, true);
-            AtFixture.WaitFor(() => !ScriptRunner.Instance.Running);
-            return sp.Commands;
-        }
-
         static BaseCommand Set(string var, VarTypes type, string value) => new SetVarCommand(var, "", type, AtFixture.Math(null, value), "1", OvrdTypes.OVERRIDE);
 
         static double Gap(string name)
@@ -57,13 +38,13 @@ namespace VWF.AT.Tests
         public void RunAdvancesModelTimeAtTheSpeedSet()
         {
             var t0 = VWF_Model.vwfLibInterface.SystemTime;
-            Run("Run", new NetSimSpeedCommand(NetSimSpeedCommand.GetSpeedOP("4X")), new RunCommand("0.4"), new NetSimCommand(NetSimOperation.PAUSE, "1"));
+            _f.Run("Run", new NetSimSpeedCommand(NetSimSpeedCommand.GetSpeedOP("4X")), new RunCommand("0.4"), new NetSimCommand(NetSimOperation.PAUSE, "1"));
             var advanced = VWF_Model.vwfLibInterface.SystemTime - t0;
             Assert.InRange(advanced, 0.4, 1.2);
             Assert.Equal(0, NativeMethodAccessors.GetRunState());
             Assert.Equal((uint)CESpeed.CES_4X, NativeMethodAccessors.GetRunSpeedEnum());
 
-            Run("Speed", new NetSimSpeedCommand(NetSimSpeedCommand.GetSpeedOP(NetSimSpeedCommand.LastRunSpeed)));
+            _f.Run("Speed", new NetSimSpeedCommand(NetSimSpeedCommand.GetSpeedOP(NetSimSpeedCommand.LastRunSpeed)));
             Assert.Equal((uint)CESpeed.CES_REAL_TIME, NativeMethodAccessors.GetRunSpeedEnum());
         }
 
@@ -71,7 +52,7 @@ namespace VWF.AT.Tests
         public void SaveThenLoadRestoresAVariable()
         {
             LocalVariableManager.Instance.SetVariable("N", "7");
-            Run("Snap", Set("PUMP_SPEED", VarTypes.GAPBLOCK, "10"), new SaveCommand("snap_<N>"),
+            _f.Run("Snap", Set("PUMP_SPEED", VarTypes.GAPBLOCK, "10"), new SaveCommand("snap_<N>"),
                 Set("PUMP_SPEED", VarTypes.GAPBLOCK, "20"), new LoadCommand("snap_<N>", false));
             Assert.True(File.Exists(Path.Combine(_f.Dir, "Snapshots", "snap_7.nsi")));
             Assert.Equal(10, Gap("PUMP_SPEED"));
@@ -80,9 +61,9 @@ namespace VWF.AT.Tests
         [Fact]
         public void ClearSwEndsTheOverridesSet()
         {
-            Run("Clear", Set("START_PB", VarTypes.INPUTSWITCH, "1"));
+            _f.Run("Clear", Set("START_PB", VarTypes.INPUTSWITCH, "1"));
             NativeMethodAccessors.GetGapInSwValue(1, 0, out var before);
-            Run("Clear", new ClearSwCommand(ClearOperation.VAR, "START_PB", "", VarTypes.INPUTSWITCH, "1"));
+            _f.Run("Clear", new ClearSwCommand(ClearOperation.VAR, "START_PB", "", VarTypes.INPUTSWITCH, "1"));
             var value = NativeMethodAccessors.GetGapInSwValue(1, 0, out var after);
             Assert.Equal((1, 0, "1"), (before, after, value));
         }
@@ -90,14 +71,14 @@ namespace VWF.AT.Tests
         [Fact]
         public void ModbusForceSetsTheNamedRegisterAndExitEndsIt()
         {
-            Run("Modbus", new ModbusForceCommand("P1", "AW", false, "3", AtFixture.Math("V1 + 1", "6"), "1"),
+            _f.Run("Modbus", new ModbusForceCommand("P1", "AW", false, "3", AtFixture.Math("V1 + 1", "6"), "1"),
                 new ModbusForceCommand("P1", "AW", false, "3", AtFixture.Math(null, "8"), "1"));
             string modbus = "", comment = "", type = "", repeat = "", value = "", factor = "", repValue = "", enabled = "";
             Assert.True(NativeMethodAccessors.GetNodeModbusForce(1, 1, ref modbus, ref comment, ref type, ref repeat, ref value, ref factor, ref repValue, ref enabled));
             Assert.Equal(("P1", "AW", "3", "8", "TRUE"), (modbus, type, repeat, value, enabled));
             Assert.False(NativeMethodAccessors.GetNodeModbusForce(1, 2, ref modbus, ref comment, ref type, ref repeat, ref value, ref factor, ref repValue, ref enabled));
 
-            Run("Modbus", new ModbusForceCommand("ALL_COMMS", "", true, "", null, "1"));
+            _f.Run("Modbus", new ModbusForceCommand("ALL_COMMS", "", true, "", null, "1"));
             NativeMethodAccessors.GetNodeModbusForce(1, 1, ref modbus, ref comment, ref type, ref repeat, ref value, ref factor, ref repValue, ref enabled);
             Assert.Equal("FALSE", enabled);
         }
@@ -106,7 +87,7 @@ namespace VWF.AT.Tests
         public void DataLogIsStartedStoppedAndConverted()
         {
             var log = Path.Combine("DataLogs", "G1", "run1");
-            Run("Log", new NetSimDataLogCommand(DataLogOperation.START, OverwriteOperation.NO_OVERWRITE, "run1", 5, false, false, false, false, "1"),
+            _f.Run("Log", new NetSimDataLogCommand(DataLogOperation.START, OverwriteOperation.NO_OVERWRITE, "run1", 5, false, false, false, false, "1"),
                 new NetSimDataLogCommand(DataLogOperation.STOP, OverwriteOperation.NO_OVERWRITE, "", 5, false, false, false, false, "1"),
                 new NetSimFileConvertCommand(NetSimFileConvertOperation.TMD2OTD, log + ".tmd"),
                 new NetSimFileConvertCommand(NetSimFileConvertOperation.OTD2CSV, log + ".otd"));
@@ -115,7 +96,7 @@ namespace VWF.AT.Tests
 
             // Without OVERWRITE an existing log is kept and the step fails.
             var again = new NetSimDataLogCommand(DataLogOperation.START, OverwriteOperation.NO_OVERWRITE, "run1", 5, false, false, false, false, "1") { ErrorAction = ErrorAction.CONT };
-            Assert.Equal(CommandState.Failed, Run("Log", again).Single().CmdState);
+            Assert.Equal(CommandState.Failed, _f.Run("Log", again).Single().CmdState);
             Assert.Equal(0, NativeMethodAccessors.GetDataLogState(1));
         }
 
