@@ -76,10 +76,15 @@ namespace GAPAPI
 
         /// <summary>
         /// The binding for Uri(): net.tcp or the named pipe, either without transport security.
+        /// On .NET (the PowerShell module) only net.tcp is available.
         /// </summary>
         public static Binding Binding(long maxReceivedMessageSize) => NetTcp
             ? new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = maxReceivedMessageSize }
+#if NETFRAMEWORK
             : new NetNamedPipeBinding(NetNamedPipeSecurityMode.None) { MaxReceivedMessageSize = maxReceivedMessageSize };
+#else
+            : throw new PlatformNotSupportedException("The named pipe is not available on .NET; set GAP_API_TRANSPORT=net.tcp");
+#endif
 
         /// <summary>
         /// Returns true if the supplied named is a GAP 4 template file

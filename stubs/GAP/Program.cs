@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Threading;
@@ -24,7 +25,19 @@ namespace GAP
             // copy of the runtime named GAP4, which serves this process's address too, and waits for
             // it. Mono resolves GAP's references from the folder of the path it is given, hence '/'.
             string runtime = Process.GetCurrentProcess().MainModule.FileName;
-            if (Type.GetType("Mono.Runtime") != null && Path.GetFileName(runtime) != "GAP4")
+            if (Type.GetType("Mono.Runtime") != null && Path.GetFileName(runtime) == "GAP4.exe")
+            {
+                // Linux only: the native bundle bin/native/GAP4.exe (mkbundle) for .NET clients, which
+                // start GAP4.exe itself. .NET names a process after its argv[0] when /proc's comm begins
+                // it, so started as ".../GAP4.exe" it is "GAP4.exe". It runs itself again in place (same
+                // id) with argv[0] ".../GAP4", a link to itself that the bundle reads its program from,
+                // and names itself GAP4; its executable stays GAP4.exe.
+                string link = Path.Combine(Path.GetDirectoryName(runtime), "GAP4");
+                if (File.ReadAllText("/proc/self/cmdline").Split('\0')[0] != link)
+                    execv(runtime, new[] { link }.Concat(args).Concat(new string[] { null }).ToArray());
+                prctl(15 /* PR_SET_NAME */, "GAP4");
+            }
+            else if (Type.GetType("Mono.Runtime") != null && Path.GetFileName(runtime) != "GAP4")
             {
                 string exe = Assembly.GetEntryAssembly().Location.Replace('\\', '/');
                 string gap4 = Path.Combine(Path.GetDirectoryName(exe), "GAP4");
@@ -39,6 +52,9 @@ namespace GAP
             Environment.Exit(Run(args));
             return 0;
         }
+
+        [DllImport("libc")] private static extern int execv(string path, string[] argv);
+        [DllImport("libc")] private static extern int prctl(int option, string name);
 
         private static int Run(string[] args)
         {
