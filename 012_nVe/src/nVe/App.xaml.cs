@@ -1,6 +1,6 @@
 using Microsoft.ApplicationInsights.DataContracts;
 using nVe.Properties;
-using nVe.ViewModels;
+using GalaSoft.MvvmLight.Threading;
 using nVe.Views;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,7 @@ namespace nVe.Utils
     /// <summary>
     /// Summary description for NveAppAttributes.
     /// </summary>
-    static class NveAppAttributes
+    public static class NveAppAttributes
     {
         // Application assembly attributes
         public static string Title { get; } = string.Empty;

@@ -3,13 +3,6 @@ using System.Net.NetworkInformation;
 
 namespace nVe.ViewModel;
 
-public enum NodeType
-{
-    None,
-    CanAdd,
-    CanDelete
-}
-
 /// <summary>
 /// One tree node. nodeType decides which command the node enables, and None enables neither.
 /// </summary>

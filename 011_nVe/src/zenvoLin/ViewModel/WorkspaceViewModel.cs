@@ -2,12 +2,12 @@ using System.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using System;
 
-namespace zenvoLin.ViewModel;
+namespace nVe.ViewModel;
 
 /// <summary>
 /// The base model that all documents are inherited from
 /// </summary>
-public class WorkspaceViewModel : ZenvolinVMBase {
+public class WorkspaceViewModel : NveVMBase {
     #region Fields
 
     private uint _nodeid;

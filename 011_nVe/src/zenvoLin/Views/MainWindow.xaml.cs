@@ -6,14 +6,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Win32;
-using zenvoLin.Properties;
-using zenvoLin.UserControls;
-using zenvoLin.Utils;
-using zenvoLin.ViewModel;
-using zenvoLin.ViewModel.NodeTypes;
+using nVe.Properties;
+using nVe.ViewModel;
 using Screen = System.Windows.Forms.Screen;
 
-namespace zenvoLin.Views {
+namespace nVe.Views {
     /// <summary>
     ///     Interaction logic for MainWindow.xaml
     /// </summary>

@@ -20,6 +20,7 @@ using nVe.ViewModel;
 using log4net.Repository.Hierarchy;
 using System.Configuration;
 using System.IO;
+using System.IO.Compression;
 using nVe.Properties;
 using System.Windows.Documents;
 using System.Linq;

@@ -1,4 +1,4 @@
-using zenvoLin.ViewModel;
+using nVe.ViewModel;
 using System;
 using System.Linq;
 using System.Text;
@@ -11,9 +11,8 @@ using Microsoft.Win32;
 using System.Windows.Data;
 using System.Drawing;
 using System.ComponentModel;
-using zenvoLin.Services;
 
-namespace zenvoLin.Views
+namespace nVe.Views
 {
     /// <summary>
     /// Interaction logic for MainWindow.xaml
@@ -499,4 +498,4 @@ namespace zenvoLin.Views
         #endregion
 
     } //end MainWindow
-} //end zenvoLin.Views
+} //end nVe.Views

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Input;
 
 using MvvmDialogs;
 
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 

@@ -1,4 +1,3 @@
-using zenvoLin.UserControls;
 using zenvoLin.ViewModel;
 using System.Windows;
 

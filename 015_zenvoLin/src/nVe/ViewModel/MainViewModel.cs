@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Data;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
@@ -13,16 +12,16 @@ using System.Windows.Threading;
 using CommunityToolkit.Mvvm.Input;
 using MvvmDialogs;
 using MvvmDialogs.FrameworkDialogs.OpenFile;
-using nVe.Telemetry;
-using nVe.Utility.Spreadsheet;
-using nVe.Utils;
-using nVe.ViewModel.Dialogs;
-using nVe.Views.Dialogs;
+using zenvoLin.Telemetry;
+using zenvoLin.Utility.Spreadsheet;
+using zenvoLin.Utils;
+using zenvoLin.ViewModel.Dialogs;
+using zenvoLin.Views.Dialogs;
 using Ookii.Dialogs.Wpf;
 using SharedMemory;
 using VWF;
 
-namespace nVe.ViewModel
+namespace zenvoLin.ViewModel
 {
     public class MainViewModel : WorkspaceViewModel
     {
@@ -196,6 +195,12 @@ namespace nVe.ViewModel
 
                 _ATReadyToRun = value;
                 OnPropertyChanged(nameof(ATReadyToRun));
+                // Mended: these RelayCommands re-ask CanExecute only when told, so the buttons gated
+                // on this value never enabled.
+                RestoreSnapshotCommand.NotifyCanExecuteChanged();
+                SetLoadCommand.NotifyCanExecuteChanged();
+                ResetSimCommand.NotifyCanExecuteChanged();
+                RunActionCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -427,6 +432,7 @@ namespace nVe.ViewModel
 
                 _AtStatus = value;
                 OnPropertyChanged(nameof(AtStatus));
+                StopActionCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -602,7 +608,7 @@ namespace nVe.ViewModel
                 return _setBackgroundImageCommand ?? (_setBackgroundImageCommand = new RelayCommand(
                     () =>
                     {
-                        string startPath = NveAppAttributes.AppPath;
+                        string startPath = ZenvolinAppAttributes.AppPath;
 
                         // When a background image is saved, its path is used as the starting
                         // point; otherwise the application folder is used.
@@ -878,7 +884,7 @@ namespace nVe.ViewModel
             {
                 // Any exception from reading or parsing shows a message box. If ReadExcel throws,
                 // the previous list is kept, because the lists are cleared only after it returns.
-                _ = XlsxReadWrite.ReadExcel(ConfigFile, sheetname, dtactionlist, fnl, 200);
+                XlsxReadWrite.ReadExcel(ConfigFile, sheetname, dtactionlist, fnl, 200);
 
                 int i = 0;
                 ActionsList.Clear();
@@ -949,7 +955,7 @@ namespace nVe.ViewModel
         {
             try
             {
-                string bgpath = Path.Combine(NveAppAttributes.AppPath, "SEBackground.png");
+                string bgpath = Path.Combine(ZenvolinAppAttributes.AppPath, "SEBackground.png");
                 BackgroundImage = BitmapFromUri(new System.Uri(bgpath));
                 // Stores the default path so the next startup finds an existing file in settings.
                 Properties.Settings.Default.BackgroundImage = bgpath; // This allows displayed image to be model-independent in the next startup

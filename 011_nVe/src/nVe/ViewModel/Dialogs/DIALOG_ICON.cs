@@ -1,5 +1,4 @@
 using nVe.ViewModel.Dialogs;
-using MvvmDialogs;
 
 namespace nVe.ViewModel.Dialogs
 {

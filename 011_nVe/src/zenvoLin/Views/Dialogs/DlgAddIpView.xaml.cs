@@ -1,10 +1,9 @@
-using zenvoLin.Utils;
-using zenvoLin.ViewModel;
-using zenvoLin.ViewModel.NodeTypes;
+using nVe.Utils;
+using nVe.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace zenvoLin.Views.Dialogs;
+namespace nVe.Views.Dialogs;
 
 /// <summary>
 /// Interaction logic for DlgAddIPView.xaml

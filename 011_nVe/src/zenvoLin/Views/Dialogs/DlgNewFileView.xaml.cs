@@ -1,11 +1,10 @@
-using zenvoLin.Utils;
-using zenvoLin.ViewModel;
-using zenvoLin.ViewModel.NodeTypes;
+using nVe.Utils;
+using nVe.ViewModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace zenvoLin.Views.Dialogs;
+namespace nVe.Views.Dialogs;
 
 /// <summary>
 /// Interaction logic for DlgNewFileView.xaml

@@ -1,8 +1,8 @@
-using zenvoLin.Utils;
-using zenvoLin.ViewModel;
+using nVe.Utils;
+using nVe.ViewModel;
 using System.Windows;
 
-namespace zenvoLin.Views.Dialogs;
+namespace nVe.Views.Dialogs;
 
 /// <summary>
 /// Interaction logic for DlgYesNoView.xaml

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using nVe.Models;
 using nVe.Properties;
 using nVe.UserControls;
 using nVe.ViewModel;

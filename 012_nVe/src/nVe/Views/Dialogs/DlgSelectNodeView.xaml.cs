@@ -1,6 +1,5 @@
 using nVe.ViewModel;
 using System.Windows;
-using nVe.Models;
 using nVe.Properties;
 using nVe.UserControls;
 

@@ -1,8 +1,8 @@
-using zenvoLin.ViewModel;
+using nVe.ViewModel;
 using System.Windows;
 using System.Windows.Input;
 
-namespace zenvoLin.Views.Dialogs
+namespace nVe.Views.Dialogs
 {
    /// <summary>
    /// Interaction logic for DlgOkCancelView.xaml

@@ -1,0 +1,53 @@
+// Stands in for System.Windows.Interactivity.Interaction and BehaviorCollection (Blend SDK's
+// System.Windows.Interactivity, not served here): the attached Behaviors collection through which
+// XAML attaches behaviours to an element.
+using System.Collections.ObjectModel;
+
+namespace System.Windows.Interactivity
+{
+    public static class Interaction
+    {
+        private static readonly DependencyProperty ShadowBehaviorsProperty =
+            DependencyProperty.RegisterAttached("ShadowBehaviors", typeof(BehaviorCollection), typeof(Interaction));
+
+        /// <summary>
+        /// The element's behaviours; made on first use, so XAML adds its items to it.
+        /// </summary>
+        public static BehaviorCollection GetBehaviors(DependencyObject obj)
+        {
+            BehaviorCollection behaviors = (BehaviorCollection)obj.GetValue(ShadowBehaviorsProperty);
+            if (behaviors == null)
+            {
+                behaviors = new BehaviorCollection(obj);
+                obj.SetValue(ShadowBehaviorsProperty, behaviors);
+            }
+            return behaviors;
+        }
+    }
+
+    /// <summary>
+    /// Attaches each behaviour (a Behavior&lt;T&gt;) to the owner when added and detaches it when removed.
+    /// </summary>
+    public class BehaviorCollection : Collection<DependencyObject>
+    {
+        private readonly DependencyObject owner;
+
+        internal BehaviorCollection(DependencyObject owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, DependencyObject item)
+        {
+            base.InsertItem(index, item);
+            item.GetType().GetMethod("Attach").Invoke(item, new object[] { owner });
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            DependencyObject item = this[index];
+            item.GetType().GetMethod("Detach").Invoke(item, null);
+            base.RemoveItem(index);
+        }
+    }
+}
