@@ -33,6 +33,13 @@ namespace VWF.AT
         public string BaseName => Path.GetFileNameWithoutExtension(Name);
     }
 
+    /// <summary>
+    /// The script files of the project folder.
+    /// </summary>
+    public class FileList : Collection<FileItem>
+    {
+    }
+
     public class FolderItem : Item
     {
         public Collection<Item> Items { get; } = new Collection<Item>();

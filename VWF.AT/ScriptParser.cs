@@ -296,13 +296,15 @@ namespace VWF.AT
         }
 
         /// <summary>
-        /// Rebuilds Config.ScriptDictionary from the script folder and its subfolders.
+        /// Rebuilds Config.ScriptDictionary from the script folder and its subfolders, and returns
+        /// the script files found.
         /// </summary>
-        public static void ReloadScriptDictionary()
+        public static FileList ReloadScriptDictionary()
         {
             var cfg = Config.Config.Instance;
+            var files = new FileList();
             cfg.ScriptDictionary.Clear();
-            if (!Directory.Exists(cfg.ProjectScriptLocation)) { return; }
+            if (!Directory.Exists(cfg.ProjectScriptLocation)) { return files; }
             var alwaysRun = cfg.GetAlwaysRunScript();
             foreach (var dir in Directory.GetDirectories(cfg.ProjectScriptLocation, "*", SearchOption.AllDirectories))
             {
@@ -318,7 +320,9 @@ namespace VWF.AT
                     ScriptName = name, FullPath = file, IsSubroutine = res.Item1, Parameters = res.Item2,
                     NodeType = name.Equals(alwaysRun, StringComparison.OrdinalIgnoreCase) ? ScriptTreeNode.DEFAULT_FILE : ScriptTreeNode.SCRIPT_FILE
                 };
+                files.Add(new FileItem { Name = Path.GetFileName(file), FullName = file, IsSubroutine = res.Item1 });
             }
+            return files;
         }
     }
 }

@@ -10,6 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using log4net;
+using GalaSoft.MvvmLight.Threading;
 using VWF;
 using nVe.Utility;
 using nVe.Utils;

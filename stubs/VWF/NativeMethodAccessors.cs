@@ -466,9 +466,10 @@ namespace VWF
         /// <summary>
         /// Each node's "instance" setting is set to its node number.
         /// </summary>
-        public static void MakeInstanceEqualNodeNum()
+        public static bool MakeInstanceEqualNodeNum()
         {
             foreach (var n in Engine.Nodes) IniFile.Set(n.PrjSettings, "instance", n.Nid.ToString(CultureInfo.InvariantCulture));
+            return true;
         }
 
         public static bool ReplaceConfigFile(string projectConfigFile, string nodeName, string newConfigFile)

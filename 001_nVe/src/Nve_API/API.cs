@@ -924,7 +924,7 @@ namespace Nve_API
                                     if (error != null)
                                     {
                                         // A config read error is logged and shown to the user
-                                        // (NveException's second argument is bShowMessage).
+                                        // (NveException's second argument is ShowOnUser).
                                         NveException.HandleCfgDataException(error, true);
                                     }
                                     else

@@ -51,7 +51,8 @@ namespace nVe.Notifications
             PROJECT_LOADED,            // The project has completed its load
             PROJECT_CLOSED,            // The project has completed its shutdown
             PROJECT_CLOSING,
-            DLL_UNLOADED
+            DLL_UNLOADED,
+            UNKNOWN, UNKNOWN_STATE = UNKNOWN, NDS_UNDEFINED = UNKNOWN   // No status reported yet
         }
 
         #region Attributes

@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using VWF;
-using VWF.DataServices;
-using VWF.DataServices.IEGD;
 using VWF.VWF_Common;
 
 namespace nVe.UserControls

@@ -1,4 +1,3 @@
-using nVe.ViewModels.NodeViewModels;
 using System.Windows.Controls;
 
 namespace nVe.UserControls

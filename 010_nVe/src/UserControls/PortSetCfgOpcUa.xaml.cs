@@ -1,5 +1,3 @@
-using nVe.ViewModels.NodeViewModels._ServicesNodes;
-using nVe.ViewModels.NodeViewModels._CommissiningNodes;
 using System.Windows.Controls;
 
 namespace nVe.UserControls

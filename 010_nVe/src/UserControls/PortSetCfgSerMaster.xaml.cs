@@ -1,4 +1,3 @@
-using nVe.ViewModels.NodeViewModels._MbnpNodes;
 using System.Windows.Controls;
 
 namespace nVe.UserControls

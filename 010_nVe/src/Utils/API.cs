@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Win32;
-using nVe.BindingClasses;
 using nVe.DataServices;
-using nVe.Interfaces;
 using nVe.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -16,6 +14,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using VWF;
+using VWF_Common = VWF.VWF_Common;
 using VWF.AT;
 using VWF.AT.Commands;
 using VWF.AT.Config;

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using CommunityToolkit.Mvvm.Input;
 using MvvmDialogs;
-using nVe.AT;
 using nVe.Properties;
 using nVe.ViewModel.Dialogs;
 using nVe.Views.Dialogs;

@@ -12,7 +12,6 @@ using VWF.AT.Config;
 using VWF.AT.PluginService;
 using Config = VWF.AT.Config.Config;
 
-using NetSimUtilities;
 
 namespace nVe.ViewModel
 {

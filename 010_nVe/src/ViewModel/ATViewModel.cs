@@ -2020,7 +2020,7 @@ namespace nVe.ViewModel {
             SR.TerminateRunThread.Set();
         }
 
-        public void InvalidateListViewItem(string tabName, int index, bool setAsSelected) {
+        public void InvalidateListViewItem(string tabName, int index, bool setAsSelected = false) {
             if (index < 0) { return; }
 
             // Unlike the other overload, this loop has no break, so the last tab with a matching
@@ -2482,7 +2482,7 @@ namespace nVe.ViewModel {
         /// running, this resumes the script named in the config and returns if there is none. Dirty
         /// tabs have their config copies rewritten before the start or resume.
         /// </summary>
-        public void RunHelper(bool bypassMessageBox) {
+        public void RunHelper(bool bypassMessageBox = false) {
             Config.Config cfg = Config.Config.Instance;
             if (!SRRunning) {
                 if (!SaveAllScriptFilesHelper(false, true)) {

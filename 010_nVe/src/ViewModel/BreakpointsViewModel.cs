@@ -12,7 +12,7 @@ using nVe.DataServices;
 using nVe.Utility;
 using nVe.Utils;
 using static VWF.NativeMethodAccessors;
-using static VWF.VWF_Common;
+using VWF.VWF_Common;
 
 namespace nVe.ViewModel
 {

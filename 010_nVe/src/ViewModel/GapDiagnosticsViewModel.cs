@@ -6,8 +6,8 @@ using nVe.Utils;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
+using VWF;
 using VWF.AT;
-using VWF.VM;
 
 namespace nVe.ViewModel;
 
@@ -143,7 +143,7 @@ public class GapDiagnosticsViewModel : WorkspaceViewModel
 
 		// Rebuilt on every tick so tasks that have ended drop out of the list.
 		ATTasks.Clear();
-		TaskItem[] atTasks = NodeDataService.GetAtTasks(Node.NodeID);
+		var atTasks = NodeDataService.GetAtTasks(Node.NodeID);
 		foreach (TaskItem at in atTasks) 
 		{
 			ATTasks.Add (at);

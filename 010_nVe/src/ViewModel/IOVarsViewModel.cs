@@ -17,6 +17,7 @@ using nVe.Notifications;
 using nVe.Utility;
 using nVe.Utils;
 using nVe.ViewModel.Dialogs;
+using VWF;
 using VWF.VWF_Common;
 
 namespace nVe.ViewModel

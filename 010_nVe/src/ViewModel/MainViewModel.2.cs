@@ -12,17 +12,9 @@ using System.Windows;
 using System.Windows.Controls;
 using VWF;
 using VWF.VWF_Common;
-using VWF.VWFGapManager;
-using VWF.VWFGapManager.Dialogs.Views;
-using VWF.VWFGapManager.Dialogs.ViewModels;
-using VWF.VWFGapManager.Dialogs;
-using nVe.ViewModel.Logging;
 using nVe.Utils;
-using NVU.Utils;
-using NetSimUtilities;
 using nVe.Views.Dialogs;
 using nVe.DataServices;
-using static nVe.Utils.NetSimUi;
 using nVe.ViewModel.Dialogs;
 
 namespace nVe.ViewModel

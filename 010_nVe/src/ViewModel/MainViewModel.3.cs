@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using MvvmDialogs.FrameworkDialogs.OpenFile;
 using MvvmDialogs.FrameworkDialogs.SaveFile;
-using MvvmDialogs.FrameworkDialogs.FolderBrowser;
-using NetSimCommon.DataServices;
 using nVe.DataServices;
 using nVe.Properties;
 using nVe.Telemetry;
@@ -19,7 +17,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using VWF;
-using VWF.tfr;
+using VWF_Common = VWF.VWF_Common;
 using System.IO.Compression;
 using nVe.Utils;
 using MvvmDialogs.FrameworkDialogs;

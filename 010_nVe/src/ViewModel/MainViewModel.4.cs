@@ -13,7 +13,7 @@ using nVe.Utility;
 using nVe.Utils;
 using nVe.ViewModel.Dialogs;
 using nVe.Views.Dialogs;
-using NveConst;
+using static nVe.ViewModel.NveConst;
 
 namespace nVe.ViewModel
 {
@@ -930,12 +930,12 @@ namespace nVe.ViewModel
 
         public nVe.DataServices.NodeDataService GetNDS()
         {
-            return NodeDataService;
+            return (nVe.DataServices.NodeDataService)NodeDataService;
         }
 
         public nVe.DataServices.ConfigDataService GetCDS()
         {
-            return ConfigDataService;
+            return (nVe.DataServices.ConfigDataService)ConfigDataService;
         }
 
         public string GetProjectPath()

@@ -19,12 +19,8 @@ using MvvmDialogs;
 using MvvmDialogs.FrameworkDialogs;
 using MvvmDialogs.FrameworkDialogs.OpenFile;
 using MvvmDialogs.FrameworkDialogs.SaveFile;
-using MvvmDialogs.FrameworkDialogs.FolderBrowser;
 
-using nVe.Charting;
 using nVe.DataServices;
-using nVe.Helpers;
-using nVe.Converters;
 using nVe.Notifications;
 using nVe.Telemetry;
 using nVe.Utility;
@@ -539,7 +535,7 @@ namespace nVe.ViewModel
             }
         }
 
-        public void ShowOKMessage(string title, string message, EnLogLevel level, double timeout)
+        public void ShowOKMessage(string title, string message, EnLogLevel level = EnLogLevel.INFO, double timeout = -1)
         {
             RaiseShowNufEvent(title, message, level, timeout);
         }
@@ -579,7 +575,7 @@ namespace nVe.ViewModel
             RaiseAtFindEvent();
         }
 
-        public bool ShowYesNoDialog(string title, string message, Dialogs.DIALOG_ICON level)
+        public bool ShowYesNoDialog(string title, string message, Dialogs.DIALOG_ICON level = Dialogs.DIALOG_ICON.Default)
         {
             bool retVal = false;
 
@@ -629,7 +625,7 @@ namespace nVe.ViewModel
             return result;
         }
 
-        public void ShowOkDialog(string title, string message, Dialogs.DIALOG_ICON level)
+        public void ShowOkDialog(string title, string message, Dialogs.DIALOG_ICON level = Dialogs.DIALOG_ICON.Default)
         {
             var vm = ViewModelLocator.DlgOkCancel;
             vm.Init();

@@ -3,33 +3,20 @@ using System.Management;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using VWF.VWF_Common;
-using nVe.Views.Dialogs.connectionsettings;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Input;
 using nVe.ViewModel.Dialogs;
-using VWF.VWF_GapFactory;
-using VWF.VWF_NufDocument;
 using nVe.Utils;
-using nVe.Protocol;
-using nVe.Configuration;
 using nVe.DataServices;
-using nVe.NodeServices;
-using nVe.Views.ATD;
 using nVe.Notifications;
 using nVe.Views.Dialogs;
-using nVe.Views.Dialogs.addnode;
-using nVe.Views.Elements;
-using nVe.Views.Handy;
-using nVe.Views.Telemetry;
 using Application = System.Windows.Application;
-using ListItem = nVe.Views.Dialogs.importnii.ListItem;
 using nVe.Telemetry;
-using nVe.NveConst;
+using static nVe.ViewModel.NveConst;
 using MvvmDialogs;
 using Microsoft.Win32;
 using File = System.IO.File;
 using System.IO;
-using nVe.Protocol.Comm;
 
 namespace nVe.ViewModel
 {

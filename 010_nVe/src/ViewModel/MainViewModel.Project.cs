@@ -148,7 +148,7 @@ namespace nVe.ViewModel
                 var ni = GetNode(nid);
                 if (ni != null) {
                     // Send update to dynIO
-                    VWFNotification newMsg = new VWFNotification(nid, ni.NodeName, Notifications.VwfMsg.EStatus.DYN_IO_LOADED);
+                    VWFNotification newMsg = new VWFNotification(nid, ni.NodeName, VWF.VwfMsg.EStatus.DYN_IO_LOADED);
                     WeakReferenceMessenger.Default.Send(new Notifications.NotificationMessage<VWFNotification>(newMsg, "vwfnodemessage"));
 
                     RaiseCustomStatusCloseEvent(true);
@@ -163,7 +163,7 @@ namespace nVe.ViewModel
                 var ni = GetNode(nid);
                 if (ni != null) {
                     // send message of CustomEvalUnloaded to turn off the buttons corresponding to CE
-                    VWFNotification newMsg = new VWFNotification(nid, ni.NodeName, Notifications.VwfMsg.EStatus.CE_UNLOADED);
+                    VWFNotification newMsg = new VWFNotification(nid, ni.NodeName, VWF.VwfMsg.EStatus.CE_UNLOADED);
                     WeakReferenceMessenger.Default.Send(new Notifications.NotificationMessage<VWFNotification>(newMsg, "vwfnodemessage"));
 
                     RaiseCustomStatusCloseEvent(true);
@@ -183,7 +183,7 @@ namespace nVe.ViewModel
                 var ni = GetNode(nid);
                 if (ni != null) {
                     // send message of CustomEvalReloaded to reset the buttons corresponding to CE
-                    VWFNotification newMsg = new VWFNotification(nid, ni.NodeName, Notifications.VwfMsg.EStatus.CE_RELOADED);
+                    VWFNotification newMsg = new VWFNotification(nid, ni.NodeName, VWF.VwfMsg.EStatus.CE_RELOADED);
                     WeakReferenceMessenger.Default.Send(new Notifications.NotificationMessage<VWFNotification>(newMsg, "vwfnodemessage"));
                     ni.NodeServerStatus = Notifications.NdMsg.EStatus.CONNECTED;
                     SendStatusNotification(ni);

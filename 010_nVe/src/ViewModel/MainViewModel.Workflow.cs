@@ -42,7 +42,7 @@ namespace nVe.ViewModel
 						// recent-file lists and background stay unchanged.
 						if (dialogResult.HasValue && dialogResult.Value)
 						{
-							this.ReloadProjectTree();
+							ReloadProjectTree();
 							ProjectItem prjInfo = GetProjectInfo();
 							// A project without a file path is not added to the recent-file lists.
 							// An empty string is treated the same as null.

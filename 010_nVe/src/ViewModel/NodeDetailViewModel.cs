@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using nVe.DataServices;
 using VWF;
+using VWF_Common = VWF.VWF_Common;
 
 namespace nVe.ViewModel
 {

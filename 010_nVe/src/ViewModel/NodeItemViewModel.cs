@@ -1,9 +1,8 @@
-using nVe.ViewModel.Utilities;
 using CommunityToolkit.Mvvm.Messaging;
 using nVe.Notifications;
 using nVe.Utils;
-using nVe.Configuration;
 using nVe.DataServices;
+using VWF;
 using VWF.VWF_Common;
 
 namespace nVe.ViewModel

@@ -1,5 +1,3 @@
-using VWF.VWF_GapFactory;
-using nVe.Configuration;
 using nVe.DataServices;
 using nVe.Utils;
 

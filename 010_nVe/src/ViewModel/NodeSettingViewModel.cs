@@ -1,4 +1,3 @@
-using VWF.VWF_GapFactory;
 using nVe.DataServices;
 
 namespace nVe.ViewModel

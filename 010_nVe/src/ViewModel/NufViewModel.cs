@@ -5,7 +5,6 @@ using nVe.Notifications;
 using nVe.Utils;
 using System;
 using System.Collections.ObjectModel;
-using VWF.VM;
 namespace nVe.ViewModel;
 
 /// <summary>

@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
+using VWF;
 
 namespace nVe.ViewModel
 {
@@ -79,9 +80,9 @@ namespace nVe.ViewModel
             {
                 // The return values are discarded; only the calls on the selected port are wanted
                 // here.
-                _ = SelectedPortSetting.IsModbusReadyToStart();
-                _ = SelectedPortSetting.IsServlinkReadyToStart();
-                _ = SelectedPortSetting.IsOpcUaReadyToStart();
+                SelectedPortSetting.IsModbusReadyToStart();
+                SelectedPortSetting.IsServlinkReadyToStart();
+                SelectedPortSetting.IsOpcUaReadyToStart();
                 SelectedPortSetting.UpdateLinkStatus();
                 SelectedPortSetting.UpdateAvailableIps();
             }
@@ -909,49 +910,49 @@ namespace nVe.ViewModel
             switch (pstype)
             {
                 case EnPortSetXaml.PORTSET_PARENT:
-                    ControlView = new UserControls.PortSetCfgParent();
+                    ControlView = new nVe.UserControls.PortSetCfgParent();
                     break;
                 case EnPortSetXaml.PORTSET_PARENT_NO_BOLD:
-                    ControlView = new UserControls.PortSetCfgParentNoBold();
+                    ControlView = new nVe.UserControls.PortSetCfgParentNoBold();
                     break;
                 case EnPortSetXaml.PORTSET_UDP_SLAVE:
-                    ControlView = new UserControls.PortSetCfgUdpSlave();
+                    ControlView = new nVe.UserControls.PortSetCfgUdpSlave();
                     break;
                 case EnPortSetXaml.PORTSET_UDP_MASTER:
-                    ControlView = new UserControls.PortSetCfgUdpMaster();
+                    ControlView = new nVe.UserControls.PortSetCfgUdpMaster();
                     break;
                 case EnPortSetXaml.PORTSET_MASTER:
-                    ControlView = new UserControls.PortSetCfgMaster();
+                    ControlView = new nVe.UserControls.PortSetCfgMaster();
                     break;
                 case EnPortSetXaml.PORTSET_TCP_MASTER:
-                    ControlView = new UserControls.PortSetCfgTCPMaster();
+                    ControlView = new nVe.UserControls.PortSetCfgTCPMaster();
                     break;
                 case EnPortSetXaml.PORTSET_TCP_SLAVE:
-                    ControlView = new UserControls.PortSetCfgTCPSlave();
+                    ControlView = new nVe.UserControls.PortSetCfgTCPSlave();
                     break;
                 case EnPortSetXaml.PORTSET_TCP_SRVLINK:
-                    ControlView = new UserControls.PortSetCfgTCPServLink();
+                    ControlView = new nVe.UserControls.PortSetCfgTCPServLink();
                     break;
                 case EnPortSetXaml.PORTSET_SER_SRVLINK:
-                    ControlView = new UserControls.PortSetCfgSerServLink();
+                    ControlView = new nVe.UserControls.PortSetCfgSerServLink();
                     break;
                 case EnPortSetXaml.PORTSET_SER_SLAVE:
-                    ControlView = new UserControls.PortSetCfgSerSlave();
+                    ControlView = new nVe.UserControls.PortSetCfgSerSlave();
                     break;
                 case EnPortSetXaml.PORTSET_SER_MASTER:
-                    ControlView = new UserControls.PortSetCfgSerMaster();
+                    ControlView = new nVe.UserControls.PortSetCfgSerMaster();
                     break;
                 case EnPortSetXaml.PORTSET_LL:
-                    ControlView = new UserControls.PortSetCfgLadderLogic();
+                    ControlView = new nVe.UserControls.PortSetCfgLadderLogic();
                     break;
                 case EnPortSetXaml.PORTSET_EGD:
-                    ControlView = new UserControls.PortSetCfgEgd();
+                    ControlView = new nVe.UserControls.PortSetCfgEgd();
                     break;
                 case EnPortSetXaml.PORTSET_OPCUA:
-                    ControlView = new UserControls.PortSetCfgOpcUa();
+                    ControlView = new nVe.UserControls.PortSetCfgOpcUa();
                     break;
                 case EnPortSetXaml.PORTSET_LOAD_ERR:
-                    ControlView = new UserControls.PortSetCfgErr();
+                    ControlView = new nVe.UserControls.PortSetCfgErr();
                     break;
                 default: break;
 

@@ -8,6 +8,7 @@ using nVe.Telemetry;
 using nVe.ViewModel.Dialogs;
 using nVe.ViewModel.UserControls;
 using IServiceProvider = System.IServiceProvider;
+using zenvoLin.ViewModel;
 
 namespace nVe.ViewModel
 {

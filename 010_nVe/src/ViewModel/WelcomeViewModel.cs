@@ -1,10 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using VWF.Utils;
 using MessagingToolkit = CommunityToolkit.Mvvm.Messaging;
 using InputToolkit = CommunityToolkit.Mvvm.Input;
-using nVe.Messaging;
 using nVe.DataServices;
 
 namespace nVe.ViewModel

@@ -4,7 +4,6 @@ using MessagingToolkit = CommunityToolkit.Mvvm.Messaging;
 using InputToolkit = CommunityToolkit.Mvvm.Input;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using VWFDataService;
 
 namespace nVe.ViewModel
 {

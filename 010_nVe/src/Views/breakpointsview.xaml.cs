@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using nVe.Classes.ExtensionMethods;
 using nVe.DataServices;
 using nVe.UserControls;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using nVe.Classes.ExtensionMethods;
 
 namespace nVe.Views
 {

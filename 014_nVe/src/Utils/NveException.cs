@@ -72,9 +72,9 @@ namespace nVe.Utils
             }
         }
 
-        public static void HandleCfgDataException(NveException ex, bool bShowMessage = true)
+        public static void HandleCfgDataException(NveException ex, bool ShowOnUser = true)
         {
-            HandleCfgDataException(ex, "Configuration Error", bShowMessage);
+            HandleCfgDataException(ex, "Configuration Error", ShowOnUser);
         }
 
         /// <summary>
@@ -114,9 +114,9 @@ namespace nVe.Utils
             }
         }
 
-        public static void HandleNodeDataException<TException>(TException t, bool bShowMessage = true)
+        public static void HandleNodeDataException<TException>(TException t, bool ShowOnUser = true)
         {
-            HandleNodeDataException(t, "Node Data Error", bShowMessage);
+            HandleNodeDataException(t, "Node Data Error", ShowOnUser);
         }
 
 

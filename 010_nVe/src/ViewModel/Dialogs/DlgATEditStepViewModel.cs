@@ -13,6 +13,7 @@ using nVe.DataServices;
 using MvvmDialogs;
 using MvvmDialogs.FrameworkDialogs.OpenFile;
 using nVe.UserControls.AT;
+using zenvoLin.UserControls.AT;
 using nVe.Utility;
 using VWF;
 using VWF.AT;

@@ -18,7 +18,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using VWF;
-using static VWF.VWF_Common;
+using VWF.VWF_Common;
+using VLicense = VWF.VWF_Common;
 using Path = System.IO.Path;
 
 namespace nVe.ViewModel.Dialogs

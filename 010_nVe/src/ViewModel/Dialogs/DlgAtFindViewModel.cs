@@ -10,7 +10,6 @@ using System.Windows;
 using VWF.AT;
 using VWF.AT.Commands;
 using VWF.AT.Config;
-using VWF.AT.PropertyTransforms;
 
 namespace nVe.ViewModel.Dialogs
 {
@@ -188,7 +187,7 @@ namespace nVe.ViewModel.Dialogs
             // An empty script never enters the loop and ends here as not found.
             if (!found)
             {
-                ViewModelLocator.Main.ShowOkDialog("Find", "\"" + FindString + "\" not found", VWF.AT.DIALOG_ICON.Info);
+                ViewModelLocator.Main.ShowOkDialog("Find", "\"" + FindString + "\" not found", DIALOG_ICON.Info);
             }
         }
 

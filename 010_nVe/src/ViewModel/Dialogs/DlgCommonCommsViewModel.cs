@@ -4,9 +4,9 @@ using System.Collections.ObjectModel;
 using log4net;
 using MvvmDialogs;
 using nVe.DataServices;
-using nVe.View.Dialogs;
 using nVe.ViewModel;
 using CommunityToolkit.Mvvm.Input;
+using VWF;
 
 namespace nVe.ViewModel.Dialogs
 {

@@ -4,7 +4,6 @@ using log4net;
 using MvvmDialogs;
 using nVe.DataServices;
 using nVe.Utils;
-using nVe.View.Dialogs;
 using nVe.ViewModel;
 using CommunityToolkit.Mvvm.Input;
 

@@ -5,7 +5,6 @@ using MvvmDialogs;
 using MvvmDialogs.FrameworkDialogs.OpenFile;
 using MvvmDialogs.FrameworkDialogs.SaveFile;
 using nVe.DataServices;
-using nVe.ModelView;
 using nVe.Notifications;
 using nVe.Utility;
 using nVe.Utils;

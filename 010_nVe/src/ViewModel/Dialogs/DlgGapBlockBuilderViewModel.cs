@@ -7,6 +7,7 @@ using MvvmDialogs;
 using MvvmDialogs.FrameworkDialogs;
 using MvvmDialogs.FrameworkDialogs.OpenFile;
 using nVe.DataServices;
+using nVe.Utils;
 
 namespace nVe.ViewModel.Dialogs
 {

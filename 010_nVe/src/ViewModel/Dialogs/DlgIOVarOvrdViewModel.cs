@@ -1,4 +1,5 @@
 using System;
+using VWF;
 using System.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using MvvmDialogs;

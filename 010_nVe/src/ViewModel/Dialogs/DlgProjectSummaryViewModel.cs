@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
 using MvvmDialogs;
-using nVe.Model;
 using nVe.Utils;
 using System;
 using System.Collections.ObjectModel;

@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.DependencyInjection;
 using MvvmDialogs;
 using System;
+using VWF;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using MvvmDialogs;
-using NetSimUtilities.NetSim;
-using VWF.AT.ScriptParser;
+using static VWF.AT.ScriptParser;
 
 namespace nVe.ViewModel.Dialogs
 {

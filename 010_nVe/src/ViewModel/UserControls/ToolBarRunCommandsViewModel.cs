@@ -3,11 +3,10 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using nVe.DataServices;
 using nVe.Notifications;
-using VWFDataService;
 using VWF.VWF_Common;
 using InputToolkit = CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using MessagingToolkit = CommunityToolkit.Mvvm.Messaging;
-using VWFLibrary;
 using nVe.Utils;
 
 namespace nVe.ViewModel.UserControls

@@ -2,9 +2,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using nVe.Utils;
 using nVe.ViewModel;
-using nVe.ViewModel.ControlNodes;
 using nVe.ViewModel.Dialogs;
-using NetSimUtilities.Resources;
 using System.Windows;
 
 namespace nVe.Views.Dialogs

@@ -2,7 +2,6 @@ using System.Runtime.Remoting.Contexts;
 using nVe.Utils;
 using nVe.ViewModel;
 using nVe.ViewModel.Dialogs;
-using NetSimUtilities.Resources;
 using System.Windows;
 
 namespace nVe.Views.Dialogs

@@ -1,4 +1,3 @@
-using nVe.ViewModel.Command;
 using System;
 using System.Windows;
 using System.Windows.Controls;

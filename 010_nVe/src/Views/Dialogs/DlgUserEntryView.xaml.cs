@@ -1,7 +1,6 @@
 using nVe.Utils;
 using nVe.ViewModel;
 using nVe.ViewModel.Dialogs;
-using NetSimUtilities.Resources;
 using System.Windows.Controls;
 
 namespace nVe.Views.Dialogs

@@ -4,7 +4,6 @@ using VWF.AT.Commands;
 using VWF.VWF_Common;
 using nVe.ViewModel;
 using nVe.ViewModel.Dialogs;
-using NetSimUtilities.Resources;
 using System.Windows;
 
 namespace nVe.Views.Dialogs

@@ -1,11 +1,11 @@
 using System.Windows;
 
-using nVe.Model;
 using nVe.ViewModel;
 using nVe.ViewModel.Dialogs;
 using nVe.Views.Dialogs;
 
 using VWF;
+using zenvoLin.ViewModel;
 
 namespace nVe.Views.Services {
    /// <summary>

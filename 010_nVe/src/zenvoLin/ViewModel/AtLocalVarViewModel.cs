@@ -2,6 +2,7 @@ using System;
 using System.Windows.Data;
 using VWF.AT;
 using MvvmDialogs;
+using nVe.ViewModel;
 
 namespace zenvoLin.ViewModel
 {

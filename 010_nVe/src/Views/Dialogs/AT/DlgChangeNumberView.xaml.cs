@@ -1,4 +1,3 @@
-using nVe.ViewModel.Command;
 using System.Windows;
 
 namespace nVe.Views.Dialogs.AT

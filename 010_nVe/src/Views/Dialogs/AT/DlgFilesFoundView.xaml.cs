@@ -1,4 +1,3 @@
-using nVe.ViewModel.Command;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using zenvoLin.Utility;
+using nVe.Utility;
 
 namespace zenvoLin.UserControls.AT
 {

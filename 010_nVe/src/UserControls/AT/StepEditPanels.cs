@@ -1,0 +1,444 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Controls.Primitives;
+
+namespace nVe.UserControls.AT
+{
+    /// <summary>
+    /// Base of the step editor's per-command panels (DataContext: DlgATEditStepViewModel): a line
+    /// saying what the command does, then rows bound to the view model's step fields.
+    /// </summary>
+    public abstract class StepEditPanel : UserControl
+    {
+        readonly StackPanel _rows = new StackPanel();
+
+        protected StepEditPanel(string what)
+        {
+            _rows.Children.Add(new TextBlock { Text = what, FontWeight = FontWeights.Bold, Margin = new Thickness(2) });
+            Content = _rows;
+        }
+
+        protected void Text(string label, string path, string command = null)
+        {
+            _rows.Children.Add(new TextBlock { Text = label, Margin = new Thickness(2) });
+            var box = new TextBox { Margin = new Thickness(2) };
+            box.SetBinding(TextBox.TextProperty, new Binding(path) { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            if (command == null)
+            {
+                _rows.Children.Add(box);
+                return;
+            }
+            var row = new DockPanel();
+            var button = new System.Windows.Controls.Button { Content = "...", Margin = new Thickness(2), MinWidth = 30 };
+            button.SetBinding(System.Windows.Controls.Button.CommandProperty, new Binding(command));
+            DockPanel.SetDock(button, Dock.Right);
+            row.Children.Add(button);
+            row.Children.Add(box);
+            _rows.Children.Add(row);
+        }
+
+        protected void Check(string label, string path)
+        {
+            var box = new CheckBox { Content = label, Margin = new Thickness(2) };
+            box.SetBinding(CheckBox.IsCheckedProperty, new Binding(path));
+            _rows.Children.Add(box);
+        }
+
+        protected void Choice(string label, string items, string selected)
+        {
+            _rows.Children.Add(new TextBlock { Text = label, Margin = new Thickness(2) });
+            var combo = new ComboBox { Margin = new Thickness(2) };
+            combo.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(items));
+            combo.SetBinding(Selector.SelectedItemProperty, new Binding(selected));
+            _rows.Children.Add(combo);
+        }
+
+        protected void Grid(string label, string items)
+        {
+            _rows.Children.Add(new TextBlock { Text = label, Margin = new Thickness(2) });
+            var grid = new DataGrid { Margin = new Thickness(2), MaxHeight = 200 };
+            grid.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(items));
+            _rows.Children.Add(grid);
+        }
+
+        protected void Action(string label, string command)
+        {
+            var button = new System.Windows.Controls.Button { Content = label, Margin = new Thickness(2), HorizontalAlignment = HorizontalAlignment.Left };
+            button.SetBinding(System.Windows.Controls.Button.CommandProperty, new Binding(command));
+            _rows.Children.Add(button);
+        }
+
+        protected void View(string path)
+        {
+            var host = new ContentControl { Margin = new Thickness(2) };
+            host.SetBinding(ContentControl.ContentProperty, new Binding(path));
+            _rows.Children.Add(host);
+        }
+    }
+
+    public class BreakLoopEdit : StepEditPanel
+    {
+        public BreakLoopEdit() : base("BREAKLOOP: leaves the current loop")
+        {
+        }
+    }
+
+    public class CallEdit : StepEditPanel
+    {
+        public CallEdit() : base("CALL: runs a subscript")
+        {
+            Choice("Subscript", "SubScripts", "SelectedSubScript");
+            Grid("Parameters", "Parameters");
+            Action("Add Parameter", "AddParameter");
+            Action("Remove Parameter", "RemoveParameter");
+        }
+    }
+
+    public class CheckEventEdit : StepEditPanel
+    {
+        public CheckEventEdit() : base("CHECKEVENT: watches a variable for a value")
+        {
+            Text("Variable", "Var0", "SelectV0Command");
+            Text("Value", "Val0");
+            Text("Tolerance", "ValueTol");
+            Text("Timeout", "Timeout");
+            Text("Unique Name", "UniqueName");
+            Choice("On Error", "ErrorActions", "SelectedErrorAction");
+        }
+    }
+
+    public class CheckTimeEdit : StepEditPanel
+    {
+        public CheckTimeEdit() : base("CHECKTIME: checks the model time")
+        {
+            Text("Time", "Time");
+            Text("Delta T", "DeltaT");
+            Text("Delta T Tolerance", "DeltaTTol");
+            Choice("On Error", "ErrorActions", "SelectedErrorAction");
+        }
+    }
+
+    public class ClearSwitchEdit : StepEditPanel
+    {
+        public ClearSwitchEdit() : base("CLEARSWITCH: clears switch overrides")
+        {
+            Choice("Operation", "ClearOperations", "SelectedClearOperation");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class DeleteDlogsEdit : StepEditPanel
+    {
+        public DeleteDlogsEdit() : base("DELETEDLOGS: deletes a node's data logs")
+        {
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class CommentEdit : StepEditPanel
+    {
+        public CommentEdit() : base("COMMENT")
+        {
+            Text("Comment", "Comment");
+        }
+    }
+
+    public class ElseIfEdit : StepEditPanel
+    {
+        public ElseIfEdit() : base("ELSEIF: condition")
+        {
+            Text("Variable", "Var0", "SelectV0Command");
+            Text("Value", "Val0");
+            Text("Tolerance", "ValueTol");
+        }
+    }
+
+    public class IfEdit : StepEditPanel
+    {
+        public IfEdit() : base("IF: condition")
+        {
+            Text("Variable", "Var0", "SelectV0Command");
+            Text("Value", "Val0");
+            Text("Tolerance", "ValueTol");
+        }
+    }
+
+    public class ElseEdit : StepEditPanel
+    {
+        public ElseEdit() : base("ELSE")
+        {
+        }
+    }
+
+    public class EndIfEdit : StepEditPanel
+    {
+        public EndIfEdit() : base("ENDIF")
+        {
+        }
+    }
+
+    public class EndLoopEdit : StepEditPanel
+    {
+        public EndLoopEdit() : base("ENDLOOP")
+        {
+        }
+    }
+
+    public class BlankEdit : StepEditPanel
+    {
+        public BlankEdit() : base("No parameters")
+        {
+        }
+    }
+
+    public class LoadEdit : StepEditPanel
+    {
+        public LoadEdit() : base("LOAD: restores a snapshot")
+        {
+            Text("Snapshot", "FileName", "SelectSnapshotCommand");
+            Check("Load Switches", "LoadSwitches");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class LockStepEdit : StepEditPanel
+    {
+        public LockStepEdit() : base("LOCKSTEP: lock-step and back-to-the-future modes")
+        {
+            Check("Lock Step Mode", "InLockStepMode");
+            Check("Back To The Future Mode", "InBackToFutureMode");
+        }
+    }
+
+    public class LogEdit : StepEditPanel
+    {
+        public LogEdit() : base("LOG: data logging")
+        {
+            Choice("Operation", "LogOperations", "SelectedLogOperation");
+            Text("Log File", "FileName", "SelectDLFileCommand");
+            Text("Message", "Message");
+            Check("Overwrite Existing", "OverwriteExistingDL");
+            Check("Time Zero", "DLTimeZero");
+            Check("No Category", "DLNoCat");
+            Check("No Field Name", "DLNoField");
+            Check("Only Comment", "DLOnlyComment");
+        }
+    }
+
+    public class ModbusForceEdit : StepEditPanel
+    {
+        public ModbusForceEdit() : base("MODBUSFORCE: forces a Modbus value")
+        {
+            Choice("Modbus", "VariableListsModbus", "SelectedModbusName");
+            Choice("Type", "ModbusTypes", "SelectedModbusType");
+            Text("Value", "Val0");
+            Text("Repeat Number", "RepeatNumber");
+            Check("Exit Force", "ExitForce");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class MsgBoxEdit : StepEditPanel
+    {
+        public MsgBoxEdit() : base("MSGBOX: shows a message")
+        {
+            Choice("Type", "MsgBoxTypes", "SelectedMsgBoxType");
+            Text("Title", "Title");
+            Text("Message", "Message");
+            Text("User Prompt", "UserPrompt");
+            Text("Timeout", "Timeout");
+        }
+    }
+
+    public class NetsimEdit : StepEditPanel
+    {
+        public NetsimEdit() : base("NETSIM: engine operation")
+        {
+            Choice("Operation", "CEOperations", "SelectedCEOperation");
+            View("EditNetsimView");
+        }
+    }
+
+    public class RunEdit : StepEditPanel
+    {
+        public RunEdit() : base("RUN: runs the model")
+        {
+            Text("Time", "Time");
+            Choice("Speed", "RunSpeeds", "SelectedRunSpeed");
+        }
+    }
+
+    public class SaveValueEdit : StepEditPanel
+    {
+        public SaveValueEdit() : base("SAVEVALUE: saves a value")
+        {
+            Choice("Value", "ValueToSaves", "SelectedValueToSave");
+            Text("Variable", "Var0", "SelectV0Command");
+            Text("File", "FileName", "SelectVarFileCommand");
+        }
+    }
+
+    public class SetVarEdit : StepEditPanel
+    {
+        public SetVarEdit() : base("SETVAR: sets a variable")
+        {
+            Text("Variable", "Var0", "SelectV0Command");
+            Text("Value", "Val0");
+            Choice("Override", "OverrideTypes", "SelectedOverrideType");
+            Check("Override Mode", "InOverrideMode");
+            Check("Use Math", "UseMath");
+            Text("Calculation", "MathCalculation");
+            Action("Validate Calculation", "ValidateCalculation");
+        }
+    }
+
+    public class SubroutineEdit : StepEditPanel
+    {
+        public SubroutineEdit() : base("SUBROUTINE: parameters")
+        {
+            Grid("Parameters", "Parameters");
+            Action("Add Parameter", "AddParameter");
+            Action("Remove Parameter", "RemoveParameter");
+        }
+    }
+
+    public class TableEdit : StepEditPanel
+    {
+        public TableEdit() : base("TABLE: follows a table")
+        {
+            Text("Table Name", "TableName");
+            Check("Read Table From File", "ReadTableFromFile");
+            Text("Table File", "FileName", "SelectTableFileCommand");
+            Check("Use Time As X", "UseTimeAsX");
+            Text("X Variable", "VarX", "SelectXCommand");
+            Text("Y Variable", "VarY", "SelectYCommand");
+            Check("Interpolate", "Interpolate");
+        }
+    }
+
+    public class TitleEdit : StepEditPanel
+    {
+        public TitleEdit() : base("TITLE: log title")
+        {
+            Text("Title", "Title");
+            Check("Bold", "Bold");
+            Check("Italics", "Italics");
+            Check("Underline", "Underline");
+            Choice("Justification", "Justifications", "SelectedJustification");
+            Text("Font Size Multiplier", "FontSizeMultiplier");
+            Text("Color", "TitleColor", "SelectColorCommand");
+        }
+    }
+
+    public class ToggleEdit : StepEditPanel
+    {
+        public ToggleEdit() : base("TOGGLE: toggles a switch")
+        {
+            Text("Variable", "Var0", "SelectV0Command");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class SaveEdit : StepEditPanel
+    {
+        public SaveEdit() : base("SAVE: saves a snapshot")
+        {
+            Text("Snapshot", "FileName", "SelectSnapshotCommand");
+        }
+    }
+
+    public class SetVarFileEdit : StepEditPanel
+    {
+        public SetVarFileEdit() : base("SETVAR_FILE: sets variables from a file")
+        {
+            Text("File", "FileName", "SelectVarFileCommand");
+        }
+    }
+
+    public class NetsimBTFEdit : StepEditPanel
+    {
+        public NetsimBTFEdit() : base("Back to the future")
+        {
+            Check("Back To The Future Mode", "InBackToFutureMode");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class NetsimCommsEdit : StepEditPanel
+    {
+        public NetsimCommsEdit() : base("Communications")
+        {
+            Choice("Link", "VariableListsAllComms", "SelectedAllComms");
+            Choice("Start/Stop", "StartStops", "SelectedStartStop");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class NetsimDeleteEEEdit : StepEditPanel
+    {
+        public NetsimDeleteEEEdit() : base("Delete EE")
+        {
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class NetsimFileConvertEdit : StepEditPanel
+    {
+        public NetsimFileConvertEdit() : base("File convert")
+        {
+            Text("File", "FileName", "SelectFileConvertCommand");
+        }
+    }
+
+    public class NetsimOverrideRangeEdit : StepEditPanel
+    {
+        public NetsimOverrideRangeEdit() : base("Override ranges")
+        {
+            Check("Override Mode", "InOverrideMode");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class NetsimReadTcEdit : StepEditPanel
+    {
+        public NetsimReadTcEdit() : base("Read tunables")
+        {
+            Text("File", "FileName", "SelectTCFileCommand");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class NetsimSaveTunablesEdit : StepEditPanel
+    {
+        public NetsimSaveTunablesEdit() : base("Save tunables")
+        {
+            Text("File", "FileName", "SelectTCFileCommand");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class NetsimSetIpEdit : StepEditPanel
+    {
+        public NetsimSetIpEdit() : base("Set IP addresses")
+        {
+            Text("IP 1", "IP1");
+            Text("IP 2", "IP2");
+            Text("IP 3", "IP3");
+            Text("IP 4", "IP4");
+            Text("IP 5", "IP5");
+            Text("IP 6", "IP6");
+            Text("IP 7", "IP7");
+            Text("IP 8", "IP8");
+            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+        }
+    }
+
+    public class NetsimSetSpeedEdit : StepEditPanel
+    {
+        public NetsimSetSpeedEdit() : base("Set speed")
+        {
+            Choice("Speed", "RunSpeeds", "SelectedRunSpeed");
+        }
+    }
+}

@@ -1,0 +1,144 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace nVe.UserControls
+{
+    /// <summary>
+    /// Base of the Add Node dialog's per-type input panels (DataContext: DlgAddNodeViewModel). Each
+    /// row is a label, a text box or check box bound to the view model, and an optional browse button.
+    /// </summary>
+    public abstract class AddNodePanel : UserControl
+    {
+        readonly StackPanel _rows = new StackPanel();
+
+        protected AddNodePanel()
+        {
+            Content = _rows;
+        }
+
+        protected void Text(string label, string path, string command = null)
+        {
+            _rows.Children.Add(new TextBlock { Text = label, Margin = new Thickness(2) });
+            var box = new TextBox { Margin = new Thickness(2) };
+            box.SetBinding(TextBox.TextProperty, new Binding(path) { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            if (command == null)
+            {
+                _rows.Children.Add(box);
+                return;
+            }
+            var row = new DockPanel();
+            var button = new System.Windows.Controls.Button { Content = "...", Margin = new Thickness(2), MinWidth = 30 };
+            button.SetBinding(System.Windows.Controls.Button.CommandProperty, new Binding(command));
+            DockPanel.SetDock(button, Dock.Right);
+            row.Children.Add(button);
+            row.Children.Add(box);
+            _rows.Children.Add(row);
+        }
+
+        protected void Check(string label, string path)
+        {
+            var box = new CheckBox { Content = label, Margin = new Thickness(2) };
+            box.SetBinding(CheckBox.IsCheckedProperty, new Binding(path));
+            _rows.Children.Add(box);
+        }
+
+        protected void Action(string label, string command)
+        {
+            var button = new System.Windows.Controls.Button { Content = label, Margin = new Thickness(2), HorizontalAlignment = HorizontalAlignment.Left };
+            button.SetBinding(System.Windows.Controls.Button.CommandProperty, new Binding(command));
+            _rows.Children.Add(button);
+        }
+    }
+
+    public class AddNodeGapControl : AddNodePanel
+    {
+        public AddNodeGapControl()
+        {
+            Text("GAP Dll", "NodeDll", "BrowseDllCommand");
+            Text("I/O Spreadsheet", "NodeIOXls", "BrowseIOXlsCommand");
+            Text("IP Address", "NodeIP");
+            Check("Start Communications", "NodeStartComs");
+            Check("Manual Start", "NodeManualStart");
+            Check("Disable GAP Variables", "NodeDisableGapVars");
+        }
+    }
+
+    public class AddNodeUserControl : AddNodePanel
+    {
+        public AddNodeUserControl()
+        {
+            Text("Control Dll", "NodeDll", "BrowseDllCommand");
+            Text("I/O Spreadsheet", "NodeIOXls", "BrowseIOXlsCommand");
+            Text("IP Address", "NodeIP");
+            Check("Start Communications", "NodeStartComs");
+        }
+    }
+
+    public class AddNodeEgdControl : AddNodePanel
+    {
+        public AddNodeEgdControl()
+        {
+            Text("EGD Definition", "NodeEgdDefinition", "BrowseEgdDefinitionCommand");
+            Action("Create EGD Definition", "CreateEgdDefinitionCommand");
+            Text("Control IP", "NodeControlIP");
+            Text("Model IP", "NodeModelIP");
+            Text("Rate", "NodeRate");
+            Text("Producer ID", "NodeProdID");
+            Text("Consumer ID", "NodeConsID");
+            Text("Consumer Timeout", "NodeConsTimeout");
+        }
+    }
+
+    public class AddNodeObtanixModel : AddNodePanel
+    {
+        public AddNodeObtanixModel()
+        {
+            Check("Specify Program", "IsSpecifyProgramChecked");
+            Text("Model Program", "NodeModelExe", "BrowseModelExeCommand");
+            Text("Arguments", "NodeModelExeArguments");
+            Text("Model Number", "NodeModelNumber");
+        }
+    }
+
+    public class AddNodeExternalModel : AddNodePanel
+    {
+        public AddNodeExternalModel()
+        {
+            Check("Specify Program", "IsSpecifyProgramChecked");
+            Text("Model Program", "NodeModelExe", "BrowseModelExeCommand");
+            Text("Arguments", "NodeModelExeArguments");
+        }
+    }
+
+    public class AddNodeEgdModel : AddNodePanel
+    {
+        public AddNodeEgdModel()
+        {
+            Text("EGD Definition", "NodeEgdDefinition", "BrowseEgdDefinitionCommand");
+            Action("Create EGD Definition", "CreateEgdDefinitionCommand");
+            Text("Model IP", "NodeModelIP");
+            Text("Rate", "NodeRate");
+            Check("Time Sync", "NodeTimeSync");
+            Text("Model Program", "NodeModelExe", "BrowseModelExeCommand");
+            Text("Arguments", "NodeModelExeArguments");
+        }
+    }
+
+    public class AddNodeMMSControl : AddNodePanel
+    {
+        public AddNodeMMSControl()
+        {
+            Text("Control Dll", "NodeDll", "BrowseDllCommand");
+            Text("IP Address", "NodeIP");
+        }
+    }
+
+    public class AddNodeDefaultControl : AddNodePanel
+    {
+        public AddNodeDefaultControl()
+        {
+            Text("Node File", "NodeXcf", "BrowseXcfCommand");
+        }
+    }
+}
