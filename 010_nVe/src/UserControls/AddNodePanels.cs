@@ -5,14 +5,15 @@ using System.Windows.Data;
 namespace nVe.UserControls
 {
     /// <summary>
-    /// Base of the Add Node dialog's per-type input panels (DataContext: DlgAddNodeViewModel). Each
-    /// row is a label, a text box or check box bound to the view model, and an optional browse button.
+    /// Base of the per-type input panels of the Add Node dialog (DataContext: DlgAddNodeViewModel)
+    /// and of the step editor: rows of a label, a text box or check box bound to the view model,
+    /// an optional browse button, and buttons bound to commands.
     /// </summary>
-    public abstract class AddNodePanel : UserControl
+    public abstract class RowsPanel : UserControl
     {
-        readonly StackPanel _rows = new StackPanel();
+        protected readonly StackPanel _rows = new StackPanel();
 
-        protected AddNodePanel()
+        protected RowsPanel()
         {
             Content = _rows;
         }
@@ -51,7 +52,7 @@ namespace nVe.UserControls
         }
     }
 
-    public class AddNodeGapControl : AddNodePanel
+    public class AddNodeGapControl : RowsPanel
     {
         public AddNodeGapControl()
         {
@@ -64,7 +65,7 @@ namespace nVe.UserControls
         }
     }
 
-    public class AddNodeUserControl : AddNodePanel
+    public class AddNodeUserControl : RowsPanel
     {
         public AddNodeUserControl()
         {
@@ -75,7 +76,7 @@ namespace nVe.UserControls
         }
     }
 
-    public class AddNodeEgdControl : AddNodePanel
+    public class AddNodeEgdControl : RowsPanel
     {
         public AddNodeEgdControl()
         {
@@ -90,7 +91,7 @@ namespace nVe.UserControls
         }
     }
 
-    public class AddNodeObtanixModel : AddNodePanel
+    public class AddNodeObtanixModel : RowsPanel
     {
         public AddNodeObtanixModel()
         {
@@ -101,7 +102,7 @@ namespace nVe.UserControls
         }
     }
 
-    public class AddNodeExternalModel : AddNodePanel
+    public class AddNodeExternalModel : RowsPanel
     {
         public AddNodeExternalModel()
         {
@@ -111,7 +112,7 @@ namespace nVe.UserControls
         }
     }
 
-    public class AddNodeEgdModel : AddNodePanel
+    public class AddNodeEgdModel : RowsPanel
     {
         public AddNodeEgdModel()
         {
@@ -125,7 +126,7 @@ namespace nVe.UserControls
         }
     }
 
-    public class AddNodeMMSControl : AddNodePanel
+    public class AddNodeMMSControl : RowsPanel
     {
         public AddNodeMMSControl()
         {
@@ -134,7 +135,7 @@ namespace nVe.UserControls
         }
     }
 
-    public class AddNodeDefaultControl : AddNodePanel
+    public class AddNodeDefaultControl : RowsPanel
     {
         public AddNodeDefaultControl()
         {

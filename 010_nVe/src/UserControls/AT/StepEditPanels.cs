@@ -9,40 +9,11 @@ namespace nVe.UserControls.AT
     /// Base of the step editor's per-command panels (DataContext: DlgATEditStepViewModel): a line
     /// saying what the command does, then rows bound to the view model's step fields.
     /// </summary>
-    public abstract class StepEditPanel : UserControl
+    public abstract class StepEditPanel : RowsPanel
     {
-        readonly StackPanel _rows = new StackPanel();
-
         protected StepEditPanel(string what)
         {
             _rows.Children.Add(new TextBlock { Text = what, FontWeight = FontWeights.Bold, Margin = new Thickness(2) });
-            Content = _rows;
-        }
-
-        protected void Text(string label, string path, string command = null)
-        {
-            _rows.Children.Add(new TextBlock { Text = label, Margin = new Thickness(2) });
-            var box = new TextBox { Margin = new Thickness(2) };
-            box.SetBinding(TextBox.TextProperty, new Binding(path) { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
-            if (command == null)
-            {
-                _rows.Children.Add(box);
-                return;
-            }
-            var row = new DockPanel();
-            var button = new System.Windows.Controls.Button { Content = "...", Margin = new Thickness(2), MinWidth = 30 };
-            button.SetBinding(System.Windows.Controls.Button.CommandProperty, new Binding(command));
-            DockPanel.SetDock(button, Dock.Right);
-            row.Children.Add(button);
-            row.Children.Add(box);
-            _rows.Children.Add(row);
-        }
-
-        protected void Check(string label, string path)
-        {
-            var box = new CheckBox { Content = label, Margin = new Thickness(2) };
-            box.SetBinding(CheckBox.IsCheckedProperty, new Binding(path));
-            _rows.Children.Add(box);
         }
 
         protected void Choice(string label, string items, string selected)
@@ -60,13 +31,6 @@ namespace nVe.UserControls.AT
             var grid = new DataGrid { Margin = new Thickness(2), MaxHeight = 200 };
             grid.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(items));
             _rows.Children.Add(grid);
-        }
-
-        protected void Action(string label, string command)
-        {
-            var button = new System.Windows.Controls.Button { Content = label, Margin = new Thickness(2), HorizontalAlignment = HorizontalAlignment.Left };
-            button.SetBinding(System.Windows.Controls.Button.CommandProperty, new Binding(command));
-            _rows.Children.Add(button);
         }
 
         protected void View(string path)
