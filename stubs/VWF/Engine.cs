@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.MemoryMappedFiles;
 using System.Linq;
 using System.Text;
 using VWF.VWF_Common;
@@ -146,8 +147,21 @@ namespace VWF
     internal static class Engine
     {
         public static readonly object Lock = new object();
-        public static NveStatus Status = NveStatus.None;
-        public static NveStatus AtStatus = NveStatus.AtIdle;
+        static NveStatus _status = NveStatus.None, _atStatus = NveStatus.AtIdle;
+        static MemoryMappedViewAccessor _shared;
+
+        /// <summary>
+        /// nVe's status and the AutoTest status, also published at their DBINDEX in the shared array
+        /// "NveSharedArray" that other programs (the Scenario Executive) read.
+        /// </summary>
+        public static NveStatus Status { get => _status; set { _status = value; Publish(DBINDEX.NVESTATUS, value); } }
+        public static NveStatus AtStatus { get => _atStatus; set { _atStatus = value; Publish(DBINDEX.ATSTATUS, value); } }
+
+        static void Publish(DBINDEX index, NveStatus value)
+        {
+            _shared ??= MemoryMappedFile.CreateOrOpen("NveSharedArray", 2 * sizeof(int)).CreateViewAccessor();
+            _shared.Write((int)index * sizeof(int), (int)value);
+        }
         public static string ProjectFile;
         public static IniFile Project;
         public static readonly List<EngineNode> Nodes = new List<EngineNode>();
