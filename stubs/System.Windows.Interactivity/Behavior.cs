@@ -2,7 +2,16 @@
 // not served here): a behaviour attached to one element of type T.
 namespace System.Windows.Interactivity
 {
-    public abstract class Behavior<T> : DependencyObject where T : DependencyObject
+    /// <summary>
+    /// What Interaction.Behaviors attaches to an element and detaches from it.
+    /// </summary>
+    public interface IAttachedObject
+    {
+        void Attach(DependencyObject dependencyObject);
+        void Detach();
+    }
+
+    public abstract class Behavior<T> : DependencyObject, IAttachedObject where T : DependencyObject
     {
         /// <summary>
         /// The element the behaviour is attached to; null while detached.

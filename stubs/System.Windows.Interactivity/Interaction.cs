@@ -28,7 +28,7 @@ namespace System.Windows.Interactivity
     /// <summary>
     /// Attaches each behaviour (a Behavior&lt;T&gt;) to the owner when added and detaches it when removed.
     /// </summary>
-    public class BehaviorCollection : Collection<DependencyObject>
+    public class BehaviorCollection : Collection<IAttachedObject>
     {
         private readonly DependencyObject owner;
 
@@ -37,16 +37,15 @@ namespace System.Windows.Interactivity
             this.owner = owner;
         }
 
-        protected override void InsertItem(int index, DependencyObject item)
+        protected override void InsertItem(int index, IAttachedObject item)
         {
             base.InsertItem(index, item);
-            item.GetType().GetMethod("Attach").Invoke(item, new object[] { owner });
+            item.Attach(owner);
         }
 
         protected override void RemoveItem(int index)
         {
-            DependencyObject item = this[index];
-            item.GetType().GetMethod("Detach").Invoke(item, null);
+            this[index].Detach();
             base.RemoveItem(index);
         }
     }
