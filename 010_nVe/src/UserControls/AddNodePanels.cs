@@ -37,10 +37,17 @@ namespace nVe.UserControls
             _rows.Children.Add(row);
         }
 
-        protected void Check(string label, string path)
+        protected void Check(string label, string path, string command = null)
         {
             var box = new CheckBox { Content = label, Margin = new Thickness(2) };
             box.SetBinding(CheckBox.IsCheckedProperty, new Binding(path));
+            if (command != null)
+            {
+                // The command gets the new state. The parameter is bound first, so the command is
+                // never asked about a null parameter.
+                box.SetBinding(CheckBox.CommandParameterProperty, new Binding("IsChecked") { Source = box });
+                box.SetBinding(CheckBox.CommandProperty, new Binding(command));
+            }
             _rows.Children.Add(box);
         }
 

@@ -33,6 +33,14 @@ namespace nVe.UserControls.AT
             _rows.Children.Add(grid);
         }
 
+        /// <summary>
+        /// The expression rows (MathControlEdit) that IF, SETVAR, VERIFY and the like read.
+        /// </summary>
+        protected void Math()
+        {
+            _rows.Children.Add(new MathControlEdit());
+        }
+
         protected void View(string path)
         {
             var host = new ContentControl { Margin = new Thickness(2) };
@@ -56,6 +64,8 @@ namespace nVe.UserControls.AT
             Grid("Parameters", "Parameters");
             Action("Add Parameter", "AddParameter");
             Action("Remove Parameter", "RemoveParameter");
+            Choice("On Error", "ErrorActions", "SelectedErrorAction");
+            Action("Open Subscript", "BranchCommand");
         }
     }
 
@@ -63,11 +73,8 @@ namespace nVe.UserControls.AT
     {
         public CheckEventEdit() : base("CHECKEVENT: watches a variable for a value")
         {
-            Text("Variable", "Var0", "SelectV0Command");
-            Text("Value", "Val0");
-            Text("Tolerance", "ValueTol");
-            Text("Timeout", "Timeout");
-            Text("Unique Name", "UniqueName");
+            Text("Task Name", "SelectedTaskName");
+            Math();
             Choice("On Error", "ErrorActions", "SelectedErrorAction");
         }
     }
@@ -76,7 +83,10 @@ namespace nVe.UserControls.AT
     {
         public CheckTimeEdit() : base("CHECKTIME: checks the model time")
         {
-            Text("Time", "Time");
+            Text("Local Variable", "SelectedLocalVariable");
+            Text("Variable", "Var0", "SelectV0Command");
+            Text("Value", "Val0");
+            Text("Value Tolerance", "ValueTol");
             Text("Delta T", "DeltaT");
             Text("Delta T Tolerance", "DeltaTTol");
             Choice("On Error", "ErrorActions", "SelectedErrorAction");
@@ -88,7 +98,7 @@ namespace nVe.UserControls.AT
         public ClearSwitchEdit() : base("CLEARSWITCH: clears switch overrides")
         {
             Choice("Operation", "ClearOperations", "SelectedClearOperation");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+            Text("Switch", "Var0", "SelectV0Command");
         }
     }
 
@@ -96,7 +106,6 @@ namespace nVe.UserControls.AT
     {
         public DeleteDlogsEdit() : base("DELETEDLOGS: deletes a node's data logs")
         {
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
         }
     }
 
@@ -112,9 +121,7 @@ namespace nVe.UserControls.AT
     {
         public ElseIfEdit() : base("ELSEIF: condition")
         {
-            Text("Variable", "Var0", "SelectV0Command");
-            Text("Value", "Val0");
-            Text("Tolerance", "ValueTol");
+            Math();
         }
     }
 
@@ -122,9 +129,7 @@ namespace nVe.UserControls.AT
     {
         public IfEdit() : base("IF: condition")
         {
-            Text("Variable", "Var0", "SelectV0Command");
-            Text("Value", "Val0");
-            Text("Tolerance", "ValueTol");
+            Math();
         }
     }
 
@@ -162,7 +167,6 @@ namespace nVe.UserControls.AT
         {
             Text("Snapshot", "FileName", "SelectSnapshotCommand");
             Check("Load Switches", "LoadSwitches");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
         }
     }
 
@@ -180,13 +184,7 @@ namespace nVe.UserControls.AT
         public LogEdit() : base("LOG: data logging")
         {
             Choice("Operation", "LogOperations", "SelectedLogOperation");
-            Text("Log File", "FileName", "SelectDLFileCommand");
-            Text("Message", "Message");
-            Check("Overwrite Existing", "OverwriteExistingDL");
-            Check("Time Zero", "DLTimeZero");
-            Check("No Category", "DLNoCat");
-            Check("No Field Name", "DLNoField");
-            Check("Only Comment", "DLOnlyComment");
+            Text("Variable", "Var0", "SelectV0Command");
         }
     }
 
@@ -196,10 +194,9 @@ namespace nVe.UserControls.AT
         {
             Choice("Modbus", "VariableListsModbus", "SelectedModbusName");
             Choice("Type", "ModbusTypes", "SelectedModbusType");
-            Text("Value", "Val0");
             Text("Repeat Number", "RepeatNumber");
             Check("Exit Force", "ExitForce");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+            Math();
         }
     }
 
@@ -208,10 +205,7 @@ namespace nVe.UserControls.AT
         public MsgBoxEdit() : base("MSGBOX: shows a message")
         {
             Choice("Type", "MsgBoxTypes", "SelectedMsgBoxType");
-            Text("Title", "Title");
-            Text("Message", "Message");
-            Text("User Prompt", "UserPrompt");
-            Text("Timeout", "Timeout");
+            Choice("On Error", "ErrorActions", "SelectedErrorAction");
         }
     }
 
@@ -229,7 +223,6 @@ namespace nVe.UserControls.AT
         public RunEdit() : base("RUN: runs the model")
         {
             Text("Time", "Time");
-            Choice("Speed", "RunSpeeds", "SelectedRunSpeed");
         }
     }
 
@@ -238,8 +231,9 @@ namespace nVe.UserControls.AT
         public SaveValueEdit() : base("SAVEVALUE: saves a value")
         {
             Choice("Value", "ValueToSaves", "SelectedValueToSave");
-            Text("Variable", "Var0", "SelectV0Command");
-            Text("File", "FileName", "SelectVarFileCommand");
+            Text("Local Variable", "SelectedLocalVariable");
+            Text("User Prompt", "UserPrompt");
+            Math();
         }
     }
 
@@ -248,12 +242,8 @@ namespace nVe.UserControls.AT
         public SetVarEdit() : base("SETVAR: sets a variable")
         {
             Text("Variable", "Var0", "SelectV0Command");
-            Text("Value", "Val0");
             Choice("Override", "OverrideTypes", "SelectedOverrideType");
-            Check("Override Mode", "InOverrideMode");
-            Check("Use Math", "UseMath");
-            Text("Calculation", "MathCalculation");
-            Action("Validate Calculation", "ValidateCalculation");
+            Math();
         }
     }
 
@@ -271,13 +261,18 @@ namespace nVe.UserControls.AT
     {
         public TableEdit() : base("TABLE: follows a table")
         {
-            Text("Table Name", "TableName");
+            Text("Unique Name", "SelectedTaskName");
             Check("Read Table From File", "ReadTableFromFile");
             Text("Table File", "FileName", "SelectTableFileCommand");
-            Check("Use Time As X", "UseTimeAsX");
+            Text("Table Name", "TableName");
+            Check("Use Time As X", "UseTimeAsX", "UseTimeAsXCommand");
             Text("X Variable", "VarX", "SelectXCommand");
             Text("Y Variable", "VarY", "SelectYCommand");
+            Choice("Override", "OverrideTypes", "SelectedOverrideType");
             Check("Interpolate", "Interpolate");
+            Grid("Table Points", "Parameters");
+            Action("Add Point", "AddParameter");
+            Action("Remove Point", "RemoveParameter");
         }
     }
 
@@ -300,7 +295,8 @@ namespace nVe.UserControls.AT
         public ToggleEdit() : base("TOGGLE: toggles a switch")
         {
             Text("Variable", "Var0", "SelectV0Command");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+            Text("Duration", "Timeout");
+            Math();
         }
     }
 
@@ -325,7 +321,6 @@ namespace nVe.UserControls.AT
         public NetsimBTFEdit() : base("Back to the future")
         {
             Check("Back To The Future Mode", "InBackToFutureMode");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
         }
     }
 
@@ -335,7 +330,6 @@ namespace nVe.UserControls.AT
         {
             Choice("Link", "VariableListsAllComms", "SelectedAllComms");
             Choice("Start/Stop", "StartStops", "SelectedStartStop");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
         }
     }
 
@@ -343,7 +337,6 @@ namespace nVe.UserControls.AT
     {
         public NetsimDeleteEEEdit() : base("Delete EE")
         {
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
         }
     }
 
@@ -360,7 +353,6 @@ namespace nVe.UserControls.AT
         public NetsimOverrideRangeEdit() : base("Override ranges")
         {
             Check("Override Mode", "InOverrideMode");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
         }
     }
 
@@ -369,7 +361,7 @@ namespace nVe.UserControls.AT
         public NetsimReadTcEdit() : base("Read tunables")
         {
             Text("File", "FileName", "SelectTCFileCommand");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
+            Choice("On Error", "ErrorActions", "SelectedErrorAction");
         }
     }
 
@@ -377,8 +369,6 @@ namespace nVe.UserControls.AT
     {
         public NetsimSaveTunablesEdit() : base("Save tunables")
         {
-            Text("File", "FileName", "SelectTCFileCommand");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
         }
     }
 
@@ -394,7 +384,6 @@ namespace nVe.UserControls.AT
             Text("IP 6", "IP6");
             Text("IP 7", "IP7");
             Text("IP 8", "IP8");
-            Choice("Control Number", "ControlNumbers", "SelectedControlNumber");
         }
     }
 

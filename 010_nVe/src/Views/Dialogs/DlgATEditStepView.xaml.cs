@@ -17,6 +17,9 @@ namespace nVe.Views.Dialogs
             windowsChrome.MaximizeButton.Visibility = Visibility.Collapsed;
             windowsChrome.RestoreButton.Visibility = Visibility.Collapsed;
             windowsChrome.MinimizeButton.Visibility = Visibility.Collapsed;
+            // The view model keeps the step panel it built (EditView). Dropping the DataContext on
+            // close frees that panel from this window, so the next dialog can host the next one.
+            Closed += (s, e) => DataContext = null;
 
             MainViewModel mainViewModel = ViewModelLocator.Main;
             // Scale before centring, because the centring below uses the scaled Width and Height.

@@ -15,13 +15,13 @@ namespace zenvoLin.UserControls.AT
     public partial class AutoCompleteTextBox : UserControl
     {
         public static readonly DependencyProperty TBVariableProperty =
-  DependencyProperty.Register("TBVariable", typeof(string), typeof(UserControl), new FrameworkPropertyMetadata(null));
+  DependencyProperty.Register("TBVariable", typeof(string), typeof(UserControl), new FrameworkPropertyMetadata(null, OnTBVariableChanged));
 
         public static readonly DependencyProperty AutoCompleteListProperty =
    DependencyProperty.Register("AutoCompleteList", typeof(ObservableCollection<string>), typeof(UserControl), new FrameworkPropertyMetadata(null));
 
         public static readonly DependencyProperty IsReadOnlyProperty =
-          DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(UserControl), new FrameworkPropertyMetadata(null));
+          DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(UserControl), new FrameworkPropertyMetadata(false));
         public static readonly RoutedEvent TextUpdatedEvent =
    EventManager.RegisterRoutedEvent("TextUpdated", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(UserControl));
         public event RoutedEventHandler TextUpdated
@@ -35,6 +35,15 @@ namespace zenvoLin.UserControls.AT
                 RemoveHandler(TextUpdatedEvent, value);
             }
         }
+        /// <summary>
+        /// A value bound in shows in the box; typing writes it back through ACTB_TextChanged.
+        /// </summary>
+        private static void OnTBVariableChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is AutoCompleteTextBox box && box.ACTB.Text != (string)e.NewValue)
+                box.ACTB.Text = (string)e.NewValue;
+        }
+
         public string TBVariable
         {
             get { return (string)GetValue(TBVariableProperty); }
