@@ -163,6 +163,8 @@ namespace nVe.ViewModel
 
       // This name is longer than six characters, so the DisplayName padding leaves it unchanged.
       DisplayName = "Welcome Page";
+      // The default image shows before any project is opened.
+      UpdateWelcomeBackground();
     }
 
     protected override void OnDispose()
