@@ -502,5 +502,17 @@ namespace DataServices.Tests
                 Assert.False(cds.ValidateEgdMSpreadsheet("defs/egd.xlsx", p.Dir, 0, e => Assert.Equal("Model number 0 is not 1 or more", e.Message)));
             }
         }
+
+        [Fact]
+        public void SetRunSpeed_ToolbarChoice_ReachesTheEngineOnlyWithAProject()
+        {
+            // ToolBarRunCommandsViewModel.SelectedRunSpeed sets MainViewModel.RunSpeedEnumValue, which calls this
+            new ConfigDataService().SetRunSpeed(CESpeed.CES_4X, e => Assert.Equal("Cannot update Run Speed setting. No Project is Loaded", e.Message));
+            using (var p = new TestProject().Node("GAP1", GapType, Gap))
+            {
+                Open(p).SetRunSpeed(CESpeed.CES_4X, e => Assert.Null(e));
+                Assert.Equal((uint)CESpeed.CES_4X, NativeMethodAccessors.GetRunSpeedEnum());
+            }
+        }
     }
 }
