@@ -172,10 +172,9 @@ namespace nVe.UserControls.AT
 
     public class LockStepEdit : StepEditPanel
     {
-        public LockStepEdit() : base("LOCKSTEP: lock-step and back-to-the-future modes")
+        public LockStepEdit() : base("LOCKSTEP: lock-step mode")
         {
             Check("Lock Step Mode", "InLockStepMode");
-            Check("Back To The Future Mode", "InBackToFutureMode");
         }
     }
 
