@@ -4,7 +4,7 @@ using System.Windows.Input;
 using nVe.DataServices;
 using nVe.Notifications;
 using VWF.VWF_Common;
-using InputToolkit = CommunityToolkit.Mvvm.Input;
+using InputToolkit = nVe;
 using CommunityToolkit.Mvvm.Messaging;
 using MessagingToolkit = CommunityToolkit.Mvvm.Messaging;
 using nVe.Utils;
