@@ -13,7 +13,7 @@ namespace VWF.AT.Commands
         public const string LastRunSpeed = "<LAST_RUN_SPEED>";
 
         /// <summary>
-        /// Speed names by CESpeed value.
+        /// Speed names by CESpeed value, from CES_QUARTER (1).
         /// </summary>
         static readonly string[] SpeedNames = { "QUARTER", "REAL_TIME", "2X", "3X", "4X", "6X", "8X", "FULL" };
 
@@ -26,7 +26,7 @@ namespace VWF.AT.Commands
 
         public CESpeed? Speed { get; set; }
 
-        public string CESpeedString => Speed.HasValue ? SpeedNames[(int)Speed.Value] : LastRunSpeed;
+        public string CESpeedString => Speed.HasValue ? SpeedNames[(int)Speed.Value - 1] : LastRunSpeed;
 
         /// <summary>
         /// The speed of a name; null for &lt;LAST_RUN_SPEED&gt;.
@@ -34,7 +34,7 @@ namespace VWF.AT.Commands
         public static CESpeed? GetSpeedOP(string text)
         {
             var i = Array.IndexOf(SpeedNames, text);
-            return i < 0 ? (CESpeed?)null : (CESpeed)i;
+            return i < 0 ? (CESpeed?)null : (CESpeed)(i + 1);
         }
 
         public override string Description => "NETSIM SPEED " + CESpeedString;

@@ -211,18 +211,19 @@ namespace VWF.VWF_Common
     }
 
     /// <summary>
-    /// Run speed; the engine scales model time by the factor of each step.
+    /// Run speed; the engine scales model time by the factor of each step. The values are those
+    /// obveMex's run-speed list sends (Quarter 1 to Full Speed 8).
     /// </summary>
     public enum CESpeed
     {
-        CES_QUARTER = 0,
-        CES_REAL_TIME = 1, CE_REAL_TIME = 1, ceRealTimeHi = 1,
-        CES_2X = 2,
-        CES_3X = 3,
-        CES_4X = 4,
-        CES_6X = 5,
-        CES_8X = 6,
-        CES_FULL_SPEED = 7, MaxFull = 7,
+        CES_QUARTER = 1,
+        CES_REAL_TIME = 2, CE_REAL_TIME = 2, ceRealTimeHi = 2,
+        CES_2X = 3,
+        CES_3X = 4,
+        CES_4X = 5,
+        CES_6X = 6,
+        CES_8X = 7,
+        CES_FULL_SPEED = 8, MaxFull = 8,
         CE_160MSEC = 160,
     }
 

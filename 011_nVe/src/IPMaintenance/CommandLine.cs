@@ -9,18 +9,20 @@ namespace IPMaintenance
 {
     /// <summary>
     /// Command-line entry that validates its arguments, skips an IPv4 address already present on
-    /// the adapter, and otherwise adds it through the IP helper API; every failure is reported in a
-    /// dialog.
+    /// the adapter, and otherwise adds it through the IP helper API; DELETE removes an address the
+    /// adapter holds the way the window does. Every failure is reported in a dialog, except with
+    /// ADD_NODIALOG, which reports through the exit code alone.
     /// </summary>
     internal class CommandLine
     {
         /// <summary>
-        /// Returns 0 on success or when the address already exists, -1 for bad arguments, -3 when
-        /// no adapter matched, and 2 when the add call fails.
+        /// Returns 0 on success, when the address to add already exists or when the address to
+        /// delete is not there, -1 for bad arguments, -3 when no adapter matched, and 2 when the add
+        /// or delete fails.
         /// </summary>
         public static int CmdLineProcessor(string command, string ip, string mask, string adapterName)
         {
-            Action<string, string, DIALOG_ICON> show = ViewModelLocator.Main.ShowOkDialog;
+            Action<string, string, DIALOG_ICON> show = command.ToUpperInvariant() == "ADD_NODIALOG" ? (title, message, icon) => { } : ViewModelLocator.Main.ShowOkDialog;
 
             // Upper-casing makes the command match regardless of case, so "add" and "Add" both
             // pass the check below.
@@ -48,7 +50,7 @@ namespace IPMaintenance
             string foundAdapterName = string.Empty;
             // IPInfo's return value is ignored; only the ref outputs are used.
             IPInfo(ipadr, adapterName, ref ipExists, ref index, ref foundAdapterName);
-            if (ipExists)
+            if (ipExists && command != "DELETE")
             {
                 // An address already present counts as success, so running the same command twice
                 // does nothing the second time.
@@ -62,7 +64,31 @@ namespace IPMaintenance
 
             int NTE = 0;
             int rc = 0;
-            // DELETE passes validation but has no branch here, so it falls through to return 0.
+            if (command == "DELETE")
+            {
+                // An address the adapter does not hold leaves nothing to delete, so running the
+                // same command twice does nothing the second time.
+                if (!ipExists)
+                {
+                    return 0;
+                }
+                try
+                {
+                    // As the window's Delete: the address's context from the adapter list, then
+                    // the delete itself.
+                    int context = MainViewModel.GetContext(ip);
+                    if (context != -1 && Iphlpapi.DeleteIPAddress(context) == 0)
+                    {
+                        return 0;
+                    }
+                    show("IP Configuration Error", $"Unable to delete the IP address {ip}", DIALOG_ICON.Error);
+                }
+                catch (Exception ex)
+                {
+                    show("IP Configuration Error", $"\n****\nException: {ex}", DIALOG_ICON.Error);
+                }
+                return 2;
+            }
             if (command == "ADD" || command == "ADD_NODIALOG")
             {
                 try
@@ -89,8 +115,8 @@ namespace IPMaintenance
                 }
                 catch (Exception ex)
                 {
-                    // An exception is shown but still falls through to return 0.
                     show("IP Configuration Error", $"\n****\nException: {ex}", DIALOG_ICON.Error);
+                    return 2;
                 }
             }
             return 0;

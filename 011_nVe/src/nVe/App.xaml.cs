@@ -8,8 +8,8 @@ using nVe.Views;
 namespace nVe
 {
     /// <summary>
-    /// With arguments (command ip mask [adapter]) the address is added by the command line and
-    /// the process ends with its code; without, the main window opens.
+    /// With arguments (command ip mask [adapter]) the address is added or deleted by the command
+    /// line and the process ends with its code; without, the main window opens.
     /// </summary>
     public partial class App : Application
     {

@@ -2,6 +2,7 @@ using Microsoft.ApplicationInsights.DataContracts;
 using nVe.Properties;
 using GalaSoft.MvvmLight.Threading;
 using nVe.Views;
+using nVe.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -87,6 +88,8 @@ namespace nVe
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             mainWindow = new MainWindow();
+            // The toolbar starts at real time with the default single-step size.
+            ViewModelLocator.ToolBarRun.InitRunSpeed();
             mainWindow.Closed += MainWindow_Closed;
             mainWindow.Show();
         }

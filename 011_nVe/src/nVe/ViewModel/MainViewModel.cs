@@ -364,7 +364,7 @@ namespace nVe.ViewModel
 
         // Returns a -1 on error or when context not found for ip address.
         // Context is used when deleting an ip address.
-        private static int GetContext(string ip)
+        internal static int GetContext(string ip)
         {
             int context;
             IPAdapterInfo pAdapterInfo = new IPAdapterInfo();

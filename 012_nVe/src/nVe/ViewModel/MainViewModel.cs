@@ -565,6 +565,8 @@ namespace nVe.ViewModel
             // single step.
             if (return_code == RET_CODE.SUCCESS)
             {
+                // Tell the toolbar cmds that a new prj is open
+                ViewModelLocator.ToolBarRun.InitToolbar();
                 ViewModelLocator.ToolBarRun.SelectedRunSpeed = new KeyValuePair<string, int>("Real Time", (int)CESpeed.CE_REAL_TIME);
                 ViewModelLocator.ToolBarRun.SelectedSingleStep = new KeyValuePair<string, int>("160 ms", (int)CESpeed.CE_160MSEC);
             }
