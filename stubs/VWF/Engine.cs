@@ -86,8 +86,13 @@ namespace VWF
 
     internal class EngineVar
     {
+        private string _value;
         public string Name;
-        public string Value;
+
+        /// <summary>
+        /// The running data logs are written up to now before a value changes.
+        /// </summary>
+        public string Value { get => _value; set { Engine.WriteDataLogs(); _value = value; } }
         public string Type = "REAL";
         public string Access = "";
         public int Override;
@@ -103,7 +108,7 @@ namespace VWF
         public IniFile Cfg = new IniFile();
         public readonly Dictionary<EnControlVar, List<EngineVar>> Vars = new Dictionary<EnControlVar, List<EngineVar>>();
         public bool Running;
-        public string DataLogFile;
+        public DataLog DataLog;
 
         public static readonly Dictionary<EnControlVar, string> VarSections = new Dictionary<EnControlVar, string>
         {
@@ -142,25 +147,77 @@ namespace VWF
     }
 
     /// <summary>
+    /// A node's data log while it runs: a record of its enabled log points each period of model time
+    /// from the start, written as model time passes (before a value or the model time changes, and
+    /// at stop).
+    /// </summary>
+    internal class DataLog
+    {
+        public string File;
+        public EngineNode Node;
+        public List<string[]> Points;
+        public double Zero, Start, Period;
+        public int Records;
+        public bool TimeZero, NoField;
+
+        public void Write(double now)
+        {
+            var sb = new StringBuilder();
+            for (double t; (t = Start + Records * Period) <= now + 1e-9; Records++)
+            {
+                sb.AppendLine("time=" + (TimeZero ? t - Zero : t).ToString("F3", CultureInfo.InvariantCulture));
+                foreach (var p in Points)
+                {
+                    var value = Node.Vars.Values.SelectMany(l => l).FirstOrDefault(v => v.Name == p[0])?.Value ?? string.Empty;
+                    sb.AppendLine(NoField ? value : p[1] + "=" + value);
+                }
+            }
+            try
+            {
+                System.IO.File.AppendAllText(File, sb.ToString());
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Model time set back (a snapshot loaded): the records go on from there.
+        /// </summary>
+        public void Rewind(double now)
+        {
+            if (now + 1e-9 >= Start + (Records - 1) * Period) return;
+            Start = now;
+            Records = 0;
+        }
+    }
+
+    /// <summary>
     /// The one engine of the process.
     /// </summary>
     internal static class Engine
     {
         public static readonly object Lock = new object();
         static NveStatus _status = NveStatus.None, _atStatus = NveStatus.AtIdle;
+        static MemoryMappedFile _sharedFile;
         static MemoryMappedViewAccessor _shared;
 
         /// <summary>
         /// nVe's status and the AutoTest status, also published at their DBINDEX in the shared array
         /// "NveSharedArray" that other programs (the Scenario Executive) read.
         /// </summary>
-        public static NveStatus Status { get => _status; set { _status = value; Publish(DBINDEX.NVESTATUS, value); } }
-        public static NveStatus AtStatus { get => _atStatus; set { _atStatus = value; Publish(DBINDEX.ATSTATUS, value); } }
+        public static NveStatus Status { get => _status; set { _status = value; Publish(); } }
+        public static NveStatus AtStatus { get => _atStatus; set { _atStatus = value; Publish(); } }
 
-        static void Publish(DBINDEX index, NveStatus value)
+        /// <summary>
+        /// Both statuses; a running project out of run mode (GetRunState 0) is Paused.
+        /// </summary>
+        static void Publish()
         {
-            _shared ??= MemoryMappedFile.CreateOrOpen("NveSharedArray", 2 * sizeof(int)).CreateViewAccessor();
-            _shared.Write((int)index * sizeof(int), (int)value);
+            _sharedFile ??= MemoryMappedFile.CreateOrOpen("NveSharedArray", 2 * sizeof(int));
+            _shared ??= _sharedFile.CreateViewAccessor();
+            _shared.Write((int)DBINDEX.NVESTATUS * sizeof(int), (int)(_status == NveStatus.Running && !RunMode ? NveStatus.Paused : _status));
+            _shared.Write((int)DBINDEX.ATSTATUS * sizeof(int), (int)_atStatus);
         }
         public static string ProjectFile;
         public static IniFile Project;
@@ -209,10 +266,21 @@ namespace VWF
             {
                 lock (Lock)
                 {
+                    WriteDataLogs();
                     _modelTime = value;
                     _timeAtRunStart = value;
                     _runStart = DateTime.UtcNow;
+                    foreach (var n in Nodes) n.DataLog?.Rewind(value);
                 }
+            }
+        }
+
+        public static void WriteDataLogs()
+        {
+            lock (Lock)
+            {
+                var now = ModelTime;
+                foreach (var n in Nodes) n.DataLog?.Write(now);
             }
         }
 
@@ -223,6 +291,7 @@ namespace VWF
                 var now = ModelTime;
                 RunMode = run;
                 ModelTime = now;
+                Publish();
             }
         }
 

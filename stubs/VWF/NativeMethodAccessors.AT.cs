@@ -144,23 +144,20 @@ namespace VWF
         }
 
         /// <summary>
-        /// Sets up a node's data log from a configuration file: the file, the rate (ms) and the
-        /// file options are kept in the node's DataLogConfig section. False when the file is missing.
+        /// Sets up a node's data log (DataLogCmd) from a configuration file of log points, "name[,comment]"
+        /// a line as nVe's Data Logging dialog reads them, with a rate (ms) and the file options: they
+        /// become the node's log points and log settings. False when the file is missing.
         /// </summary>
         public static bool ATDataLogConfig(uint nid, string configFile, int rateMs, bool timeZero, bool noCat, bool noField, bool commentOnly)
         {
             lock (Engine.Lock)
             {
-                var n = Engine.Node(nid);
-                if (n == null || !System.IO.File.Exists(configFile) || rateMs <= 0) return false;
-                var s = n.Cfg.Section("DataLogConfig", true);
-                IniFile.Set(s, "file", configFile);
-                IniFile.Set(s, "rate_ms", rateMs.ToString(CultureInfo.InvariantCulture));
-                IniFile.Set(s, "time_zero", timeZero ? "1" : "0");
-                IniFile.Set(s, "no_category", noCat ? "1" : "0");
-                IniFile.Set(s, "no_field_name", noField ? "1" : "0");
-                IniFile.Set(s, "comment_only", commentOnly ? "1" : "0");
-                return true;
+                if (Engine.Node(nid) == null || !System.IO.File.Exists(configFile) || rateMs <= 0) return false;
+                ResetNodeLogPoints(nid);
+                var index = 0;
+                foreach (var terms in System.IO.File.ReadAllLines(configFile).Where(l => l.Trim().Length > 0).Select(l => l.Split(',')))
+                    SetNodeLogPoint(nid, ++index, terms[0].Trim(), "TRUE", terms.Length > 1 ? terms[1].Trim() : string.Empty);
+                return SetLogSettings(nid, "ASCII_FORMAT", timeZero, noCat, commentOnly, noField, 1000.0 / rateMs);
             }
         }
     }

@@ -53,12 +53,21 @@ namespace VWF
             keeponupdate = r[2] == "1";
             commentonly = r[3] == "1";
             nofieldname = r[4] == "1";
-            return uint.TryParse(r[5], out hz);
+            if (!double.TryParse(r[5], NumberStyles.Float, CultureInfo.InvariantCulture, out var rate)) return false;
+            hz = (uint)Math.Round(rate);
+            return true;
         }
 
+        /// <summary>
+        /// The settings of the node's data log (DataLogCmd); keeponupdate is the no-category flag, as the
+        /// Data Logging dialog passes it. hz is the records per second of model time.
+        /// </summary>
         public static bool SetNodeLogPointSettings(uint nid, string format, bool timetag, bool keeponupdate, bool commentonly, bool nofieldname, uint hz) =>
-            SetRecord(nid, "LogSettings", 1, format, timetag ? "1" : "0", keeponupdate ? "1" : "0", commentonly ? "1" : "0", nofieldname ? "1" : "0",
-                hz.ToString(CultureInfo.InvariantCulture));
+            SetLogSettings(nid, format, timetag, keeponupdate, commentonly, nofieldname, hz);
+
+        private static bool SetLogSettings(uint nid, string format, bool timetag, bool nocat, bool commentonly, bool nofieldname, double hz) =>
+            SetRecord(nid, "LogSettings", 1, format, timetag ? "1" : "0", nocat ? "1" : "0", commentonly ? "1" : "0", nofieldname ? "1" : "0",
+                hz.ToString("R", CultureInfo.InvariantCulture));
 
         public static bool GetNodeModbusForce(uint nid, int index, ref string modbus, ref string comment, ref string repType, ref string repCount,
             ref string inputValue, ref string repFactor, ref string repValue, ref string enabled)
@@ -240,7 +249,7 @@ namespace VWF
         }
 
         private static string MakeRelative(string dir, string path) =>
-            path.StartsWith(dir, StringComparison.OrdinalIgnoreCase) ? path.Substring(dir.Length).TrimStart('\\', '/') : path;
+            path.StartsWith(dir + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) ? path.Substring(dir.Length + 1) : path;
 
         /// <summary>
         /// The I/O spreadsheet of an EGD control node, from its EGD definition workbook: the control's

@@ -178,7 +178,10 @@ namespace VWF
 
         public static bool GetStartNodesThreadsRunning() => Engine.Status == NveStatus.Loading;
 
-        public static int GetNumControlNodesRunning() => Engine.Nodes.Count(n => n.Running && IsControl(n.Type));
+        /// <summary>
+        /// The running nodes of the kinds AT scripts drive, as ATNumControlNodes counts them.
+        /// </summary>
+        public static int GetNumControlNodesRunning() => AtControlNodes().Count(n => n.Running);
 
         private static bool IsControl(EvwNodeType t) =>
             t == EvwNodeType.VWF_GAP_NODE || t == EvwNodeType.VWF_USERCONTROL_NODE || t == EvwNodeType.VWF_EGD_NODE;
@@ -347,14 +350,16 @@ namespace VWF
         }
 
         /// <summary>
-        /// True when the node has the setting; otherwise value is the default.
+        /// A missing setting is created with the default, as GetProjectSetting does; false for no such node.
         /// </summary>
         public static bool GetProjectNodeSetting(uint nid, string name, string def, string description, out string value)
         {
             value = def;
-            var v = IniFile.Get(Engine.Node(nid)?.PrjSettings, name);
-            if (v == null) return false;
-            value = v;
+            var n = Engine.Node(nid);
+            if (n == null) return false;
+            var v = IniFile.Get(n.PrjSettings, name);
+            if (v == null) IniFile.Set(n.PrjSettings, name, def);
+            else value = v;
             return true;
         }
 
@@ -392,7 +397,7 @@ namespace VWF
             var sec = new List<KeyValuePair<string, string>>();
             IniFile.Set(sec, "nodename", name);
             IniFile.Set(sec, "nodetype", type.ToString());
-            IniFile.Set(sec, "configfile", cfgFile ?? string.Empty);
+            IniFile.Set(sec, "configfile", MakeRelative(Engine.ProjectDir, cfgFile ?? string.Empty));
             var node = Engine.AddNode(nid, sec);
             if (node.CfgPath.Length > 0)
             {
@@ -479,7 +484,7 @@ namespace VWF
             foreach (var s in ini.Sections)
                 if (string.Equals(IniFile.Get(s.Value, "nodename"), nodeName, StringComparison.OrdinalIgnoreCase))
                 {
-                    IniFile.Set(s.Value, "configfile", newConfigFile);
+                    IniFile.Set(s.Value, "configfile", MakeRelative(Path.GetDirectoryName(Path.GetFullPath(projectConfigFile)), newConfigFile));
                     ini.Save(projectConfigFile);
                     return true;
                 }
@@ -802,8 +807,11 @@ namespace VWF
         public const string DataLogHeader = "Obtanix Binary Datalog File";
 
         /// <summary>
-        /// Start writes the header to the log file; stop writes the model time and the values of
-        /// the node's variables.
+        /// Start writes the header to the log file, then a record each period (1 / the log settings'
+        /// rate in Hz, 5 by default) of model time: "time=" and a line for each enabled log point,
+        /// "name=value" (the name without its category with no-category, the comment with
+        /// comment-only, the value alone with no-field-name; time from the start with time-zero).
+        /// Stop writes the records up to now.
         /// </summary>
         public static bool DataLogCmd(uint nid, bool start, string logfile)
         {
@@ -815,18 +823,27 @@ namespace VWF
                 if (Path.GetExtension(path).Length == 0) path += ".log";
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllText(path, DataLogHeader + Environment.NewLine);
-                n.DataLogFile = path;
+                var s = Record(nid, "LogSettings", 1) ?? new string[0];
+                bool On(int i) => s.Length > i && s[i] == "1";
+                var hz = s.Length > 5 && double.TryParse(s[5], NumberStyles.Float, CultureInfo.InvariantCulture, out var r) && r > 0 ? r : 5;
+                var now = Engine.ModelTime;
+                n.DataLog = new DataLog
+                {
+                    File = path, Node = n, Zero = now, Start = now, Period = 1 / hz, TimeZero = On(1), NoField = On(4),
+                    Points = (n.Cfg.Section("LogPoints", false) ?? new List<KeyValuePair<string, string>>()).Select(kv => kv.Value.Split('|'))
+                        .Where(p => p.Length >= 3 && p[1].Contains("TRUE"))
+                        .Select(p => new[] { p[0], On(3) ? p[2] : On(2) ? p[0].Substring(p[0].IndexOf('.') + 1) : p[0] }).ToList(),
+                };
+                n.DataLog.Write(now);
                 return true;
             }
-            if (n.DataLogFile == null) return false;
-            var lines = new List<string> { "time=" + Engine.ModelTime.ToString("R", CultureInfo.InvariantCulture) };
-            lines.AddRange(n.Vars.SelectMany(k => k.Value).Select(v => v.Name + "=" + v.Value));
-            File.AppendAllLines(n.DataLogFile, lines);
-            n.DataLogFile = null;
+            if (n.DataLog == null) return false;
+            Engine.WriteDataLogs();
+            n.DataLog = null;
             return true;
         }
 
-        public static int GetDataLogState(uint nid) => Engine.Node(nid)?.DataLogFile != null ? 1 : 0;
+        public static int GetDataLogState(uint nid) => Engine.Node(nid)?.DataLog != null ? 1 : 0;
 
         /// <summary>
         /// Converts a data log to comma separated text beside it (.otd from .tmd, .csv from .otd).

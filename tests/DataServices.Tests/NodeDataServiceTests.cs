@@ -455,15 +455,24 @@ namespace DataServices.Tests
         }
 
         [Fact]
-        public void DataLog_StartStopConvertDelete()
+        public void DataLog_OfTheEnabledPointsAtTheRate_ConvertedAndDeleted()
         {
             using (var p = Open())
             {
                 var nds = Service();
+                // DlgDataLoggingViewModel.SaveLogCfg: FLOW logged, LEVEL listed but off, 5 Hz, time from zero
+                NativeMethodAccessors.SetNodeLogPoint(1, 1, "FLOW", "TRUE", "");
+                NativeMethodAccessors.SetNodeLogPoint(1, 2, "LEVEL", "FALSE", "");
+                NativeMethodAccessors.SetNodeLogPointSettings(1, "ASCII_FORMAT", true, false, false, false, 5);
+                Ok(nds.StartAllNodes);
+                Ok(nds.PauseAllNodes);
                 // DlgDataLoggingViewModel sets the node's LogDataPath to a .tmd file
                 var tmd = Path.Combine(p.Dir, "logs", "run.tmd");
                 Ok(cb => nds.StartDataLog(1, tmd, cb));
                 Assert.Equal(1, nds.GetDataLogState(1));
+                Ok(cb => nds.SingleStep(400, cb));
+                Assert.True(nds.SetGapValueByIndex(1, 0, "3"));
+                Ok(cb => nds.SingleStep(400, cb));
                 Ok(cb => nds.StopDataLog(1, cb));
                 Assert.Equal(0, nds.GetDataLogState(1));
                 Fails("Stop Data Log request failed", cb => nds.StopDataLog(1, cb));
@@ -472,7 +481,8 @@ namespace DataServices.Tests
                 Ok(cb => nds.ConvertTmdToOtd(tmd, cb));
                 var otd = Path.ChangeExtension(tmd, "otd");
                 Ok(cb => nds.ConvertOtdToCsv(otd, cb));
-                Assert.Contains("FLOW,1.5", File.ReadAllLines(Path.ChangeExtension(tmd, "csv")));
+                Assert.Equal(new[] { "time,0.000", "FLOW,1.5", "time,0.200", "FLOW,1.5", "time,0.400", "FLOW,1.5", "time,0.600", "FLOW,3", "time,0.800", "FLOW,3" },
+                    File.ReadAllLines(Path.ChangeExtension(tmd, "csv")));
                 Fails("Data Log Conversion request failed", cb => nds.ConvertTmdToOtd(Path.Combine(p.Dir, "missing.tmd"), cb));
 
                 // continuous logs go to the node's data log folder

@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Threading;
 using Nve_API;
+using SharedMemory;
 using VWF;
 using VWF.VWF_Common;
 using Xunit;
@@ -104,6 +105,15 @@ namespace Nve_API.Tests
             Assert.True(found);
         }
 
+        /// <summary>
+        /// nVe's and the AT status as the Scenario Executive (015) reads them from the shared array.
+        /// </summary>
+        static NveStatus[] Shared()
+        {
+            using (var sa = new SharedArray<int>("NveSharedArray"))
+                return new[] { (NveStatus)sa[(int)DBINDEX.NVESTATUS], (NveStatus)sa[(int)DBINDEX.ATSTATUS] };
+        }
+
         [Fact]
         public void RunPauseStepStop_DriveStatusAndModelTime()
         {
@@ -112,11 +122,14 @@ namespace Nve_API.Tests
             Assert.Equal(RET_CODE.Ok, PublicAPI.RunProject());
             Assert.Equal(NveStatus.Running, PublicAPI.GetStatus());
             Assert.Equal(100.0, PublicAPI.GetRealTimePct());
+            Assert.Equal(new[] { NveStatus.Running, NveStatus.AtIdle }, Shared());
             Thread.Sleep(100);
             Assert.True(PublicAPI.GetTime() > 0);
 
             Assert.Equal(RET_CODE.Ok, PublicAPI.PauseProject());
             Assert.Equal(0.0, PublicAPI.GetRealTimePct());
+            // 015 enables its actions while nVe reads Paused and the AT is not running
+            Assert.Equal(new[] { NveStatus.Paused, NveStatus.AtIdle }, Shared());
             var paused = PublicAPI.GetTime();
             Thread.Sleep(50);
             Assert.Equal(paused, PublicAPI.GetTime());

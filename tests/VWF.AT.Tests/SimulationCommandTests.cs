@@ -87,7 +87,9 @@ namespace VWF.AT.Tests
         public void DataLogIsStartedStoppedAndConverted()
         {
             var log = Path.Combine("DataLogs", "G1", "run1");
-            _f.Run("Log", new NetSimDataLogCommand(DataLogOperation.START, OverwriteOperation.NO_OVERWRITE, "run1", 5, false, false, false, false, "1"),
+            File.WriteAllText(Path.Combine(_f.Dir, "points.txt"), "PUMP_SPEED\n");
+            _f.Run("Log", new NetSimDataLogCommand(DataLogOperation.CONFIG, OverwriteOperation.NO_OVERWRITE, "points.txt", 5, false, false, false, false, "1"),
+                new NetSimDataLogCommand(DataLogOperation.START, OverwriteOperation.NO_OVERWRITE, "run1", 5, false, false, false, false, "1"),
                 new NetSimDataLogCommand(DataLogOperation.STOP, OverwriteOperation.NO_OVERWRITE, "", 5, false, false, false, false, "1"),
                 new NetSimFileConvertCommand(NetSimFileConvertOperation.TMD2OTD, log + ".tmd"),
                 new NetSimFileConvertCommand(NetSimFileConvertOperation.OTD2CSV, log + ".otd"));
