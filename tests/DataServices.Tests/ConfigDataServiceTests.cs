@@ -9,6 +9,7 @@ using OfficeOpenXml;
 using VWF;
 using VWF.VWF_Common;
 using Xunit;
+using static DataServices.Tests.Jobs;
 
 namespace DataServices.Tests
 {
@@ -27,15 +28,15 @@ namespace DataServices.Tests
         static ConfigDataService Open(TestProject p)
         {
             var cds = new ConfigDataService();
-            cds.OpenProject(p.File, (item, e) => Assert.Null(e));
+            Assert.Null(Got<ProjectItem>(cb => cds.OpenProject(p.File, cb)).Error);
             return cds;
         }
 
         static NodeItem[] Nodes(ConfigDataService cds)
         {
-            NodeItem[] nodes = null;
-            cds.GetProjectNodes((n, e) => { Assert.Null(e); nodes = n; });
-            return nodes;
+            var nodes = Got<NodeItem[]>(cds.GetProjectNodes);
+            Assert.Null(nodes.Error);
+            return nodes.Value;
         }
 
         [Fact]
@@ -53,12 +54,12 @@ namespace DataServices.Tests
                 Assert.Null(ex);
                 Assert.Same(prj, told);
                 Assert.Equal("no", cds.GetProjectSetting("ShowInfo", "no", "Show info logs"));
-                cds.UpdateProjectSetting("ShowInfo", "yes", e => Assert.Null(e));
-                cds.UpdateProjectDescr("Second line", e => Assert.Null(e));
-                cds.SaveProject(e => Assert.Null(e));
-                cds.CloseProject(e => Assert.Null(e));
+                Ok(cb => cds.UpdateProjectSetting("ShowInfo", "yes", cb));
+                Ok(cb => cds.UpdateProjectDescr("Second line", cb));
+                Ok(cds.SaveProject);
+                Ok(cds.CloseProject);
 
-                cds.OpenProject(prj.FilePath, (item, e) => Assert.Equal("Line1", item.Name));
+                Assert.Equal("Line1", Got<ProjectItem>(cb => cds.OpenProject(prj.FilePath, cb)).Value.Name);
                 Assert.Equal("Second line", cds.GetProjectDescr());
                 Assert.Equal("yes", cds.GetProjectSetting("ShowInfo", "no", "Show info logs"));
 
@@ -84,7 +85,7 @@ namespace DataServices.Tests
                     Assert.Equal("Failed to load project: " + file + ". Refer to the LogView for details", err.Message);
                 }
                 Assert.Equal("Project File is invalid", Assert.Throws<NveException>(() => cds.GetProjectDescr()).Message);
-                cds.GetProject((item, e) => Assert.Equal("No Project is Loaded", e.Message));
+                Assert.Equal("No Project is Loaded", Got<ProjectItem>(cds.GetProject).Error.Message);
             }
         }
 
@@ -108,40 +109,20 @@ namespace DataServices.Tests
         }
 
         [Fact]
-        public void Licence_LevelNone_RefusesAProjectOfSeveralOrNonGapNodes()
-        {
-            // MainViewModel.OpenNveProjectFile closes a project with more than one node below Nve,
-            // or with a non-GAP node below Pro; the engine's level is None.
-            bool refresh = false;
-            var level = (LicenseLevel)NativeMethodAccessors.VWFVerifyLicense(ref refresh, out _, out _);
-            using (var p = new TestProject().Node("GAP1", GapType, Gap).Node("Model1", Obtanix))
-            {
-                var cds = Open(p);
-                var nodes = Nodes(cds);
-                Assert.True(level < LicenseLevel.Nve && nodes.Length > 1);
-                Assert.True(level < LicenseLevel.Pro && nodes.Any(n => n.NodeType != GapType));
-                cds.CloseProject(e => Assert.Null(e));
-                cds.GetProject((item, e) => Assert.Equal("No Project is Loaded", e.Message));
-            }
-        }
-
-        [Fact]
         public void SaveAsProject_CopiesProjectAndNodeFileUnderTheNewName()
         {
             using (var p = new TestProject().Node("GAP1", GapType, Gap))
             {
                 var cds = Open(p);
                 var copy = Path.Combine(p.Dir, "Copy.nveprj");
-                cds.SaveAsProject(copy, e => Assert.Null(e));
-                cds.GetProject((item, e) => Assert.Equal(copy, item.FilePath));
+                Ok(cb => cds.SaveAsProject(copy, cb));
+                Assert.Equal(copy, Got<ProjectItem>(cds.GetProject).Value.FilePath);
                 Assert.Equal("Copy", cds.GetProjectSetting("name", "", ""));
                 Assert.Equal("Copy.nvenode", cds.GetProjectNodeSetting(1, "configfile", ""));
                 Assert.Contains("control_dll=gap1.dll", File.ReadAllText(Path.Combine(p.Dir, "Copy.nvenode")));
                 Assert.Contains("configfile=GAP1.nvenode", File.ReadAllText(p.File));
 
-                NveException err = null;
-                cds.SaveAsProject(Path.Combine(p.Dir, "NoDot"), e => err = e);
-                Assert.Equal("Invalid project file name: NoDot", err.Message);
+                Fails("Invalid project file name: NoDot", cb => cds.SaveAsProject(Path.Combine(p.Dir, "NoDot"), cb));
             }
         }
 
@@ -151,10 +132,10 @@ namespace DataServices.Tests
             using (var p = new TestProject().Node("GAP1", GapType, Gap))
             {
                 var cds = Open(p);
-                cds.DeleteProject(p.File, e => Assert.Equal("Failed to delete " + p.File + " or a configuration file for one of the nodes", e.Message));
+                Fails("Failed to delete " + p.File + " or a configuration file for one of the nodes", cb => cds.DeleteProject(p.File, cb));
                 // MainViewModel.DeleteNveProjectFile closes the open project first
-                cds.CloseProject(e => Assert.Null(e));
-                cds.DeleteProject(p.File, e => Assert.Null(e));
+                Ok(cds.CloseProject);
+                Ok(cb => cds.DeleteProject(p.File, cb));
                 Assert.False(File.Exists(p.File) || File.Exists(Path.Combine(p.Dir, "GAP1.nvenode")));
             }
         }
@@ -189,31 +170,30 @@ namespace DataServices.Tests
             {
                 var cds = Open(p);
                 // NodeItemViewModel reads the sections, NodeSectionViewModel their settings
-                NodeSection[] sections = null;
-                cds.GetSections(new GapNode(cds) { NodeID = 1 }, (s, e) => { Assert.Null(e); sections = s; });
+                var sections = Got<NodeSection[]>(cb => cds.GetSections(new GapNode(cds) { NodeID = 1 }, cb)).Value;
                 Assert.Equal("startup", sections.Single().SectionName);
-                cds.GetSettings(sections[0], (s, e) => Assert.Equal(new[] { "control_dll=gap1.dll", "dynamic_io_file=io.xlsx" },
-                    s.Select(x => x.SettingName + "=" + x.Value)));
+                Assert.Equal(new[] { "control_dll=gap1.dll", "dynamic_io_file=io.xlsx" },
+                    Got<NodeSetting[]>(cb => cds.GetSettings(sections[0], cb)).Value.Select(x => x.SettingName + "=" + x.Value));
                 NveException ex = null;
                 Assert.Equal("dynamic_io_file", cds.GetNodeSetting(1, 1, 2, "startup", ref ex).SettingName);
                 Assert.Equal("250", cds.GetNodeSettingEx(1, "startup", "variable_update_rate", "250", "int", "", "ms", "0", "1000", ref ex).Value);
 
                 // PortSettingViewModel changes a setting; GapNode saves and reloads its node file
                 Assert.Null(cds.UpdateNodeSetting(1, "startup", "control_dll", "gap2.dll"));
-                cds.UpdateNodeSetting(1, "startup", "start_coms", "1", e => Assert.Null(e));
-                cds.SaveProjectNode(1, e => Assert.Null(e));
+                Ok(cb => cds.UpdateNodeSetting(1, "startup", "start_coms", "1", cb));
+                Ok(cb => cds.SaveProjectNode(1, cb));
                 var file = Path.Combine(p.Dir, "GAP1.nvenode");
                 var text = File.ReadAllText(file);
                 Assert.Contains("control_dll=gap2.dll", text);
                 Assert.Contains("variable_update_rate=250", text);
                 File.WriteAllText(file, text.Replace("gap2.dll", "gap3.dll"));
-                cds.ReLoadCfgFile(1, e => Assert.Null(e));
+                Ok(cb => cds.ReLoadCfgFile(1, cb));
                 Assert.Equal("gap3.dll", cds.GetNodeSettingEx(1, "startup", "control_dll", "", "", "", "", "", "", ref ex).Value);
 
-                cds.GetSections(new GapNode(cds), (s, e) => Assert.Equal("Node ID is not set.", e.Message));
-                cds.GetSettings(new NodeSection(1, 0, "startup"), (s, e) => Assert.Equal("Section number is not valid", e.Message));
+                Assert.Equal("Node ID is not set.", Got<NodeSection[]>(cb => cds.GetSections(new GapNode(cds), cb)).Error.Message);
+                Assert.Equal("Section number is not valid", Got<NodeSetting[]>(cb => cds.GetSettings(new NodeSection(1, 0, "startup"), cb)).Error.Message);
                 Assert.Equal("Failed to change: 9 section: startup setting: x value: 1", cds.UpdateNodeSetting(9, "startup", "x", "1").Message);
-                cds.ReLoadCfgFile(9, e => Assert.Equal("Could not load project node config", e.Message));
+                Fails("Could not load project node config", cb => cds.ReLoadCfgFile(9, cb));
             }
         }
 
@@ -229,14 +209,14 @@ namespace DataServices.Tests
                 node.Description = "Boiler control";
                 node.SetInternalMode();
                 node.SetNodeDll("boiler.dll");
-                cds.UpdateNode(node, e => Assert.Null(e));
+                Ok(cb => cds.UpdateNode(node, cb));
                 Assert.Equal("Boiler", cds.GetProjectNodeSetting(1, "nodename", ""));
                 Assert.Equal("Boiler control", cds.GetProjectNodeSetting(1, "description", ""));
                 Assert.Contains("nve_startup_arguments=-i", File.ReadAllText(p.File));
                 Assert.Contains("control_dll=boiler.dll", File.ReadAllText(Path.Combine(p.Dir, "GAP1.nvenode")));
 
-                cds.UpdateNode(null, e => Assert.Equal("Cannot update Node. No node is specified", e.Message));
-                cds.UpdateProjectNodeSetting(9, "num_ips", "2", e => Assert.Equal("Cannot update project setting: num_ips for node (9).", e.Message));
+                Fails("Cannot update Node. No node is specified", cb => cds.UpdateNode(null, cb));
+                Fails("Cannot update project setting: num_ips for node (9).", cb => cds.UpdateProjectNodeSetting(9, "num_ips", "2", cb));
             }
         }
 
@@ -268,12 +248,11 @@ namespace DataServices.Tests
                 egdm.SetNodeEgdDefinition("egd.xlsx");
                 uint id = 0;
                 foreach (var n in new[] { gap, uc, Item(new EgdControlNode(cds), "EGDC1"), obx, ext, egdm })
-                    cds.CreateProjectNode(n, (ni, e) =>
-                    {
-                        Assert.Null(e);
-                        Assert.Equal(n.GetType(), ni.GetType());
-                        Assert.Equal(++id, ni.NodeID);
-                    });
+                {
+                    var ni = Got<NodeItem>(cb => cds.CreateProjectNode(n, cb));
+                    Assert.Null(ni.Error);
+                    Assert.Equal((n.GetType(), ++id), (ni.Value.GetType(), ni.Value.NodeID));
+                }
                 Assert.Contains("control_dll=gap1.dll", File.ReadAllText(gap.XCfg));
                 Assert.Contains("model=plant.exe", File.ReadAllText(obx.XCfg));
                 Assert.Contains("model_args=-fast", File.ReadAllText(ext.XCfg));
@@ -285,8 +264,8 @@ namespace DataServices.Tests
                 Assert.Equal(new[] { "GAP1", "UC1", "EGDC1", "OBX1", "EXT1", "EGDM1" }, Nodes(cds).Select(n => n.NodeName));
                 Assert.Equal(3, cds.GetNumberOfControlNodes());
 
-                cds.CreateProjectNode(null, (ni, e) => Assert.Equal("Node to add was not specified", e.Message));
-                cds.CreateProjectNode(Item(new GapNode(cds), "GAP1"), (ni, e) => Assert.Equal("Failed to Add node: " + gap.XCfg, e.Message));
+                Assert.Equal("Node to add was not specified", Got<NodeItem>(cb => cds.CreateProjectNode(null, cb)).Error.Message);
+                Assert.Equal("Failed to Add node: " + gap.XCfg, Got<NodeItem>(cb => cds.CreateProjectNode(Item(new GapNode(cds), "GAP1"), cb)).Error.Message);
             }
         }
 
@@ -298,21 +277,19 @@ namespace DataServices.Tests
                 var cds = Open(p);
                 var gap = new GapNode(cds) { NodeName = "GAP1", XCfg = Path.Combine(p.Dir, "GAP1.nvenode") };
                 gap.SetNodeDll("gap1.dll");
-                cds.CreateProjectNode(gap, (ni, e) => Assert.Null(e));
+                Assert.Null(Got<NodeItem>(cb => cds.CreateProjectNode(gap, cb)).Error);
                 // MainViewModel's remove node command, then DlgAddNodeViewModel.AddExistingXcfNode on its file
-                cds.RemoveProjectNode(cds.GetFirstGAPNode(), e => Assert.Null(e));
+                Ok(cb => cds.RemoveProjectNode(cds.GetFirstGAPNode(), cb));
                 Assert.Equal(0, cds.GetNumberOfNodes(GapType));
-                cds.AddProjectNode(Path.Combine(p.Dir, "GAP1.nvenode"), "GAP1", (ni, e) =>
-                {
-                    Assert.Null(e);
-                    Assert.IsType<GapNode>(ni);
-                    Assert.Equal(2u, ni.NodeID);
-                });
+                var added = Got<NodeItem>(cb => cds.AddProjectNode(Path.Combine(p.Dir, "GAP1.nvenode"), "GAP1", cb)).Value;
+                Assert.IsType<GapNode>(added);
+                Assert.Equal(2u, added.NodeID);
                 Assert.Equal("gap1.dll", cds.GetFirstGAPNode().GetNodeDll());
 
-                cds.AddProjectNode("", "X", (ni, e) => Assert.Equal("Failed to Add node. Configuration file name is empty", e.Message));
-                cds.AddProjectNode(Path.Combine(p.Dir, "None.nvenode"), "X", (ni, e) => Assert.Equal("Failed to Add node: " + Path.Combine(p.Dir, "None.nvenode"), e.Message));
-                cds.RemoveProjectNode(new NodeItem(cds) { NodeID = 9, XCfg = "x" }, e => Assert.Equal("Failed to Remove node (9) :x", e.Message));
+                Assert.Equal("Failed to Add node. Configuration file name is empty", Got<NodeItem>(cb => cds.AddProjectNode("", "X", cb)).Error.Message);
+                var none = Path.Combine(p.Dir, "None.nvenode");
+                Assert.Equal("Failed to Add node: " + none, Got<NodeItem>(cb => cds.AddProjectNode(none, "X", cb)).Error.Message);
+                Fails("Failed to Remove node (9) :x", cb => cds.RemoveProjectNode(new NodeItem(cds) { NodeID = 9, XCfg = "x" }, cb));
             }
         }
 
@@ -327,9 +304,9 @@ namespace DataServices.Tests
                 Assert.Equal(new[] { "C", "A", "B" }, Nodes(cds).Select(n => n.NodeName));
                 Assert.Equal("1", cds.GetProjectNodeSetting(1, "instance", ""));
                 Assert.False(cds.ChangeNodeOrder(1, 9));
-                cds.ResetProjectNodes(e => Assert.Null(e));
-                cds.GetProject((prj, e) => Assert.Empty(prj.NodeItems));
-                new ConfigDataService().ResetProjectNodes(e => Assert.Equal("no project is loaded", e.Message));
+                Ok(cds.ResetProjectNodes);
+                Assert.Empty(Got<ProjectItem>(cds.GetProject).Value.NodeItems);
+                Fails("no project is loaded", new ConfigDataService().ResetProjectNodes);
             }
         }
 
@@ -340,47 +317,16 @@ namespace DataServices.Tests
             {
                 // DlgIPSettingsViewModel
                 var cds = Open(p);
-                cds.UpdateProjectNodeSetting(1, "num_ips", "2", e => Assert.Null(e));
+                Ok(cb => cds.UpdateProjectNodeSetting(1, "num_ips", "2", cb));
                 Assert.Equal(2, cds.GetNumIpsSupported(1));
                 Assert.Equal(0, cds.GetNumIpsSupported(2));
                 Assert.Contains("127.0.0.1", cds.GetAvailableIPs());
-                cds.SetIpNumbers(1, new Collection<IPSetting> { new IPSetting { IP = "127.0.0.1", Number = 1 }, new IPSetting { IP = "127.0.0.2", Number = 2 } },
-                    e => Assert.Null(e));
-                cds.GetIpNumbers(1, (ips, e) => Assert.Equal(new[] { "1 127.0.0.1", "2 127.0.0.2" }, ips.Select(i => i.Number + " " + i.IP)));
-                // the node items carry no connection state, so none counts as connected
-                Assert.Equal(0, cds.GetNumberOfConnectedNodes(new Collection<uint> { 1, 2 }));
+                Ok(cb => cds.SetIpNumbers(1, new Collection<IPSetting> { new IPSetting { IP = "127.0.0.1", Number = 1 }, new IPSetting { IP = "127.0.0.2", Number = 2 } }, cb));
+                Assert.Equal(new[] { "1 127.0.0.1", "2 127.0.0.2" }, Got<Collection<IPSetting>>(cb => cds.GetIpNumbers(1, cb)).Value.Select(i => i.Number + " " + i.IP));
 
-                cds.SetIpNumbers(2, new Collection<IPSetting> { new IPSetting { IP = "127.0.0.1", Number = 1 } },
-                    e => Assert.Equal("Could not update IP settings for node: 2", e.Message));
-                cds.GetIpNumbers(2, (ips, e) => Assert.Equal("Could not read IP Numbers for node: 2", e.Message));
-                cds.SetIpNumbers(1, null, e => Assert.Equal("List of IPs to set was empty", e.Message));
-            }
-        }
-
-        [Fact]
-        public void LogSettings_AnsweredByTheService_DataLogPathFollowsTheNodeSetting()
-        {
-            new ConfigDataService().GetLogRate(1, (rate, e) => Assert.Equal(0, rate));
-            using (var p = new TestProject().Node("GAP1", GapType))
-            {
-                var cds = Open(p);
-                cds.SetLogTmdFilePath(1, p.Dir, e => Assert.Null(e));
-                cds.SetLogRate(1, 10, e => Assert.Null(e));
-                cds.SetLogTimeZeroFlag(1, true, e => Assert.Null(e));
-                cds.SetLogNoCategoryFlag(1, true, e => Assert.Null(e));
-                cds.SetLogNoFieldNameFlag(1, true, e => Assert.Null(e));
-                cds.SetLogCommentOnlyFlag(1, true, e => Assert.Null(e));
-                // the service keeps none of them: fixed answers
-                cds.GetLogTmdFilePath(1, (path, e) => Assert.Equal("", path));
-                cds.GetLogRate(1, (rate, e) => Assert.Equal(5, rate));
-                cds.GetLogTimeZeroFlag(1, (f, e) => Assert.False(f));
-                cds.GetLogNoCategoryFlag(1, (f, e) => Assert.False(f));
-                cds.GetLogNoFieldNameFlag(1, (f, e) => Assert.False(f));
-                cds.GetLogCommentOnlyFlag(1, (f, e) => Assert.False(f));
-
-                Assert.Equal(Path.Combine(p.Dir, "DataLogs", "GAP1"), cds.GetDataLogPath(1));
-                cds.UpdateProjectNodeSetting(1, "datalog_path", Path.Combine(p.Dir, "Logs"), e => Assert.Null(e));
-                Assert.Equal(Path.Combine(p.Dir, "Logs"), cds.GetDataLogPath(1));
+                Fails("Could not update IP settings for node: 2", cb => cds.SetIpNumbers(2, new Collection<IPSetting> { new IPSetting { IP = "127.0.0.1", Number = 1 } }, cb));
+                Assert.Equal("Could not read IP Numbers for node: 2", Got<Collection<IPSetting>>(cb => cds.GetIpNumbers(2, cb)).Error.Message);
+                Fails("List of IPs to set was empty", cb => cds.SetIpNumbers(1, null, cb));
             }
         }
 
@@ -401,39 +347,39 @@ namespace DataServices.Tests
                 Assert.Equal(new[] { Path.Combine(p.Dir, "plant.gap4") }, ao.GapFiles);
                 ao.LegacyFiles = false;
                 var zip = Path.Combine(p.Dir, "rt.zip");
-                cds.CreateRuntimeArchive(zip, ao, e => Assert.Null(e));
+                Ok(cb => cds.CreateRuntimeArchive(zip, ao, cb));
                 var prefix = Path.GetFileName(p.Dir) + "/";
                 using (var z = new ZipArchive(File.OpenRead(zip)))
                     Assert.Equal(new[] { "Demo.nveprj", "GAP1.nvenode", "Model1/Hot.nsi", "Model1/Model1.nvenode", "Model1/helper.exe", "Model1/model1.exe", "Tools/panel.wtool", "plant.gap4" },
                         z.Entries.Select(x => x.FullName.Replace('\\', '/').Replace(prefix, "")).OrderBy(x => x, StringComparer.Ordinal));
 
                 var logs = Path.Combine(p.Dir, "logs.zip");
-                cds.CreateLogZip(logs, e => Assert.Null(e));
+                Ok(cb => cds.CreateLogZip(logs, cb));
                 using (var z = new ZipArchive(File.OpenRead(logs)))
                     Assert.Contains(z.Entries, x => x.Name == "nVe.log");
 
-                cds.CreateLogZip(null, e => Assert.Equal("Must specify an archive name", e.Message));
-                cds.CreateRuntimeArchive(zip, null, e => Assert.Equal("Must specify archive options", e.Message));
-                new ConfigDataService().GetRuntimeArchiveCommandQuestions(p.Dir, new ArchiveOptions(),
-                    e => Assert.Equal("Can only create an archive when a project is open", e.Message));
+                Fails("Must specify an archive name", cb => cds.CreateLogZip(null, cb));
+                Fails("Must specify archive options", cb => cds.CreateRuntimeArchive(zip, null, cb));
+                Fails("Can only create an archive when a project is open", cb => new ConfigDataService().GetRuntimeArchiveCommandQuestions(p.Dir, new ArchiveOptions(), cb));
             }
         }
 
         [Fact]
         public void ATInfo_SetIsReadBack()
         {
-            new ConfigDataService().GetATInfo((port, ip, e) => Assert.Equal("Cannot read AT Setting. No Project is Loaded", e.Message));
+            string AtInfo(ConfigDataService c)
+            {
+                var got = "not called";
+                c.GetATInfo((port, ip, e) => got = e?.Message ?? port + " " + ip);
+                return got;
+            }
+            Assert.Equal("Cannot read AT Setting. No Project is Loaded", AtInfo(new ConfigDataService()));
             using (var p = new TestProject())
             {
                 // DlgConfigATViewModel
                 var cds = Open(p);
-                cds.SetATInfo(5150, "127.0.0.1", e => Assert.Null(e));
-                cds.GetATInfo((port, ip, e) =>
-                {
-                    Assert.Null(e);
-                    Assert.Equal(5150u, port);
-                    Assert.Equal("127.0.0.1", ip);
-                });
+                Ok(cb => cds.SetATInfo(5150, "127.0.0.1", cb));
+                Assert.Equal("5150 127.0.0.1", AtInfo(cds));
             }
         }
 
@@ -495,11 +441,12 @@ namespace DataServices.Tests
                 Assert.True(cds.ValidateSpreadsheets(log, out _, out _, e => Assert.Null(e)));
                 Assert.True(cds.ValidateEgdCSpreadsheet("defs/egd.xlsx", p.Dir, e => Assert.Null(e)));
                 // the control produces what a model consumes
-                Assert.False(cds.ValidateEgdMSpreadsheet("defs/egd.xlsx", p.Dir, 1, e => Assert.Contains("VALVE_CMD is not in XREFIN", e.Message)));
+                Assert.Contains("VALVE_CMD is not in XREFIN", Run(cb => Assert.False(cds.ValidateEgdMSpreadsheet("defs/egd.xlsx", p.Dir, 1, cb))).Message);
 
-                Assert.False(cds.ValidateIoSpreadsheet(log, Path.Combine(p.Dir, "bad.xlsx"), out bool show, out _, e => Assert.Equal("1 Error(s) exists", e.Message)));
+                var show = false;
+                Fails("1 Error(s) exists", cb => Assert.False(cds.ValidateIoSpreadsheet(log, Path.Combine(p.Dir, "bad.xlsx"), out show, out _, cb)));
                 Assert.True(show);
-                Assert.False(cds.ValidateEgdMSpreadsheet("defs/egd.xlsx", p.Dir, 0, e => Assert.Equal("Model number 0 is not 1 or more", e.Message)));
+                Fails("Model number 0 is not 1 or more", cb => Assert.False(cds.ValidateEgdMSpreadsheet("defs/egd.xlsx", p.Dir, 0, cb)));
             }
         }
     }

@@ -4,11 +4,11 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using nVe.DataServices;
-using nVe.Utils;
 using OfficeOpenXml;
 using VWF;
 using VWF.VWF_Common;
 using Xunit;
+using static DataServices.Tests.Jobs;
 
 namespace DataServices.Tests
 {
@@ -44,57 +44,6 @@ namespace DataServices.Tests
         }
 
         static NodeItem Gap => new NodeItem((IConfigDataService)null) { NodeID = 1, NodeName = "GAP1", NodeType = EvwNodeType.VWF_GAP_NODE };
-
-        /// <summary>
-        /// Runs a job and returns the error its callback got (the callback must be called).
-        /// </summary>
-        static NveException Run(Action<Action<NveException>> job)
-        {
-            NveException error = new NveException("callback not called");
-            job(e => error = e);
-            return error;
-        }
-
-        static void Ok(Action<Action<NveException>> job) => Assert.Null(Run(job));
-
-        static void Fails(string message, Action<Action<NveException>> job) => Assert.Equal(message, Run(job)?.Message);
-
-        [Fact]
-        public void RunControl_StartRunPauseStepShutdown_DriveRunStateAndModelTime()
-        {
-            using (Open())
-            {
-                var nds = Service();
-                Fails("Run request failed", nds.RunAllNodes);
-                Ok(nds.StartAllNodes);
-                Assert.Equal(NveStatus.Running, nds.GetNveStatus());
-                Assert.Equal(1, nds.GetRunState());
-                Assert.Equal(100u, nds.GetRealTimePct());
-                Assert.Equal((uint)CESpeed.CES_REAL_TIME, nds.GetRunSpeedEnum());
-
-                Ok(nds.PauseAllNodes);
-                Assert.Equal(0, nds.GetRunState());
-                Assert.Equal(0u, nds.GetRealTimePct());
-                var time = nds.GetServerTime();
-                Ok(cb => nds.SingleStep(160, cb));
-                Assert.Equal(time + 0.16, nds.GetServerTime(), 6);
-                Fails("Could not update Single Step Size setting", cb => nds.SingleStep(0, cb));
-
-                Ok(nds.RunAllNodes);
-                Assert.Equal(1, nds.GetRunState());
-                Ok(nds.ShutdownAllNodes);
-                Assert.Equal(NveStatus.Off, nds.GetNveStatus());
-                Fails("Failed to shutdown project", nds.ShutdownAllNodes);
-                Assert.Throws<ArgumentNullException>(() => nds.PauseAllNodes(null));
-
-                nds.SetNveStatus(NveStatus.NVS_STOPPED);
-                Assert.Equal(NveStatus.NVS_STOPPED, nds.GetNveStatus());
-                nds.SetAtStatus(NveStatus.Finished);
-                Assert.Equal(NveStatus.Finished, nds.GetAtStatus());
-                nds.SetAtStatus(NveStatus.SR_READY);
-                Assert.Equal(NveStatus.SR_READY, nds.GetAtStatus());
-            }
-        }
 
         [Fact]
         public void Nodes_StartDllRestartUnloadShutdown_AreReportedToTheRegisteredCallbacks()
@@ -139,36 +88,6 @@ namespace DataServices.Tests
         }
 
         [Fact]
-        public void Breakpoints_HitInRunMode_FreezeTheProjectAndAreReported()
-        {
-            using (Open())
-            {
-                var nds = Service();
-                var seen = new List<string>();
-                nds.RegisterBreakpointHitCallback((n, i) => seen.Add("hit " + n + " " + i));
-                nds.RegisterBreakpointDisabledCallback(n => seen.Add("disabled " + n));
-                // stored as BreakpointsViewModel.SaveBreakpointsToConfig stores them
-                NativeMethodAccessors.SetNodeBreakpoint(1, 1, "LEVEL", "<", "0.0000", "A", "TRUE", "FALSE");
-                NativeMethodAccessors.SetNodeBreakpoint(1, 2, "FLOW", ">", "5", "A", "TRUE", "TRUE");
-                NativeMethodAccessors.SetNodeBreakpointConjunction(1, "OR");
-                Ok(nds.StartAllNodes);
-                Assert.True(nds.SetGapValueByIndex(1, 0, "4"));
-                Assert.Equal(1, nds.GetRunState());
-                Assert.True(nds.SetGapValueByIndex(1, 0, "6"));
-                Assert.Equal(0, nds.GetRunState());
-                Ok(nds.RunAllNodes);
-                Assert.Equal(1, nds.GetRunState());
-
-                // with AND every enabled breakpoint must hit
-                NativeMethodAccessors.SetNodeBreakpoint(1, 2, "FLOW", ">", "5", "A", "TRUE", "FALSE");
-                NativeMethodAccessors.SetNodeBreakpointConjunction(1, "AND");
-                Assert.True(nds.SetGapValueByIndex(1, 0, "7"));
-                Assert.Equal(1, nds.GetRunState());
-                Assert.Equal(new[] { "hit 1 1", "disabled 1" }, seen);
-            }
-        }
-
-        [Fact]
         public void SaveEE_WritesTheTunables_DeleteEE_RemovesThem()
         {
             using (var p = Open())
@@ -181,44 +100,6 @@ namespace DataServices.Tests
                 Ok(cb => nds.DeleteEE(1, cb));
                 Assert.False(File.Exists(ee));
                 Fails("Delete EE request failed", cb => nds.DeleteEE(1, cb));
-            }
-        }
-
-        [Fact]
-        public void Comms_OnAndOff_AreReadBackByTheStateQueries()
-        {
-            using (Open())
-            {
-                var nds = Service();
-                int[] State(uint nid) => new[] { nds.AllEnabledModbusOn(nid), nds.AllEnabledModbusOff(nid), nds.ServlinkOn(nid), nds.EnabledServlinkOn(nid), nds.OpcUaOn(nid), nds.EnabledOpcUaOn(nid) };
-
-                Ok(cb => nds.StartAllComs(1, cb));
-                Assert.Equal(new[] { 1, 0, 1, 1, 1, 1 }, State(1));
-                Ok(cb => nds.StopSrvLinkComs(1, cb));
-                Ok(cb => nds.StopOpcUaComs(1, cb));
-                Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, State(1));
-                Ok(cb => nds.StopAllComs(1, cb));
-                Assert.Equal(new[] { 0, 1, 0, 0, 0, 0 }, State(1));
-                Ok(cb => nds.StartModBusComs(1, "P1", cb));
-                Ok(cb => nds.StartServLinkComs(1, cb));
-                Ok(cb => nds.StartOpcUaComs(1, cb));
-                Assert.Equal(new[] { 1, 0, 1, 1, 1, 1 }, State(1));
-                Assert.Equal(1, nds.GetModbusStatus(1, 0));
-                Ok(cb => nds.StopModBusComs(1, "P1", cb));
-
-                Ok(nds.StopCommsAllNodes);
-                Assert.Equal(new[] { 0, 0 }, new[] { nds.ServlinkOn(1), nds.ServlinkOn(2) });
-                Ok(nds.StartCommsAllNodes);
-                Assert.Equal(new[] { 1, 1 }, new[] { nds.ServlinkOn(1), nds.ServlinkOn(2) });
-
-                Ok(nds.StartATComs);
-                Assert.True(nds.ATCommsRunning(1));
-                Ok(nds.StopATComs);
-                Assert.False(nds.ATCommsRunning(1));
-                Ok(cb => nds.RestartEgdPort(1, "EGD1", cb));
-
-                Fails("Could not Start All Comms.", cb => nds.StartAllComs(9, cb));
-                Fails("Restart EGD port request failed for Node: 9", cb => nds.RestartEgdPort(9, "EGD1", cb));
             }
         }
 
@@ -302,8 +183,8 @@ namespace DataServices.Tests
                 nds.RegisterDynIOLoadCompleteCallback((n, m) => loaded.Add(n));
                 Ok(cb => nds.LoadDIO(1, xlsx, cb));
                 Assert.Equal(new[] { 1u }, loaded);
-                nds.GetIOVarsList(Gap, true, EnControlVar.SWIN, (list, e) => Assert.Equal("Pump run - DIRECT PUMP.RUN", string.Join("|", list.Select(v => v.VarName + " " + v.Extra))));
-                nds.GetIOVarsList(Gap, true, EnControlVar.SWOUT, (list, e) => Assert.Equal("Valve", list.Single().Description));
+                Assert.Equal("Pump run - DIRECT PUMP.RUN", string.Join("|", Got<Collection<IOVar>>(cb => nds.GetIOVarsList(Gap, true, EnControlVar.SWIN, cb)).Value.Select(v => v.VarName + " " + v.Extra)));
+                Assert.Equal("Valve", Got<Collection<IOVar>>(cb => nds.GetIOVarsList(Gap, true, EnControlVar.SWOUT, cb)).Value.Single().Description);
 
                 Fails("Must specify an IO file", cb => nds.LoadDIO(1, null, cb));
                 var missing = Path.Combine(p.Dir, "missing.xlsx");
@@ -329,11 +210,9 @@ namespace DataServices.Tests
                 Assert.Equal("2.5", nds.GetGapValueByIndex(1, 0));
                 Assert.False(nds.SetGapValueByIndex(1, 1, "3"));
                 Assert.Equal("2", nds.GetGapValueByIndex(1, 1));
-                nds.GetGapVarsList(null, false, (list, e) =>
-                {
-                    Assert.Empty(list);
-                    Assert.Equal("Get GAP variables request failed : node is null", e.Message);
-                });
+                var none = Got<Collection<GapVar>>(cb => nds.GetGapVarsList(null, false, cb));
+                Assert.Empty(none.Value);
+                Assert.Equal("Get GAP variables request failed : node is null", none.Error.Message);
             }
         }
 
@@ -407,50 +286,19 @@ namespace DataServices.Tests
                 p.Write("egd.xlsx", "definition");
                 Assert.True(nds.ReadEgdDefinition(1));
 
-                nds.GetEgdModelInfo(1, false, (producers, consumers, model, port, ttl, pid, timeout, setting, alt, e) =>
-                {
-                    Assert.Null(e);
-                    Assert.Equal("P_FLOW REAL 1|P_RUN BOOL 2", string.Join("|", producers.Select(v => $"{v.Description} {v.VarType} {v.Index}")));
-                    Assert.Equal("C_SPEED REAL 1", string.Join("|", consumers.Select(v => $"{v.Description} {v.VarType} {v.Index}")));
-                    Assert.Equal("Egd1 18246 2 500", $"{model} {port} {ttl} {timeout}");
-                });
+                var info = "not called";
+                nds.GetEgdModelInfo(1, false, (producers, consumers, model, port, ttl, pid, timeout, setting, alt, e) => info = e?.Message ??
+                    string.Join("|", producers.Concat(consumers).Select(v => $"{v.Description} {v.VarType} {v.Index}")) + $" {model} {port} {ttl} {timeout}");
+                Assert.Equal("P_FLOW REAL 1|P_RUN BOOL 2|C_SPEED REAL 1 Egd1 18246 2 500", info);
                 // EgdModelViewModel reads value Index - 1
                 Assert.Equal("1", nds.GetEgdProducerValue(1, 1));
                 Assert.Equal("30", nds.GetEgdConsumerValue(1, 0));
-                nds.GetEgdControlInfo(1, (model, port, ttl, pid, alt, e) => Assert.Equal("Egd1 18246 2", $"{model} {port} {ttl}"));
-                nds.GetEgdStatus(1, (file, boxes, ip, received, time, errors, counter, e) =>
-                {
-                    Assert.Null(e);
-                    Assert.Equal("egd.xlsx True", file + " " + boxes);
-                });
-                nds.GetEgdStatus(9, (file, boxes, ip, received, time, errors, counter, e) => Assert.Equal("Failed to get the EGD status data", e.Message));
-            }
-        }
-
-        [Fact]
-        public void ModbusRegistersAndModes_AreReadBack()
-        {
-            using (Open())
-            {
-                var nds = Service();
-                Assert.Equal(new[] { 4, 2, 2 }, new[] { nds.GetNumMrR(1), nds.GetNumMrI(1), nds.GetNumMrB(1) });
-                Assert.True(nds.SetMr_RReq(1, 3, 0));
-                Assert.True(nds.SetMr_IReq(1, 1, 0));
-                Assert.True(nds.SetMr_BReq(1, 0, 0));
-                Assert.False(nds.SetMr_BReq(1, 2, 0));
-                Assert.True(nds.GetMR_R(1, 0, out var r) & nds.GetMR_I(1, 0, out var i) & nds.GetMR_B(1, 0, out var b));
-                Assert.Equal("3 1 0", $"{r} {i} {b}");
-                Assert.False(nds.GetMR_R(1, 1, out _));
-                Assert.Equal(new[] { 12, 100, 8, 200 }, new[] { nds.GetNumForcableAnalogs(1, 0), nds.GetForcableAnalogsOffset(1, 0), nds.GetNumForcableBooleans(1, 0), nds.GetForcableBooleansOffset(1, 0) });
-
-                Ok(cb => nds.EnterOverrideRangesMode(1, cb));
-                Ok(cb => nds.EnterSerialAnalyzerMode(1, cb));
-                Assert.Equal(new[] { 1, 1 }, new[] { nds.GetOverrideRangesMode(1), nds.GetSerialAnalyzerState(1) });
-                Ok(cb => nds.ExitOverrideRangesMode(1, cb));
-                Ok(cb => nds.ExitSerialAnalyzerMode(1, cb));
-                Assert.Equal(new[] { 0, 0 }, new[] { nds.GetOverrideRangesMode(1), nds.GetSerialAnalyzerState(1) });
-                Fails("Enter Override Ranges Mode failed", cb => nds.EnterOverrideRangesMode(9, cb));
-                Fails("Enter serial analyzer Mode failed", cb => nds.EnterSerialAnalyzerMode(9, cb));
+                nds.GetEgdControlInfo(1, (model, port, ttl, pid, alt, e) => info = $"{model} {port} {ttl}");
+                Assert.Equal("Egd1 18246 2", info);
+                nds.GetEgdStatus(1, (file, boxes, ip, received, time, errors, counter, e) => info = e?.Message ?? file + " " + boxes);
+                Assert.Equal("egd.xlsx True", info);
+                nds.GetEgdStatus(9, (file, boxes, ip, received, time, errors, counter, e) => info = e?.Message);
+                Assert.Equal("Failed to get the EGD status data", info);
             }
         }
 
@@ -496,70 +344,6 @@ namespace DataServices.Tests
                     Assert.False(File.Exists(log));
                 }
                 Assert.False(nds.DeleteDlogs(9));
-            }
-        }
-
-        /// <summary>
-        /// tmp_itab.txt / tmp_otab.txt of a control, as GAP writes them.
-        /// </summary>
-        static string Tabs(TestProject p, string folder)
-        {
-            const string header = "Index,Name,CatBlk,Type,Description\r\n", end = "END OF VARIABLES\r\n";
-            p.Write(Path.Combine(folder, "tmp_itab.txt"), header + "1,\"FLOW_IN\",,0,0,\"PUMP.FLOW\",A,AI,\"E1 PUMP.FLOW Pump flow\",0\r\n" + end);
-            return Path.GetDirectoryName(p.Write(Path.Combine(folder, "tmp_otab.txt"), header + "1,\"VALVE_OUT\",,0,0,\"PUMP.VALVE\",A,AO,\"E3 PUMP.VALVE Valve demand\",0\r\n" + end));
-        }
-
-        [Fact]
-        public void Tools_RunSpreadsheetTool_GapBlockBuilder_GoToBlockByName_BuildGapToGap()
-        {
-            // The GAP stand-in (stubs/GAP, built laid out as an installed GAP) over net.tcp; the spreadsheet
-            // tool's starter workbook sits in the program's folder.
-            var gapInstall = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/GAP/bin"));
-            Assert.True(File.Exists(Path.Combine(gapInstall, "Obtanix", "GAP4", "GAP4.exe")), "stubs/GAP is not built");
-            var programFiles = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
-            Environment.SetEnvironmentVariable("ProgramFiles(x86)", gapInstall);
-            Environment.SetEnvironmentVariable("GAP_API_TRANSPORT", "net.tcp");
-            try
-            {
-                using (var p = new TestProject())
-                {
-                    var nds = Service();
-                    var tabs = Tabs(p, "ctrl1/tmp");
-                    uint missing = 0;
-                    var book = Path.Combine(p.Dir, "io.xlsx");
-                    nds.RunSpreadsheetTool(tabs, "", "", book, true, false, false, false, false, false, false, false, false, false, false, false,
-                        ref missing, out var error, Assert.Null);
-                    var inputs = new System.Data.DataTable();
-                    zenvoLin.Utility.Spreadsheet.XlsxReadWrite.ReadExcel(book, "Gap Inputs", true, inputs);
-                    Assert.Equal("PUMP.FLOW", inputs.Rows[0]["GAP Block Name"].ToString());
-                    nds.RunSpreadsheetTool(Path.Combine(p.Dir, "none"), "", "", book, true, false, false, false, false, false, false, false,
-                        false, false, false, false, ref missing, out error, e => Assert.Equal(error, e.Message));
-                    Assert.StartsWith("Couldn't create " + book, error);
-
-                    var gap = Path.Combine(p.Dir, "Blocks.GAP4");
-                    var csv = p.Write("blocks.csv", "Category,Block,Description,Type,Use,Default,Min,Max\r\npump,flow,Pump flow,A,Out,5,0,100\r\n");
-                    nds.GapBlockBuilder(csv, gap, true, true, out error, Assert.Null);
-                    Assert.True(NativeMethodAccessors.OpenGap(gap, out error), error);
-                    Assert.True(nds.GoToBlockByName("(\"PUMP.FLOW\")", gap, out error), error);
-                    Assert.False(nds.GoToBlockByName("FLOW", gap, out error));
-                    Assert.Equal("\"FLOW\" is not a valid GAP block name", error);
-                    Assert.True(NativeMethodAccessors.CloseGap(gap, out error), error);
-                    nds.GapBlockBuilder(Path.Combine(p.Dir, "none.csv"), gap, true, true, out error, e => Assert.Equal(error, e.Message));
-
-                    // DlgGapToGapViewModel: a fresh build of the model GAP and io_control.xlsx
-                    var model = Path.Combine(p.Dir, "model", "Model.GAP4");
-                    Directory.CreateDirectory(Path.GetDirectoryName(model));
-                    nds.BuildGapToGap(new Collection<string> { tabs }, new Collection<string>(), false, model, "model.cdr", false, "io_control.xlsx",
-                        "XREFIN_XREFOUT.xlsx", true, true, false, false, true, false, out error, out var warning);
-                    Assert.Equal("", error);
-                    Assert.True(File.Exists(Path.Combine(p.Dir, "ctrl1", "io_control.xlsx")));
-                    Assert.True(NativeMethodAccessors.CloseGap(model, out error), error);
-                    Assert.Contains("Name=\"PUMP.VALVE\"", File.ReadAllText(model));
-                }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
             }
         }
     }

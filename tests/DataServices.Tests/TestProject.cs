@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
+using nVe.Utils;
 using VWF;
 using VWF.VWF_Common;
 using Xunit;
@@ -74,6 +75,36 @@ namespace DataServices.Tests
             NativeMethodAccessors.CloseProject(string.Empty);
             NativeMethodAccessors.SetNveStatus(NveStatus.Closed);
             Directory.Delete(Dir, true);
+        }
+    }
+
+    /// <summary>
+    /// Runs data service jobs; what they return says when a job did not call its callback.
+    /// </summary>
+    public static class Jobs
+    {
+        /// <summary>
+        /// Runs a job and returns the error its callback got.
+        /// </summary>
+        public static NveException Run(Action<Action<NveException>> job)
+        {
+            NveException error = new NveException("callback not called");
+            job(e => error = e);
+            return error;
+        }
+
+        public static void Ok(Action<Action<NveException>> job) => Assert.Null(Run(job));
+
+        public static void Fails(string message, Action<Action<NveException>> job) => Assert.Equal(message, Run(job)?.Message);
+
+        /// <summary>
+        /// Runs a job and returns the value and the error its callback got.
+        /// </summary>
+        public static (T Value, NveException Error) Got<T>(Action<Action<T, NveException>> job)
+        {
+            var got = (default(T), new NveException("callback not called"));
+            job((v, e) => got = (v, e));
+            return got;
         }
     }
 }

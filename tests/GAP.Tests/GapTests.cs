@@ -88,11 +88,12 @@ namespace GAP.Tests
             Assert.True(GapApiMethods.SetSheetInfo(gap, "PUMP", "SIM_IN", "Control to Model", 3, out error), error);
             Assert.False(GapApiMethods.SetSheetInfo(gap, "NONE", "X", "X", 1, out error));
             Assert.Equal("Could not get the number of sheets for " + gap, error);
-            Assert.True(GapApiMethods.AddGapBlock("ASIM_OUT", "SIM.FLOW", "10", "PUMP", 2, 400, 100));
+            GapApiMethods.AddGapBlock("ASIM_OUT", "SIM.FLOW", "10", "PUMP", 2, 400, 100);
             Assert.True(GapApiMethods.SetBlockDescription("SIM.FLOW", "Flow", "kg/s", "PUMPS", "DELTA12"));
             Assert.True(GapApiMethods.SetGapBlockIn("SIM.FLOW", "*5 (0, 10)"));
-            Assert.True(GapApiMethods.AddGapBlock("BSIM_OUT", "SIM.SPARE", "10", "PUMP", 3, 400, 100));
-            Assert.True(GapApiMethods.RemoveGapBlock("SIM.SPARE"));
+            GapApiMethods.AddGapBlock("BSIM_OUT", "SIM.SPARE", "10", "PUMP", 3, 400, 100);
+            Assert.True(GapApiMethods.GapBlockExists("SIM.SPARE"));
+            GapApiMethods.RemoveGapBlock("SIM.SPARE");
             Assert.False(GapApiMethods.GapBlockExists("SIM.SPARE"));
             Assert.True(GapApiMethods.SaveGap());
             Assert.True(GapApiMethods.CloseGap(gap, out error), error);

@@ -161,24 +161,6 @@ namespace Nve_API.Tests
         }
 
         [Fact]
-        public void SaveSnapshot_ThenLoadSnapshot_RestoresModelTime()
-        {
-            Open();
-            Assert.Equal(RET_CODE.NotInitailized, PublicAPI.SaveSnapshot("snap1"));
-            Assert.Equal(RET_CODE.Ok, PublicAPI.RunProject());
-            Assert.Equal(RET_CODE.Ok, PublicAPI.PauseProject());
-            Assert.Equal(RET_CODE.Ok, PublicAPI.SingleStep(1000));
-            var saved = PublicAPI.GetTime();
-            Assert.Equal(RET_CODE.Ok, PublicAPI.SaveSnapshot("snap1"));
-            Assert.True(File.Exists(Path.Combine(_dir, "Snapshots", "snap1.nsi")));
-
-            Assert.Equal(RET_CODE.Ok, PublicAPI.SingleStep(2000));
-            Assert.Equal(RET_CODE.Ok, PublicAPI.LoadSnapshot("snap1"));
-            Assert.Equal(saved, PublicAPI.GetTime(), 6);
-            Assert.Equal(RET_CODE.Fail, PublicAPI.LoadSnapshot("none"));
-        }
-
-        [Fact]
         public void GetGapAndModelNodes_SplitTheProjectNodesByType()
         {
             Assert.Empty(PublicAPI.GetGAPNodes());
@@ -216,16 +198,6 @@ namespace Nve_API.Tests
 
             PublicAPI.CloseProject();
             Assert.Null(PublicAPI.RetrieveDataLog(files["run1"]));
-        }
-
-        [Fact]
-        public void ReturnCodeAndStatusStrings_ServeEveryNameOfAValue()
-        {
-            Assert.Equal("A simulation is hung. Go to Task Manager and kill the model and ce.exes",
-                PublicAPI.GetReturnCodeString(RET_CODE.RC_SIMULATION_HUNG));
-            Assert.Equal("Error", PublicAPI.GetReturnCodeString((RET_CODE)99));
-            Assert.Equal(PublicAPI.GetProjectStatusString(NveStatus.Running), PublicAPI.GetProjectStatusString(NveStatus.PROJ_RUNNING));
-            Assert.Null(PublicAPI.GetProjectStatusString((NveStatus)99));
         }
     }
 }

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace zenvoLin.Utility.Tests
 {
-    public class GapApiTests
+    public class GapFileNameTests
     {
         [Theory]
         [InlineData("Plant.GAP4", true, false)]
