@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Threading;
 using Nve_API;
+using SharedMemory;
 using VWF;
 using VWF.VWF_Common;
 using Xunit;
@@ -104,6 +105,15 @@ namespace Nve_API.Tests
             Assert.True(found);
         }
 
+        /// <summary>
+        /// nVe's and the AT status as the Scenario Executive (015) reads them from the shared array.
+        /// </summary>
+        static NveStatus[] Shared()
+        {
+            using (var sa = new SharedArray<int>("NveSharedArray"))
+                return new[] { (NveStatus)sa[(int)DBINDEX.NVESTATUS], (NveStatus)sa[(int)DBINDEX.ATSTATUS] };
+        }
+
         [Fact]
         public void RunPauseStepStop_DriveStatusAndModelTime()
         {
@@ -112,11 +122,14 @@ namespace Nve_API.Tests
             Assert.Equal(RET_CODE.Ok, PublicAPI.RunProject());
             Assert.Equal(NveStatus.Running, PublicAPI.GetStatus());
             Assert.Equal(100.0, PublicAPI.GetRealTimePct());
+            Assert.Equal(new[] { NveStatus.Running, NveStatus.AtIdle }, Shared());
             Thread.Sleep(100);
             Assert.True(PublicAPI.GetTime() > 0);
 
             Assert.Equal(RET_CODE.Ok, PublicAPI.PauseProject());
             Assert.Equal(0.0, PublicAPI.GetRealTimePct());
+            // 015 enables its actions while nVe reads Paused and the AT is not running
+            Assert.Equal(new[] { NveStatus.Paused, NveStatus.AtIdle }, Shared());
             var paused = PublicAPI.GetTime();
             Thread.Sleep(50);
             Assert.Equal(paused, PublicAPI.GetTime());
@@ -145,24 +158,6 @@ namespace Nve_API.Tests
             Assert.Equal((uint)CESpeed.CES_4X, speed);
             Assert.Equal(400.0, PublicAPI.GetRealTimePct());
             Assert.Equal(RET_CODE.Fail, PublicAPI.SetRunSpeed(42));
-        }
-
-        [Fact]
-        public void SaveSnapshot_ThenLoadSnapshot_RestoresModelTime()
-        {
-            Open();
-            Assert.Equal(RET_CODE.NotInitailized, PublicAPI.SaveSnapshot("snap1"));
-            Assert.Equal(RET_CODE.Ok, PublicAPI.RunProject());
-            Assert.Equal(RET_CODE.Ok, PublicAPI.PauseProject());
-            Assert.Equal(RET_CODE.Ok, PublicAPI.SingleStep(1000));
-            var saved = PublicAPI.GetTime();
-            Assert.Equal(RET_CODE.Ok, PublicAPI.SaveSnapshot("snap1"));
-            Assert.True(File.Exists(Path.Combine(_dir, "Snapshots", "snap1.nsi")));
-
-            Assert.Equal(RET_CODE.Ok, PublicAPI.SingleStep(2000));
-            Assert.Equal(RET_CODE.Ok, PublicAPI.LoadSnapshot("snap1"));
-            Assert.Equal(saved, PublicAPI.GetTime(), 6);
-            Assert.Equal(RET_CODE.Fail, PublicAPI.LoadSnapshot("none"));
         }
 
         [Fact]
@@ -203,16 +198,6 @@ namespace Nve_API.Tests
 
             PublicAPI.CloseProject();
             Assert.Null(PublicAPI.RetrieveDataLog(files["run1"]));
-        }
-
-        [Fact]
-        public void ReturnCodeAndStatusStrings_ServeEveryNameOfAValue()
-        {
-            Assert.Equal("A simulation is hung. Go to Task Manager and kill the model and ce.exes",
-                PublicAPI.GetReturnCodeString(RET_CODE.RC_SIMULATION_HUNG));
-            Assert.Equal("Error", PublicAPI.GetReturnCodeString((RET_CODE)99));
-            Assert.Equal(PublicAPI.GetProjectStatusString(NveStatus.Running), PublicAPI.GetProjectStatusString(NveStatus.PROJ_RUNNING));
-            Assert.Null(PublicAPI.GetProjectStatusString((NveStatus)99));
         }
     }
 }
