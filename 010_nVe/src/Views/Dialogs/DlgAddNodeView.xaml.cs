@@ -16,6 +16,10 @@ namespace nVe.Views.Dialogs
             windowsChrome.MaximizeButton.Visibility = Visibility.Collapsed;
             windowsChrome.RestoreButton.Visibility = Visibility.Collapsed;
             windowsChrome.MinimizeButton.Visibility = Visibility.Collapsed;
+            // The shared view model builds its input panel (ControlView) anew on each Init. Dropping
+            // the DataContext on close keeps this closed window from taking the next panel, so the
+            // next dialog can host it.
+            Closed += (s, e) => DataContext = null;
             // The size follows the main view's zoom. For example, 400 wide at a scale of 1.25
             // becomes 500.
             var MainViewModel = nVe.ViewModel.ViewModelLocator.Main;
