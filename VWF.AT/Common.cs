@@ -19,9 +19,17 @@ namespace VWF.AT
         public StringList(IEnumerable<string> items) : base(items) { }
     }
 
-    public class StringPair : Tuple<string, string>
+    /// <summary>
+    /// A name and its value: a CALL or SUBROUTINE parameter, a TABLE point. The step editor's grids
+    /// edit both in place.
+    /// </summary>
+    public class StringPair
     {
-        public StringPair(string item1, string item2) : base(item1, item2) { }
+        public StringPair(string item1, string item2) { Item1 = item1; Item2 = item2; }
+
+        public string Item1 { get; set; }
+
+        public string Item2 { get; set; }
     }
 
     public class StringPairList : List<StringPair> { }

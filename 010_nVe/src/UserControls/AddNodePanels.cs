@@ -18,7 +18,7 @@ namespace nVe.UserControls
             Content = _rows;
         }
 
-        protected void Text(string label, string path, string command = null)
+        protected TextBox Text(string label, string path, string command = null)
         {
             _rows.Children.Add(new TextBlock { Text = label, Margin = new Thickness(2) });
             var box = new TextBox { Margin = new Thickness(2) };
@@ -26,7 +26,7 @@ namespace nVe.UserControls
             if (command == null)
             {
                 _rows.Children.Add(box);
-                return;
+                return box;
             }
             var row = new DockPanel();
             var button = new System.Windows.Controls.Button { Content = "...", Margin = new Thickness(2), MinWidth = 30 };
@@ -35,6 +35,16 @@ namespace nVe.UserControls
             row.Children.Add(button);
             row.Children.Add(box);
             _rows.Children.Add(row);
+            return box;
+        }
+
+        /// <summary>
+        /// A GAP variable's box in the step editor: its context menu is the application's
+        /// GoToGapMenu, whose Go To GAP opens the name in the box.
+        /// </summary>
+        protected void Variable(string label, string path, string command)
+        {
+            Text(label, path, command).ContextMenu = Application.Current.Resources["GoToGapMenu"] as ContextMenu;
         }
 
         protected void Check(string label, string path, string command = null)

@@ -18,7 +18,7 @@ namespace nVe.UserControls.AT
             _rows.Children.Add(title);
             for (int i = 1; i <= 6; i++)
             {
-                Text("V" + i, "MathVar" + i, "SelectV" + i + "Command");
+                Variable("V" + i, "MathVar" + i, "SelectV" + i + "Command");
             }
             Check("Use Calculation", "UseMath");
             Text("Calculation", "MathCalculation");

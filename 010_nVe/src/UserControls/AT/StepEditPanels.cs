@@ -25,10 +25,15 @@ namespace nVe.UserControls.AT
             _rows.Children.Add(combo);
         }
 
-        protected void Grid(string label, string items)
+        /// <summary>
+        /// A grid of name/value pairs (StringPair), both columns editable.
+        /// </summary>
+        protected void Grid(string label, string items, string first, string second)
         {
             _rows.Children.Add(new TextBlock { Text = label, Margin = new Thickness(2) });
-            var grid = new DataGrid { Margin = new Thickness(2), MaxHeight = 200 };
+            var grid = new DataGrid { Margin = new Thickness(2), MaxHeight = 200, AutoGenerateColumns = false };
+            grid.Columns.Add(new DataGridTextColumn { Header = first, Binding = new Binding("Item1") });
+            grid.Columns.Add(new DataGridTextColumn { Header = second, Binding = new Binding("Item2") });
             grid.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(items));
             _rows.Children.Add(grid);
         }
@@ -61,7 +66,7 @@ namespace nVe.UserControls.AT
         public CallEdit() : base("CALL: runs a subscript")
         {
             Choice("Subscript", "SubScripts", "SelectedSubScript");
-            Grid("Parameters", "Parameters");
+            Grid("Parameters", "Parameters", "Name", "Value");
             Action("Add Parameter", "AddParameter");
             Action("Remove Parameter", "RemoveParameter");
             Choice("On Error", "ErrorActions", "SelectedErrorAction");
@@ -84,7 +89,7 @@ namespace nVe.UserControls.AT
         public CheckTimeEdit() : base("CHECKTIME: checks the model time")
         {
             Text("Local Variable", "SelectedLocalVariable");
-            Text("Variable", "Var0", "SelectV0Command");
+            Variable("Variable", "Var0", "SelectV0Command");
             Text("Value", "Val0");
             Text("Value Tolerance", "ValueTol");
             Text("Delta T", "DeltaT");
@@ -98,7 +103,7 @@ namespace nVe.UserControls.AT
         public ClearSwitchEdit() : base("CLEARSWITCH: clears switch overrides")
         {
             Choice("Operation", "ClearOperations", "SelectedClearOperation");
-            Text("Switch", "Var0", "SelectV0Command");
+            Variable("Switch", "Var0", "SelectV0Command");
         }
     }
 
@@ -183,7 +188,7 @@ namespace nVe.UserControls.AT
         public LogEdit() : base("LOG: data logging")
         {
             Choice("Operation", "LogOperations", "SelectedLogOperation");
-            Text("Variable", "Var0", "SelectV0Command");
+            Variable("Variable", "Var0", "SelectV0Command");
         }
     }
 
@@ -240,7 +245,7 @@ namespace nVe.UserControls.AT
     {
         public SetVarEdit() : base("SETVAR: sets a variable")
         {
-            Text("Variable", "Var0", "SelectV0Command");
+            Variable("Variable", "Var0", "SelectV0Command");
             Choice("Override", "OverrideTypes", "SelectedOverrideType");
             Math();
         }
@@ -250,7 +255,7 @@ namespace nVe.UserControls.AT
     {
         public SubroutineEdit() : base("SUBROUTINE: parameters")
         {
-            Grid("Parameters", "Parameters");
+            Grid("Parameters", "Parameters", "Name", "Value");
             Action("Add Parameter", "AddParameter");
             Action("Remove Parameter", "RemoveParameter");
         }
@@ -265,11 +270,11 @@ namespace nVe.UserControls.AT
             Text("Table File", "FileName", "SelectTableFileCommand");
             Text("Table Name", "TableName");
             Check("Use Time As X", "UseTimeAsX", "UseTimeAsXCommand");
-            Text("X Variable", "VarX", "SelectXCommand");
-            Text("Y Variable", "VarY", "SelectYCommand");
+            Variable("X Variable", "VarX", "SelectXCommand");
+            Variable("Y Variable", "VarY", "SelectYCommand");
             Choice("Override", "OverrideTypes", "SelectedOverrideType");
             Check("Interpolate", "Interpolate");
-            Grid("Table Points", "Parameters");
+            Grid("Table Points", "Parameters", "X", "Y");
             Action("Add Point", "AddParameter");
             Action("Remove Point", "RemoveParameter");
         }
@@ -293,7 +298,7 @@ namespace nVe.UserControls.AT
     {
         public ToggleEdit() : base("TOGGLE: toggles a switch")
         {
-            Text("Variable", "Var0", "SelectV0Command");
+            Variable("Variable", "Var0", "SelectV0Command");
             Text("Duration", "Timeout");
             Math();
         }
