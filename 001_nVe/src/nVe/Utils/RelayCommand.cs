@@ -2,10 +2,11 @@ using System;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
 
-// nVe's view models refresh their commands through CommandManager.InvalidateRequerySuggested (the
-// model timer, the toolbar), which the toolkit's RelayCommand does not listen to. These commands
-// also re-evaluate CanExecute whenever WPF's CommandManager suggests it. They stand in namespace nVe,
-// so the program's code, which imports CommunityToolkit.Mvvm.Input, binds to them first.
+// The programs' view models refresh their commands through CommandManager.InvalidateRequerySuggested
+// (nVe's model timer and toolbar) or not at all (obveMex's status), and the toolkit's RelayCommand
+// re-evaluates CanExecute only on NotifyCanExecuteChanged. These commands also re-evaluate it
+// whenever WPF's CommandManager suggests it. They stand in namespace nVe, so the programs' code,
+// which imports CommunityToolkit.Mvvm.Input, binds to them first.
 namespace nVe
 {
     public sealed class RelayCommand : IRelayCommand
