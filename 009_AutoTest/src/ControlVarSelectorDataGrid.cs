@@ -29,6 +29,8 @@ namespace AutoTest
             m_ParentForm = parentForm;
 
             InitializeComponent();
+            // The one column of names; .NET adds it itself when rows are set, Mono does not.
+            m_dataGridView.ColumnCount = 1;
             this.Name = "GridView";
             m_IsFiltering = false;
             m_DataList = dataList;

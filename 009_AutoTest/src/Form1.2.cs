@@ -92,6 +92,11 @@ namespace AutoTest
 			else
 			{
 				this.Cursor = Cursors.Default;
+				if (m_runState != RunStateEnum.NOT_RUNNING)
+				{
+					m_runState = RunStateEnum.NOT_RUNNING;
+					RunNotStarted();
+				}
 			}
 			GC.KeepAlive(this);
 		}

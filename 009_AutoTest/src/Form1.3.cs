@@ -420,8 +420,8 @@ namespace AutoTest
                }
                else if (gotScriptFolder)
                {
-                  //we don't do anything with it here... 
                   //VariableViewer uses the ScriptFolder when it uses substitution style #ScriptFolder#
+                  m_VariableViewerDlg.ScriptFolder = arg;
                   gotScriptFolder = false;
                }
                else if (gotSnapshotFileName)

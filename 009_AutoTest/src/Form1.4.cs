@@ -58,6 +58,15 @@ namespace AutoTest
          VWF.AT.ViewModelEvents.ShowOkDialogEvent += ViewModelEvents_ShowOkDialog;
          VWF.AT.ViewModelEvents.ShowOkErrorDialogEvent += ViewModelEvents_ShowOkErrorDialog;
          VWF.AT.ViewModelEvents.ShowYesNoDialogEvent += ViewModelEvents_ShowYesNoDialog;
+         VWF.AT.ViewModelEvents.UpdateFileFormatEvent += ViewModelEvents_UpdateFileFormat;
+         VWF.AT.ViewModelEvents.ShowScriptDoneBoxEvent += ViewModelEvents_ShowScriptDoneBox;
+         VWF.AT.ViewModelEvents.ShowUserEntryEvent += ViewModelEvents_ShowUserEntry;
+         VWF.AT.ViewModelEvents.SetCommandVecForNewTabEvent += ViewModelEvents_SetCommandVecForNewTab;
+         VWF.AT.ViewModelEvents.RequestSetScriptStatus += ViewModelEvents_RequestSetScriptStatus;
+         VWF.AT.ViewModelEvents.ShowReplaceStringDialogEvent += ViewModelEvents_ShowReplaceStringDialog;
+         VWF.AT.ViewModelEvents.RequestCloseTab += CloseTabByName;
+         VWF.AT.ViewModelEvents.ResetStatusForTabEvent += ResetStatusForTab;
+         VWF.AT.ViewModelEvents.RequestStopHelper += StopTestHelper;
 
          // The comm timer also keeps the model time clock going.
          timerUpdateCommStat.Tick += delegate { Module1.UpdateModelTime(); };
@@ -117,6 +126,15 @@ namespace AutoTest
          VWF.AT.ViewModelEvents.ShowOkDialogEvent -= ViewModelEvents_ShowOkDialog;
          VWF.AT.ViewModelEvents.ShowOkErrorDialogEvent -= ViewModelEvents_ShowOkErrorDialog;
          VWF.AT.ViewModelEvents.ShowYesNoDialogEvent -= ViewModelEvents_ShowYesNoDialog;
+         VWF.AT.ViewModelEvents.UpdateFileFormatEvent -= ViewModelEvents_UpdateFileFormat;
+         VWF.AT.ViewModelEvents.ShowScriptDoneBoxEvent -= ViewModelEvents_ShowScriptDoneBox;
+         VWF.AT.ViewModelEvents.ShowUserEntryEvent -= ViewModelEvents_ShowUserEntry;
+         VWF.AT.ViewModelEvents.SetCommandVecForNewTabEvent -= ViewModelEvents_SetCommandVecForNewTab;
+         VWF.AT.ViewModelEvents.RequestSetScriptStatus -= ViewModelEvents_RequestSetScriptStatus;
+         VWF.AT.ViewModelEvents.ShowReplaceStringDialogEvent -= ViewModelEvents_ShowReplaceStringDialog;
+         VWF.AT.ViewModelEvents.RequestCloseTab -= CloseTabByName;
+         VWF.AT.ViewModelEvents.ResetStatusForTabEvent -= ResetStatusForTab;
+         VWF.AT.ViewModelEvents.RequestStopHelper -= StopTestHelper;
          if (components != null)
          {
             components.Dispose();
@@ -176,13 +194,23 @@ namespace AutoTest
          }
       }
 
+      /// <summary>
+      /// Shows the step's state in its row; the tab of a called script holds copies of the
+      /// runner's steps, so the state is taken from the details.
+      /// </summary>
       private void ViewModelEvents_RequestViewRowDetails(VWF.AT.Config.ViewRowDetails details)
       {
+         CommandList cl;
+         if (CommandMap.TryGetValue(details.TabName, out cl) && details.Index < cl.Count)
+         {
+            cl[details.Index].CmdState = details.State;
+         }
          InvalidateListViewItem(details.TabName, details.Index, true, details.SetAsSelected);
       }
 
       /// <summary>
-      /// Keeps the runner's fields and the buttons in step with the run starting and ending.
+      /// Keeps the runner's fields and the buttons in step with the run starting and ending. At
+      /// the end of the run the command line's run (-lf) writes its log.
       /// </summary>
       private unsafe void ViewModelEvents_RequestSetSRRunning(bool running)
       {
@@ -191,10 +219,209 @@ namespace AutoTest
          if (!running)
          {
             SetFormsRunAndEditBtnStates(GetTabView().VirtualListSize == 0 ? FormRunButtonsStatus.emptyScript : FormRunButtonsStatus.editAllowed);
-            if (m_closeWhenFinished != CloseWhenFinishedType.None && !m_processingCommandLine)
+            SaveCommandLineLog();
+         }
+      }
+
+      /// <summary>
+      /// Writes the log to the file -lf named, once.
+      /// </summary>
+      private void SaveCommandLineLog()
+      {
+         if (!String.IsNullOrEmpty(m_logFileName))
+         {
+            SaveLog(m_logFileName);
+            m_logFileName = null;
+         }
+      }
+
+      /// <summary>
+      /// Writes the log, as RTF for a .rtf file, else as text.
+      /// </summary>
+      private void SaveLog(string fileName)
+      {
+         try
+         {
+            bool rtf = String.Compare(Path.GetExtension(fileName), ".rtf", StringComparison.OrdinalIgnoreCase) == 0;
+            richTextBoxLog.SaveFile(fileName, rtf ? RichTextBoxStreamType.RichText : RichTextBoxStreamType.PlainText);
+         }
+         catch (Exception ex)
+         {
+            MessageBox.Show(this, string.Format("Could not write the log file \"{0}\": {1}", fileName, ex.Message), "Log file save error",
+               MessageBoxButtons.OK, MessageBoxIcon.Error);
+         }
+      }
+
+      /// <summary>
+      /// The end of a run: with showDialog the end options are asked (unless the last answers
+      /// are to be used) and the log saved when chosen; the step states are cleared. A
+      /// command-line run that is to close (-rc) or exit (-re) then does so.
+      /// </summary>
+      private void StopTestHelper(bool showDialog)
+      {
+         VWF.AT.Config.Config cfg = Config;
+         if (showDialog)
+         {
+            bool saveLog = cfg.LastLogSaveAnswer();
+            if (cfg.AskForResetTestOptions())
             {
-               CloseAT();
+               using (ScriptEndOptions dlg = new ScriptEndOptions(cfg.LastLogSaveAnswer(), cfg.LastClearSwitchesAnswer()))
+               {
+                  dlg.ShowDialog(this);
+                  saveLog = dlg.GetSaveLogState();
+                  cfg.SetResetTestQuestionSettings(dlg.GetAskChoicesState(), saveLog, dlg.GetClearSwitchesState());
+               }
             }
+            if (saveLog)
+            {
+               SaveFileDialog save = new SaveFileDialog();
+               save.Filter = "RTF files (*.rtf)|*.rtf|Text files (*.txt)|*.txt";
+               save.InitialDirectory = cfg.ProjectScriptLocation;
+               save.FileName = "log.rtf";
+               if (save.ShowDialog(this) == DialogResult.OK)
+               {
+                  SaveLog(save.FileName);
+               }
+            }
+         }
+         foreach (string tabName in new List<string>(CommandMap.Keys))
+         {
+            ResetStatusForTab(tabName);
+         }
+         if (m_closeWhenFinished != CloseWhenFinishedType.None)
+         {
+            // After the runner's call has returned: the window's loop then ends.
+            BeginInvoke(new MethodInvoker(m_closeWhenFinished == CloseWhenFinishedType.Exit ? (MethodInvoker)CloseAT : Close));
+         }
+      }
+
+      /// <summary>
+      /// A command-line run that is to close (-rc) or exit (-re) but cannot start ends as a run
+      /// does, its log written.
+      /// </summary>
+      private void RunNotStarted()
+      {
+         if (m_closeWhenFinished != CloseWhenFinishedType.None)
+         {
+            SaveCommandLineLog();
+            StopTestHelper(false);
+         }
+      }
+
+      private void ResetStatusForTab(string tabName)
+      {
+         CommandList cl;
+         if (CommandMap.TryGetValue(tabName, out cl))
+         {
+            foreach (BaseCommand cmd in cl)
+            {
+               cmd.CmdState = CommandState.None;
+            }
+            InvalidateListViewItem(tabName, cl.Count, false, false);
+         }
+      }
+
+      /// <summary>
+      /// Closes the tab without asking to save it.
+      /// </summary>
+      private void CloseTabByName(string tabName)
+      {
+         int index = tabs.TabPages.IndexOfKey(tabName.ToLower());
+         if (index >= 0)
+         {
+            CloseScriptHelper(index, FileSaveOptions.DONT_SAVE_OPTION);
+         }
+         Config.RemoveUserScript(tabName);
+      }
+
+      /// <summary>
+      /// The run's end box; Reset Test (not OK) resets the test as Stop does.
+      /// </summary>
+      private bool ViewModelEvents_ShowScriptDoneBox(string message)
+      {
+         using (ScriptDoneDlg dlg = new ScriptDoneDlg(message))
+         {
+            return dlg.ShowDialog(this) != DialogResult.Ignore;
+         }
+      }
+
+      /// <summary>
+      /// The Pause and Run buttons follow the runner, also when it pauses at a breakpoint.
+      /// </summary>
+      private void ViewModelEvents_RequestSetScriptStatus(VWF.AT.Config.ScriptStatus status)
+      {
+         if (status.Status == VWF.AT.CommonTypes.CommonTypes.ATStatuses.Paused)
+         {
+            SetFormsRunAndEditBtnStates(FormRunButtonsStatus.PAUSED);
+         }
+         else if (status.Status == VWF.AT.CommonTypes.CommonTypes.ATStatuses.Running)
+         {
+            SetFormsRunAndEditBtnStates(FormRunButtonsStatus.RUNNING);
+         }
+         if (status.StopButtonText.Length > 0)
+         {
+            SetButtonText("stopTest", status.StopButtonText);
+         }
+      }
+
+      /// <summary>
+      /// A script of the older file format is updated in its file when the user agrees.
+      /// </summary>
+      private VWF.AT.ScriptParser.FileUpdateType ViewModelEvents_UpdateFileFormat()
+      {
+         return MessageBox.Show(this, "The script is in an older file format. Update the file to the current format?", "Update File",
+            MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes ?
+            VWF.AT.ScriptParser.FileUpdateType.FILEUPDATE_UPDATEONLY : VWF.AT.ScriptParser.FileUpdateType.FILEUPDATE_NONE;
+      }
+
+      private bool ViewModelEvents_ShowReplaceStringDialog(string original, string replacement)
+      {
+         return MessageBox.Show(this, string.Format("Replace \"{0}\" with \"{1}\"?", original, replacement), "Replace",
+            MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+      }
+
+      /// <summary>
+      /// The value a SAVE_VALUE step asks the user for; "NO ENTRY" when cancelled.
+      /// </summary>
+      private string ViewModelEvents_ShowUserEntry(string prompt)
+      {
+         using (Form dlg = new Form())
+         {
+            Label label = new Label();
+            label.AutoSize = true;
+            label.Location = new Point(12, 9);
+            label.Text = prompt;
+            TextBox entry = new TextBox();
+            entry.Location = new Point(12, 30);
+            entry.Size = new Size(300, 20);
+            Button ok = new Button();
+            ok.Location = new Point(156, 60);
+            ok.Text = "OK";
+            ok.DialogResult = DialogResult.OK;
+            Button cancel = new Button();
+            cancel.Location = new Point(237, 60);
+            cancel.Text = "Cancel";
+            cancel.DialogResult = DialogResult.Cancel;
+            dlg.Controls.AddRange(new Control[] { label, entry, ok, cancel });
+            dlg.AcceptButton = ok;
+            dlg.CancelButton = cancel;
+            dlg.ClientSize = new Size(324, 95);
+            dlg.FormBorderStyle = FormBorderStyle.FixedDialog;
+            dlg.MinimizeBox = dlg.MaximizeBox = false;
+            dlg.StartPosition = FormStartPosition.CenterParent;
+            dlg.Text = "User Entry";
+            return dlg.ShowDialog(this) == DialogResult.OK ? entry.Text : "NO ENTRY";
+         }
+      }
+
+      /// <summary>
+      /// A script a CALL opened is shown in a tab of its own.
+      /// </summary>
+      private void ViewModelEvents_SetCommandVecForNewTab(string tabName, string directoryName, string fullName, CommandList cl, bool dirty, bool subroutine)
+      {
+         if (!tabs.TabPages.ContainsKey(tabName.ToLower()))
+         {
+            AddScriptTab(tabName.ToLower(), fullName, cl, dirty);
          }
       }
 
@@ -241,6 +468,10 @@ namespace AutoTest
             return;
          }
          AddScriptTab(tabName, fullName, parser.Commands, fileChanged);
+         if (updateType == VWF.AT.ScriptParser.FileUpdateType.FILEUPDATE_UPDATEONLY || updateType == VWF.AT.ScriptParser.FileUpdateType.FILEUPDATE_UPDATEALL)
+         {
+            SaveScriptHelper(tabs.SelectedIndex, false);
+         }
          ((global::AT.MruList)Module1.Target(m_mruManager)).InsertFile(Path.GetFullPath(fullName));
          UpdateRecentFiles();
       }
@@ -656,9 +887,19 @@ namespace AutoTest
 
       private void lockScriptToolStripMenuItem_Click(object sender, EventArgs e)
       {
-         string name = Path.GetFileNameWithoutExtension(m_rightClickSelectedNodeTag.fullPath);
-         Config.SetScriptLocked(name, !Config.IsLockedScript(name));
+         string path = m_rightClickSelectedNodeTag.fullPath;
+         string name = Path.GetFileNameWithoutExtension(path);
+         bool locked = !Config.IsLockedScript(name);
+         // A file saved locked locks its script whenever it is read, so unlocking clears its mark.
+         VWF.AT.ScriptParser parser = new VWF.AT.ScriptParser();
+         bool upToDate = true, changed = false;
+         if (!locked && parser.LoadFile(path, VWF.AT.ScriptParser.SwitchInfoUpdateType.SWITCHINFOUPDATE_NONE, ref upToDate, ref changed) && parser.Locked)
+         {
+            parser.WriteFullXmlFile(path, parser.Commands, false);
+         }
+         Config.SetScriptLocked(name, locked);
          UpdateScriptTree();
+         tabs_SelectedIndexChanged(tabs, EventArgs.Empty);
       }
 
       /// <summary>
@@ -1147,6 +1388,7 @@ namespace AutoTest
                   m_errorSummaryDlg.AddError(ld.Line, ld.ScriptFileName, ld.ScriptLineNumber + 1);
                }
                m_errorSummaryDlg.Show();
+               RunNotStarted();
                return;
             }
          }
@@ -1164,7 +1406,9 @@ namespace AutoTest
          SetFormsRunAndEditBtnStates(FormRunButtonsStatus.RUNNING);
          m_scriptRunner->inTestMode = 1;
          m_scriptRunner->m_runTestButtonIsStopClear = 1;
-         Runner.StartRunning(false, m_dirtyTabs.Count > 0, false);
+         // A run that closes the window at its end (-rc, -re) is watched by nobody: it ends
+         // without the script-done box.
+         Runner.StartRunning(false, m_dirtyTabs.Count > 0, m_closeWhenFinished != CloseWhenFinishedType.None);
       }
 
       private void singleStepTest_Click(object sender, EventArgs e)
@@ -1190,14 +1434,7 @@ namespace AutoTest
          else
          {
             // Stop/Clear: with no run going the step states are cleared.
-            if (FrontScript != null)
-            {
-               foreach (BaseCommand cmd in FrontScript)
-               {
-                  cmd.CmdState = CommandState.None;
-               }
-               GetTabView().Invalidate();
-            }
+            ResetStatusForTab(FrontTabName);
          }
       }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -239,6 +241,7 @@ namespace AutoTest
             if (NativeMethodAccessors.ATNumControlNodes() > 0 && NativeMethodAccessors.GetNumControlNodesRunning() > 0)
             {
                 VWF.AT.LocalVariableManager.Instance.TotalNumNCEs = NativeMethodAccessors.ATNumControlNodes().ToString();
+                LoadScriptData();
                 form.SetLabelTextAndState("comState", "Connected", 1);
                 form.CommsHaveStartedCallback();
             }
@@ -246,6 +249,67 @@ namespace AutoTest
             {
                 form.SetLabelTextAndState("comState", "No TM control nodes", 3);
                 form.CommsFailedToStartCallBack();
+            }
+        }
+
+        /// <summary>
+        /// Lists each AT control node's variables (node n at n-1) for the step editors and the
+        /// validator: its GAP variables and tunables (access "*"), its switches by kind and its
+        /// communications channels.
+        /// </summary>
+        private static void LoadScriptData()
+        {
+            VWF.AT.ScriptData.ClearCollections();
+            VWF.AT.ScriptData data = VWF.AT.ScriptData.Instance;
+            for (int n = 1; n <= NativeMethodAccessors.ATNumControlNodes(); n++)
+            {
+                uint nid = NativeMethodAccessors.ATNodeId(n);
+                ObservableCollection<string> gap = new ObservableCollection<string>(), tunables = new ObservableCollection<string>();
+                string name, value, type, access, extra;
+                int ovrd;
+                for (int i = 0; NativeMethodAccessors.GetGapVar(nid, i, out name, out value, out type, out access); i++)
+                {
+                    gap.Add(name);
+                    if (access == "*")
+                    {
+                        tunables.Add(name);
+                    }
+                }
+                data.VariableListsGAP.Add(gap);
+                data.VariableListsGAPTune.Add(tunables);
+                data.VariableMapsInSwExtra.Add(new Dictionary<string, string>());
+                data.VariableMapsOutSwExtra.Add(new Dictionary<string, string>());
+                data.VariableListsInSw.Add(new ObservableCollection<string>());
+                data.VariableListsOutSw.Add(new ObservableCollection<string>());
+                for (int i = 0; NativeMethodAccessors.GetGapInSw(nid, i, out name, out value, out ovrd, out extra); i++)
+                {
+                    data.VariableListsInSw[n - 1].Add(name);
+                    data.VariableMapsInSwExtra[n - 1][name.ToUpper()] = extra;
+                }
+                for (int i = 0; NativeMethodAccessors.GetGapOutSw(nid, i, out name, out value, out ovrd, out extra); i++)
+                {
+                    data.VariableListsOutSw[n - 1].Add(name);
+                    data.VariableMapsOutSwExtra[n - 1][name.ToUpper()] = extra;
+                }
+                data.VariableListsXrefInSw.Add(new ObservableCollection<string>());
+                for (int i = 0; NativeMethodAccessors.GetGapXrefIn(nid, i, out name, out value, out ovrd); i++)
+                {
+                    data.VariableListsXrefInSw[n - 1].Add(name);
+                }
+                data.VariableListsXrefOutSw.Add(new ObservableCollection<string>());
+                for (int i = 0; NativeMethodAccessors.GetGapXrefOut(nid, i, out name, out value, out ovrd); i++)
+                {
+                    data.VariableListsXrefOutSw[n - 1].Add(name);
+                }
+                ObservableCollection<string> comms = new ObservableCollection<string>();
+                for (uint i = 0; i < NativeMethodAccessors.GetNumCommsNames(nid); i++)
+                {
+                    string comm = string.Empty;
+                    NativeMethodAccessors.GetCommName(nid, i, ref comm);
+                    comms.Add(comm);
+                }
+                data.VariableListsModbus.Add(comms);
+                data.VariableListsAllComms.Add(new ObservableCollection<string>(new string[] { "ALL_COMMS", "SERVLINK" }.Concat(comms)));
             }
         }
 
@@ -377,6 +441,7 @@ namespace AutoTest
             {
                 node = 0;
             }
+            selector.UpdateLocalVariables();
             selector.FillList(node);
             selector.DisplayChoices(showSourceValues, showDestValues, showDestVectors, showConversions);
             selector.SetSelectedString(textBox.Text, ControlVarSelector.TabNameOfType(typeLabel.Text));

@@ -1,10 +1,47 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 
 namespace AutoTest
 {
     public partial class NetsimControl
     {
+        /// <summary>
+        /// The editor of a NETSIM step: the CE operation and the values of every operation's
+        /// control (each operation's control shows its own).
+        /// </summary>
+        public NetsimControl(List<string> availableNCENumbers, IList[] comms, string projectScriptLocation, string nceOperationString,
+            string nceNumberString, string commsChannelString, string startStopString, string datalogCmdString, string fileString,
+            string datalogRateString, bool withTimeZero, bool noCat, bool noField, bool commentOnly, string overwriteString,
+            string speedString, string ip1, string ip2, string ip3, string ip4, string ip5, string ip6, string errorActString,
+            bool inOverrideRangeMode, bool inBackToFutureMode)
+        {
+            InitializeComponent();
+            m_AvailableNCENumbers = availableNCENumbers;
+            m_Comms = comms;
+            m_projectScriptLocation = projectScriptLocation;
+            m_NceNumberString = nceNumberString;
+            m_CommsChannelString = commsChannelString;
+            m_StartStopString = startStopString;
+            m_DatalogCmdString = datalogCmdString;
+            m_FileString = fileString;
+            m_DatalogRateString = datalogRateString;
+            m_DatalogWithTimeZero = withTimeZero;
+            m_DatalogNoCat = noCat;
+            m_datalogNoField = noField;
+            m_DatalogCommentOnly = commentOnly;
+            m_datalogOverwriteString = overwriteString;
+            m_SpeedString = speedString;
+            m_ip1String = ip1; m_ip2String = ip2; m_ip3String = ip3;
+            m_ip4String = ip4; m_ip5String = ip5; m_ip6String = ip6;
+            m_ErrorActString = errorActString;
+            m_inOverrideRangeMode = inOverrideRangeMode;
+            m_inBackToFutureMode = inBackToFutureMode;
+            NceOperationCombo.Items.AddRange(s_operationNames);
+            NceOperationCombo.SelectedItem = Array.IndexOf(s_operationNames, nceOperationString) >= 0 ? nceOperationString : "RUN";
+        }
+
         /// <summary>
         /// The CE operations of the operation combo and the type each one hosts a control for.
         /// </summary>

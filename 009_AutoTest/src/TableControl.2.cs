@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -6,6 +7,38 @@ namespace AutoTest
 {
     public partial class TableControl
     {
+        /// <summary>
+        /// The editor of a TABLE step; it takes over tableData, the block of the table's rows.
+        /// </summary>
+        public unsafe TableControl(List<string> availableNCENumbers, ControlVarSelector valueSelector, string projectScriptLocation,
+            string nceNumberString, string overrideTypeString, string uniqueNameString, string xValueSourceString, string xValueSourceTypeString,
+            string yValueDestString, string yValueDestTypeString, bool useTimeForX, bool interpolate, bool readTableFromFile,
+            string fileNameString, string tableNameString, std.bi* tableData)
+        {
+            this.InitializeComponent();
+            this.m_ValueSelector = valueSelector;
+            this.m_ProjectScriptLocation = projectScriptLocation;
+            this.m_FileNameString = fileNameString;
+            this.m_TableNameString = tableNameString;
+            this.m_TableData = tableData;
+            this.m_splitterDistance = this.splitContainer1.SplitterDistance;
+            Module1.InitNceNumberCombo(this.nceNumberCombo, availableNCENumbers, nceNumberString);
+            Module1.InitOvrdTypeCombo(this.ovrdTypeCombo, overrideTypeString);
+            Module1.InitTaskNameCombo(this.comboBoxUniqueName, uniqueNameString);
+            this.xValueSourceTextBox.Text = xValueSourceString;
+            this.xValueSourceType.Text = xValueSourceTypeString;
+            this.yValueDestTextBox.Text = yValueDestString;
+            this.yValueDestType.Text = yValueDestTypeString;
+            this.useTimeForXCheckBox.Checked = useTimeForX;
+            this.interpolateCheckBox.Checked = interpolate;
+            this.readTableFromFileCheckBox.Checked = readTableFromFile;
+            // Checking the file box has hosted its editor; else the rows' editor is hosted here.
+            if (this.m_Control == null)
+            {
+                this.SetControlType();
+            }
+        }
+
         /// <summary>
         /// Hosts the file name editor when the table is read from a file, else the editor of the
         /// table's rows; what the old editor held is kept.

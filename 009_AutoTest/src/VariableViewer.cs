@@ -14,6 +14,11 @@ namespace AutoTest
         private ColumnHeader valueColumn;
         private VWF.AT.LocalVariableManager m_localVariables;
 
+        /// <summary>
+        /// The folder the command line's -folder gives; a value's #ScriptFolder# is shown as it.
+        /// </summary>
+        public string ScriptFolder { get; set; }
+
         public VariableViewer()
         {
             InitializeComponent();
@@ -61,7 +66,8 @@ namespace AutoTest
             variableList.Items.Clear();
             foreach (VWF.AT.LocalVariableData v in m_localVariables.LocalVariables)
             {
-                variableList.Items.Add(new ListViewItem(new string[] { "<" + v.VarName + ">", v.Value }));
+                string value = (ScriptFolder != null) ? v.Value.Replace("#ScriptFolder#", ScriptFolder) : v.Value;
+                variableList.Items.Add(new ListViewItem(new string[] { "<" + v.VarName + ">", value }));
             }
             variableList.EndUpdate();
         }

@@ -225,11 +225,12 @@ namespace VWF.AT.Config
         }
 
         /// <summary>
-        /// Records the lock state read from a script file.
+        /// Records a lock read from a script file; a file not marked locked leaves the lock the
+        /// project keeps (set from the script tree) as it is.
         /// </summary>
         internal void NoteLocked(string name, bool locked)
         {
-            if (locked) { _lockedScripts.Add(Key(name)); } else { _lockedScripts.Remove(Key(name)); }
+            if (locked) { _lockedScripts.Add(Key(name)); }
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using AutoTest;
 using Xunit;
@@ -32,6 +34,84 @@ namespace AutoTest.Tests {
       }
       Directory.Delete(dir, true);
       Directory.Delete(dir + ".cfg", true);
+    }
+
+    const string SetVarScript = "<?xml version=\"1.0\"?><ATScript Version=\"2\" Locked=\"false\"><Step Cmd=\"SETVAR\" Enabled=\"true\" ControlNumber=\"1\">" +
+      "<Var Type=\"GAP BLOCK\">PUMP_SPEED</Var><Value Index=\"1\" Type=\"CONSTANT\">42</Value></Step></ATScript>";
+
+    [Fact]
+    public void StepEditor_ChangesSetVarVariableAndValue_SavedScriptHoldsThem() {
+      string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+      Directory.CreateDirectory(dir);
+      string script = Path.Combine(dir, "edit.xml");
+      File.WriteAllText(script, SetVarScript);
+      VWF.AT.Config.Config.ConfigFile = Path.Combine(dir + ".cfg", "ATConfig.xml");
+      VWF.AT.Config.Config.Instance.SetProjectScriptLocation(dir);
+
+      using (Form1 form = new Form1()) {
+        form.Show();
+        form.OpenScriptFile(script);
+        form.tabs.SelectedTab.Controls.OfType<ListView>().First().SelectedIndices.Add(0);
+        // The editor is modal: a timer fills in the SETVAR step's own fields and presses OK.
+        Timer timer = new Timer();
+        timer.Interval = 100;
+        timer.Tick += delegate {
+          EditDlgCommand dlg = Application.OpenForms.OfType<EditDlgCommand>().FirstOrDefault();
+          if (dlg == null) {
+            return;
+          }
+          timer.Stop();
+          Control[] variable = dlg.Controls.Find("varNameTextBox", true), value = dlg.Controls.Find("textBoxV_1", true);
+          if (variable.Length == 1 && value.Length == 1) {
+            variable[0].Text = "SET_POINT";
+            value[0].Text = "7";
+            dlg.AcceptButton.PerformClick();
+          } else {
+            dlg.DialogResult = DialogResult.Cancel;
+          }
+        };
+        timer.Start();
+        ((Button)form.Controls.Find("editStep", true)[0]).PerformClick();
+        ((ToolStripMenuItem)form.MainMenuStrip.Items["mainMenuFile"]).DropDownItems["saveScript"].PerformClick();
+        form.Close();
+      }
+      string xml = File.ReadAllText(script);
+      Assert.Contains(">SET_POINT</Var>", xml);
+      Assert.Contains("<Value Index=\"1\" Type=\"CONSTANT\">7</Value>", xml);
+      Directory.Delete(dir, true);
+      Directory.Delete(dir + ".cfg", true);
+    }
+
+    // AutoTest.exe is run as its users run it, in a process of its own (with the display the
+    // tests have), its settings and the engine's project in a temp home.
+    [Fact]
+    public void CommandLineRun_WithExitAndLogFile_WritesTheLogAndEnds() {
+      string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+      string settings = Path.Combine(dir, "home", ".config", "nVe");
+      Directory.CreateDirectory(settings);
+      File.WriteAllText(Path.Combine(dir, "p.nveprj"), "[Project]\nname=p\n[Node1]\nnodename=G1\nnodetype=VWF_GAP_NODE\nconfigfile=g1.nvenode\n");
+      File.WriteAllText(Path.Combine(dir, "g1.nvenode"), "[GapVars]\nPUMP_SPEED=0\n");
+      File.WriteAllText(Path.Combine(settings, "ATComSetup.xml"), "<ATComSetup><ADS>" + Path.Combine(dir, "p.nveprj") + "</ADS></ATComSetup>");
+      File.WriteAllText(Path.Combine(settings, "ATConfig.xml"), "<ATConfig><ScriptLocation>" + dir + "</ScriptLocation></ATConfig>");
+      string script = Path.Combine(dir, "run.xml"), log = Path.Combine(dir, "run.log");
+      File.WriteAllText(script, SetVarScript);
+
+      ProcessStartInfo start = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" -re -lf \"{2}\"", Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "AutoTest.exe"), script, log));
+      start.UseShellExecute = false;
+      start.EnvironmentVariables["HOME"] = Path.Combine(dir, "home");
+      start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(dir, "home", ".config");
+      start.EnvironmentVariables["nveAppData"] = dir;
+      start.EnvironmentVariables["MONO_IOMAP"] = "all";
+      using (Process run = Process.Start(start)) {
+        bool ended = run.WaitForExit(60000);
+        if (!ended) {
+          run.Kill();
+        }
+        Assert.True(ended, "AutoTest did not end after the run");
+      }
+      Assert.Contains("SETVAR PUMP_SPEED = 42", File.ReadAllText(log));
+      Assert.Contains("Script \"run\" completed", File.ReadAllText(log));
+      Directory.Delete(dir, true);
     }
   }
 }

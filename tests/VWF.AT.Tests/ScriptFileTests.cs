@@ -36,6 +36,18 @@ namespace VWF.AT.Tests
         }
 
         [Fact]
+        public void LockSetForTheProjectStandsWhenTheScriptTreeIsReadAgain()
+        {
+            new ScriptParser().WriteFullXmlFile(Path.Combine(_f.Dir, "Locked.xml"), new CommandList { new CommentCommand("x") }, false);
+            Cfg.Instance.SetScriptLocked("Locked", true);
+            Cfg.Instance.LoadProjectFile();
+            var item = new PluginService.ItemProvider().GetItems(_f.Dir, null).OfType<FileItem>().Single(i => i.BaseName == "Locked");
+            Assert.True(item.IsLocked);
+            Assert.True(Cfg.Instance.IsLockedScript("Locked"));
+            Cfg.Instance.SetScriptLocked("Locked", false);
+        }
+
+        [Fact]
         public void OlderFormatIsReadAndMarkedForUpdate()
         {
             var old = Path.Combine(_f.Dir, "Old.xml");
