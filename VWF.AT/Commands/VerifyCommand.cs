@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace VWF.AT.Commands
 {
     /// <summary>
@@ -32,7 +34,10 @@ namespace VWF.AT.Commands
                 Logger.Instance.LogText($"VERIFY {MathText()} passed", LogType.LOG_PASS, Id);
                 return ExecResult.Pass;
             }
-            return runner.StepFailed(this, $"VERIFY {MathText()} failed (value {AT_Utils.FormatValue(value)})");
+            // The failure reports the values of the variables the expression reads, not its result.
+            var values = Enumerable.Range(0, 6).Where(i => !string.IsNullOrEmpty(ValueArray[i]) && ValueTypeArray[i] != VarTypes.CONSTANT)
+                .Select(i => $"{ValueArray[i]} = {AT_Utils.FormatValue(runner.GetValue(ValueArray[i], ValueTypeArray[i], ControlNumber))}");
+            return runner.StepFailed(this, $"VERIFY {MathText()} failed ({string.Join(", ", values)})");
         }
 
         public override string Validate(ScriptValidator validator)

@@ -49,6 +49,8 @@ namespace VWF.AT.Tests
             Assert.Single(_f.LogOf(LogType.LOG_PASS));
             var error = Assert.Single(_f.LogOf(LogType.LOG_ERROR));
             Assert.Contains("V1 > 10", error.ErrorString);
+            // the variable's value, not the expression's
+            Assert.Contains("(LEVEL = " + AT_Utils.FormatValue(Engine("LEVEL")) + ")", error.ErrorString);
             Assert.Equal(2, error.Ld.ScriptLineNumber);
         }
 
