@@ -1539,7 +1539,7 @@ namespace AutoTest
          m_XREFINSwitches = ToArrays(data.VariableListsXrefInSw);
          m_XREFOUTSwitches = ToArrays(data.VariableListsXrefOutSw);
          m_Comms = ToArrays(data.VariableListsModbus);
-         m_CommsType = ToArrays(data.VariableListsAllComms);
+         m_CommsType = Module1.commsTypes.ToArray();
          m_editDlg.Dispose();
          m_editDlg = new EditDlgCommand(m_InSwitches, m_OutSwitches, m_allTunables, m_allVars, m_XREFINSwitches,
             m_XREFOUTSwitches, m_Comms, m_CommsType, m_ControlType);

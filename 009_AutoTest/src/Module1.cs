@@ -29,6 +29,12 @@ namespace AutoTest
         public static string gapFileName = string.Empty;
 
         /// <summary>
+        /// Per AT control node, the type of each of its communications channels ("S" for a Modbus
+        /// slave, "M" for a master), parallel to ScriptData's VariableListsModbus.
+        /// </summary>
+        public static readonly List<string[]> commsTypes = new List<string[]>();
+
+        /// <summary>
         /// The form's engine objects, for the editors and dialogs that reach the engine.
         /// </summary>
         public static ScriptRunner* scriptRunner;
@@ -260,6 +266,7 @@ namespace AutoTest
         private static void LoadScriptData()
         {
             VWF.AT.ScriptData.ClearCollections();
+            commsTypes.Clear();
             VWF.AT.ScriptData data = VWF.AT.ScriptData.Instance;
             for (int n = 1; n <= NativeMethodAccessors.ATNumControlNodes(); n++)
             {
@@ -309,8 +316,39 @@ namespace AutoTest
                     comms.Add(comm);
                 }
                 data.VariableListsModbus.Add(comms);
+                // A node with no channels still gets one entry: the editor reads the first entry's
+                // type for a name typed in.
+                commsTypes.Add(comms.Select(comm => CommType(nid, comm)).DefaultIfEmpty("M").ToArray());
                 data.VariableListsAllComms.Add(new ObservableCollection<string>(new string[] { "ALL_COMMS", "SERVLINK" }.Concat(comms)));
             }
+        }
+
+        /// <summary>
+        /// "S" when the channel is one of the node's Modbus slaves, else "M": the node's port
+        /// settings (portset.cfg) name the slaves portname0 to portname999 and the masters from
+        /// portname1000 on.
+        /// </summary>
+        private static string CommType(uint nid, string comm)
+        {
+            string section, setting;
+            for (uint s = 1; s <= NativeMethodAccessors.GetNodeSectionCount(nid); s++)
+            {
+                if (!NativeMethodAccessors.GetNodeSectionName(nid, s, out section) || section != "portset.cfg")
+                {
+                    continue;
+                }
+                for (uint i = 1; NativeMethodAccessors.GetNodeSettingName(nid, s, i, out setting); i++)
+                {
+                    string def = string.Empty, type = string.Empty, descr = string.Empty, unit = string.Empty, min = string.Empty, max = string.Empty;
+                    int index;
+                    if (setting.StartsWith("portname", StringComparison.OrdinalIgnoreCase) && int.TryParse(setting.Substring(8), out index) &&
+                        NativeMethodAccessors.GetNodeCfgItemSettingEx(nid, section, setting, ref def, ref type, ref descr, ref unit, ref min, ref max) == comm)
+                    {
+                        return index < 1000 ? "S" : "M";
+                    }
+                }
+            }
+            return "M";
         }
 
         /// <summary>

@@ -978,13 +978,22 @@ namespace VWF
 
         public static string GetResolvedIP(uint cid, int nIndex) => GetIpAddr(cid, (uint)nIndex + 1, out var ip) ? ip : string.Empty;
 
-        public static uint GetNumCommsNames(uint nid) => (uint)(Engine.Node(nid)?.Cfg.Section("Ports", false)?.Count ?? 0);
+        /// <summary>
+        /// The node's communication channels: the port names of its port settings (section
+        /// portset.cfg, settings portname<n>), each once.
+        /// </summary>
+        private static List<string> CommNames(uint nid) =>
+            (Engine.Node(nid)?.Cfg.Section("portset.cfg", false) ?? new List<KeyValuePair<string, string>>())
+            .Where(kv => kv.Key.StartsWith("portname", StringComparison.OrdinalIgnoreCase) && kv.Value.Length > 0)
+            .Select(kv => kv.Value).Distinct().ToList();
+
+        public static uint GetNumCommsNames(uint nid) => (uint)CommNames(nid).Count;
 
         public static bool GetCommName(uint nid, uint index, ref string name)
         {
-            var ports = Engine.Node(nid)?.Cfg.Section("Ports", false);
-            if (ports == null || index >= ports.Count) return false;
-            name = ports[(int)index].Key;
+            var ports = CommNames(nid);
+            if (index >= ports.Count) return false;
+            name = ports[(int)index];
             return true;
         }
         #endregion

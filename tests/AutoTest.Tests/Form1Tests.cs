@@ -50,34 +50,76 @@ namespace AutoTest.Tests {
 
       using (Form1 form = new Form1()) {
         form.Show();
-        form.OpenScriptFile(script);
-        form.tabs.SelectedTab.Controls.OfType<ListView>().First().SelectedIndices.Add(0);
-        // The editor is modal: a timer fills in the SETVAR step's own fields and presses OK.
-        Timer timer = new Timer();
-        timer.Interval = 100;
-        timer.Tick += delegate {
-          EditDlgCommand dlg = Application.OpenForms.OfType<EditDlgCommand>().FirstOrDefault();
-          if (dlg == null) {
-            return;
-          }
-          timer.Stop();
+        EditFirstStep(form, script, delegate(EditDlgCommand dlg) {
           Control[] variable = dlg.Controls.Find("varNameTextBox", true), value = dlg.Controls.Find("textBoxV_1", true);
-          if (variable.Length == 1 && value.Length == 1) {
-            variable[0].Text = "SET_POINT";
-            value[0].Text = "7";
-            dlg.AcceptButton.PerformClick();
-          } else {
-            dlg.DialogResult = DialogResult.Cancel;
+          if (variable.Length != 1 || value.Length != 1) {
+            return false;
           }
-        };
-        timer.Start();
-        ((Button)form.Controls.Find("editStep", true)[0]).PerformClick();
-        ((ToolStripMenuItem)form.MainMenuStrip.Items["mainMenuFile"]).DropDownItems["saveScript"].PerformClick();
+          variable[0].Text = "SET_POINT";
+          value[0].Text = "7";
+          return true;
+        });
         form.Close();
       }
       string xml = File.ReadAllText(script);
       Assert.Contains(">SET_POINT</Var>", xml);
       Assert.Contains("<Value Index=\"1\" Type=\"CONSTANT\">7</Value>", xml);
+      Directory.Delete(dir, true);
+      Directory.Delete(dir + ".cfg", true);
+    }
+
+    // Opens the script, edits its first step in the (modal) step editor, which a timer fills in
+    // through edit and closes with OK (Cancel when edit finds no fields), and saves the script.
+    static void EditFirstStep(Form1 form, string script, System.Func<EditDlgCommand, bool> edit) {
+      form.OpenScriptFile(script);
+      form.tabs.SelectedTab.Controls.OfType<ListView>().First().SelectedIndices.Add(0);
+      Timer timer = new Timer();
+      timer.Interval = 100;
+      timer.Tick += delegate {
+        EditDlgCommand dlg = Application.OpenForms.OfType<EditDlgCommand>().FirstOrDefault();
+        if (dlg == null) {
+          return;
+        }
+        timer.Stop();
+        if (edit(dlg)) {
+          dlg.AcceptButton.PerformClick();
+        } else {
+          dlg.DialogResult = DialogResult.Cancel;
+        }
+      };
+      timer.Start();
+      ((Button)form.Controls.Find("editStep", true)[0]).PerformClick();
+      ((ToolStripMenuItem)form.MainMenuStrip.Items["mainMenuFile"]).DropDownItems["saveScript"].PerformClick();
+    }
+
+    // A node's Modbus slave (its port settings' portname0..999) takes the write types, so a
+    // MODBUS_FORCE AW on it keeps AW through the editor once communications are up.
+    [Fact]
+    public void StepEditor_ModbusForceOnASlave_KeepsItsWriteType() {
+      string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+      Directory.CreateDirectory(dir);
+      File.WriteAllText(Path.Combine(dir, "p.nveprj"), "[Project]\nname=p\n[Node1]\nnodename=G1\nnodetype=VWF_GAP_NODE\nconfigfile=g1.nvenode\n");
+      File.WriteAllText(Path.Combine(dir, "g1.nvenode"), "[GapVars]\nPUMP_SPEED=0\n[portset.cfg]\nportname0=SLAVE_A\nportname1000=MASTER_B\n");
+      string script = Path.Combine(dir, "force.xml");
+      File.WriteAllText(script, "<?xml version=\"1.0\"?><ATScript Version=\"2\" Locked=\"false\"><Step Cmd=\"MODBUS_FORCE\" Enabled=\"true\" ControlNumber=\"1\" " +
+        "Modbus=\"SLAVE_A\" FunctionType=\"AW\" Repeat=\"3\" ExitForce=\"false\"><Value Index=\"1\" Type=\"CONSTANT\">5</Value></Step></ATScript>");
+      VWF.AT.Config.Config.ConfigFile = Path.Combine(dir + ".cfg", "ATConfig.xml");
+      VWF.AT.Config.Config.Instance.SetProjectScriptLocation(dir);
+      string name = string.Empty, description = string.Empty;
+      Assert.True(VWF.NativeMethodAccessors.OpenProject(Path.Combine(dir, "p.nveprj"), ref name, ref description));
+
+      try {
+        using (Form1 form = new Form1()) {
+          form.Show();
+          ((ToolStripMenuItem)form.MainMenuStrip.Items["mainMenuCommunications"]).DropDownItems["startComm"].PerformClick();
+          Application.DoEvents();
+          EditFirstStep(form, script, dlg => dlg.Controls.Find("typeComboBox", true).Length == 1);
+          form.Close();
+        }
+      } finally {
+        VWF.NativeMethodAccessors.CloseProject(name);
+      }
+      Assert.Contains("FunctionType=\"AW\"", File.ReadAllText(script));
       Directory.Delete(dir, true);
       Directory.Delete(dir + ".cfg", true);
     }
