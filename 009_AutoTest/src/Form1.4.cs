@@ -1596,21 +1596,7 @@ namespace AutoTest
       /// </summary>
       private void updateAllToolStripMenuItem_Click(object sender, EventArgs e)
       {
-         int updated = 0;
-         foreach (VWF.AT.ScriptFileInfo info in Config.ScriptDictionary.Values)
-         {
-            if (info.NodeType == VWF.ScriptTreeNode.DIRECTORY)
-            {
-               continue;
-            }
-            VWF.AT.ScriptParser parser = new VWF.AT.ScriptParser();
-            bool upToDate = true, changed = false;
-            if (parser.LoadFile(info.FullPath, VWF.AT.ScriptParser.SwitchInfoUpdateType.SWITCHINFOUPDATE_NONE, ref upToDate, ref changed) && (!upToDate || changed))
-            {
-               parser.WriteFullXmlFile(info.FullPath, parser.Commands, parser.Locked);
-               updated++;
-            }
-         }
+         int updated = RewriteScripts(VWF.AT.ScriptParser.SwitchInfoUpdateType.SWITCHINFOUPDATE_NONE, true);
          MessageBox.Show(string.Format("{0} script(s) updated.", updated), "Update All", MessageBoxButtons.OK, MessageBoxIcon.Information);
       }
 
@@ -1618,6 +1604,16 @@ namespace AutoTest
       /// Brings the switch descriptions of the project's scripts up to date with the nodes.
       /// </summary>
       private void checkSwitchesToolStripMenuItem_Click(object sender, EventArgs e)
+      {
+         int updated = RewriteScripts(VWF.AT.ScriptParser.SwitchInfoUpdateType.FullUpdate, false);
+         MessageBox.Show(string.Format("{0} script(s) had switch descriptions updated.", updated), "Check Switches", MessageBoxButtons.OK, MessageBoxIcon.Information);
+      }
+
+      /// <summary>
+      /// Writes again each script of the project folder that loading with updateType changed, or
+      /// with oldFormatToo one in an old file format, and returns how many.
+      /// </summary>
+      private int RewriteScripts(VWF.AT.ScriptParser.SwitchInfoUpdateType updateType, bool oldFormatToo)
       {
          int updated = 0;
          foreach (VWF.AT.ScriptFileInfo info in Config.ScriptDictionary.Values)
@@ -1628,13 +1624,13 @@ namespace AutoTest
             }
             VWF.AT.ScriptParser parser = new VWF.AT.ScriptParser();
             bool upToDate = true, changed = false;
-            if (parser.LoadFile(info.FullPath, VWF.AT.ScriptParser.SwitchInfoUpdateType.FullUpdate, ref upToDate, ref changed) && changed)
+            if (parser.LoadFile(info.FullPath, updateType, ref upToDate, ref changed) && (changed || (oldFormatToo && !upToDate)))
             {
                parser.WriteFullXmlFile(info.FullPath, parser.Commands, parser.Locked);
                updated++;
             }
          }
-         MessageBox.Show(string.Format("{0} script(s) had switch descriptions updated.", updated), "Check Switches", MessageBoxButtons.OK, MessageBoxIcon.Information);
+         return updated;
       }
 
       /// <summary>
