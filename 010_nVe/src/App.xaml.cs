@@ -122,6 +122,16 @@ namespace nVe
             base.OnStartup(e);
         }
 
+        /// <summary>
+        /// A context menu opens outside the scaled window, so it takes the user scale itself
+        /// (Options > Scaling), as TransformScaleContext gives it.
+        /// </summary>
+        private void ContextMenu_Opened(object sender, RoutedEventArgs e)
+        {
+            double scale = ViewModelLocator.Main.TransformScaleContext;
+            ((ContextMenu)sender).LayoutTransform = new ScaleTransform(scale, scale);
+        }
+
 		private void Application_Startup(object sender, StartupEventArgs e)
 		{
 		    AppLog.Info("Application Startup");

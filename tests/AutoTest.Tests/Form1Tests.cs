@@ -69,11 +69,13 @@ namespace AutoTest.Tests {
     }
 
     // Opens the script, edits its first step in the (modal) step editor, which a timer fills in
-    // through edit and closes with OK (Cancel when edit finds no fields), and saves the script.
-    static void EditFirstStep(Form1 form, string script, System.Func<EditDlgCommand, bool> edit) {
+    // through edit and closes with OK (Cancel when edit finds no fields), and saves the script;
+    // true when edit filled the editor in.
+    static bool EditFirstStep(Form1 form, string script, System.Func<EditDlgCommand, bool> edit) {
       form.OpenScriptFile(script);
       form.tabs.SelectedTab.Controls.OfType<ListView>().First().SelectedIndices.Add(0);
       Timer timer = new Timer();
+      bool edited = false;
       timer.Interval = 100;
       timer.Tick += delegate {
         EditDlgCommand dlg = Application.OpenForms.OfType<EditDlgCommand>().FirstOrDefault();
@@ -81,7 +83,8 @@ namespace AutoTest.Tests {
           return;
         }
         timer.Stop();
-        if (edit(dlg)) {
+        edited = edit(dlg);
+        if (edited) {
           dlg.AcceptButton.PerformClick();
         } else {
           dlg.DialogResult = DialogResult.Cancel;
@@ -90,6 +93,7 @@ namespace AutoTest.Tests {
       timer.Start();
       ((Button)form.Controls.Find("editStep", true)[0]).PerformClick();
       ((ToolStripMenuItem)form.MainMenuStrip.Items["mainMenuFile"]).DropDownItems["saveScript"].PerformClick();
+      return edited;
     }
 
     // A node's Modbus slave (its port settings' portname0..999) takes the write types, so a
@@ -113,7 +117,7 @@ namespace AutoTest.Tests {
           form.Show();
           ((ToolStripMenuItem)form.MainMenuStrip.Items["mainMenuCommunications"]).DropDownItems["startComm"].PerformClick();
           Application.DoEvents();
-          EditFirstStep(form, script, dlg => dlg.Controls.Find("typeComboBox", true).Length == 1);
+          Assert.True(EditFirstStep(form, script, dlg => dlg.Controls.Find("typeComboBox", true).Length == 1));
           form.Close();
         }
       } finally {

@@ -454,10 +454,10 @@ namespace DataServices.Tests
         public void SetRunSpeed_ToolbarChoice_ReachesTheEngineOnlyWithAProject()
         {
             // ToolBarRunCommandsViewModel.SelectedRunSpeed sets MainViewModel.RunSpeedEnumValue, which calls this
-            new ConfigDataService().SetRunSpeed(CESpeed.CES_4X, e => Assert.Equal("Cannot update Run Speed setting. No Project is Loaded", e.Message));
+            Fails("Cannot update Run Speed setting. No Project is Loaded", cb => new ConfigDataService().SetRunSpeed(CESpeed.CES_4X, cb));
             using (var p = new TestProject().Node("GAP1", GapType, Gap))
             {
-                Open(p).SetRunSpeed(CESpeed.CES_4X, e => Assert.Null(e));
+                Ok(cb => Open(p).SetRunSpeed(CESpeed.CES_4X, cb));
                 Assert.Equal((uint)CESpeed.CES_4X, NativeMethodAccessors.GetRunSpeedEnum());
             }
         }

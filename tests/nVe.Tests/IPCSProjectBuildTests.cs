@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using nVe.DataServices;
+using nVe.Utils;
 using nVe.ViewModel;
 using OfficeOpenXml;
 using Xunit;
@@ -57,16 +58,20 @@ namespace nVe.Tests
             Assert.True(File.Exists(Path.Combine(Root, "XREFIN_XREFOUT.xlsx")));
 
             var cds = new ConfigDataService();
-            cds.OpenProject(project, (item, e) => Assert.Null(e));
+            var error = new NveException("callback not called");
+            cds.OpenProject(project, (item, e) => error = e);
+            Assert.Null(error);
             NodeItem[] nodes = null;
             cds.GetProjectNodes((n, e) => nodes = n);
             Assert.Equal(new[] { "CTRL1", "CTRL2" }, nodes.Select(n => n.NodeName));
             Assert.All(nodes, n => Assert.Equal(VWF.VWF_Common.EvwNodeType.VWF_USERCONTROL_NODE, n.NodeType));
             Assert.Equal("CTRL2.xlsx", new UserControlNode(nodes[1]).GetNodeIOXls());
             Assert.True(File.Exists(Path.Combine(Root, "CTRL2", "CTRL2.xlsx")));
-            cds.CloseProject(e => Assert.Null(e));
+            error = new NveException("callback not called");
+            cds.CloseProject(e => error = e);
+            Assert.Null(error);
 
-            var error = IPCSProjectBuild.BuildProject(Definition("CTRL1,pump", "CTRL3,valve"), templates, out project);
+            error = IPCSProjectBuild.BuildProject(Definition("CTRL1,pump", "CTRL3,valve"), templates, out project);
             Assert.Contains("valve", error.Message);
         }
     }

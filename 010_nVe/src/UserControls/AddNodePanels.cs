@@ -99,6 +99,7 @@ namespace nVe.UserControls
         {
             Text("EGD Definition", "NodeEgdDefinition", "BrowseEgdDefinitionCommand");
             Action("Create EGD Definition", "CreateEgdDefinitionCommand");
+            Text("IP Address", "NodeIP");
             Text("Control IP", "NodeControlIP");
             Text("Model IP", "NodeModelIP");
             Text("Rate", "NodeRate");
@@ -135,8 +136,13 @@ namespace nVe.UserControls
         {
             Text("EGD Definition", "NodeEgdDefinition", "BrowseEgdDefinitionCommand");
             Action("Create EGD Definition", "CreateEgdDefinitionCommand");
+            Text("IP Address", "NodeIP");
             Text("Model IP", "NodeModelIP");
             Text("Rate", "NodeRate");
+            Text("Model Number", "NodeModelNumber");
+            Text("Producer ID", "NodeProdID");
+            Text("Consumer ID", "NodeConsID");
+            Text("Consumer Timeout", "NodeConsTimeout");
             Check("Time Sync", "NodeTimeSync");
             Text("Model Program", "NodeModelExe", "BrowseModelExeCommand");
             Text("Arguments", "NodeModelExeArguments");

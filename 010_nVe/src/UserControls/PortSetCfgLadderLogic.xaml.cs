@@ -8,7 +8,7 @@ namespace nVe.UserControls
     public partial class PortSetCfgLadderLogic : UserControl
     {
         /// <summary>
-        /// Ladder-logic panel: setting name text and an IP list, both declared in XAML.
+        /// Ladder-logic panel: setting name, ladder logic port and the port's IP list.
         /// </summary>
         public PortSetCfgLadderLogic()
         {

@@ -8,7 +8,8 @@ namespace nVe.UserControls
     public partial class PortSetCfgMaster : UserControl
     {
         /// <summary>
-        /// Shows only the setting name text, with no IP list.
+        /// Master panel: setting name, IP address, UDP port, slave address, scan rate
+        /// and the default-codes option.
         /// </summary>
         public PortSetCfgMaster()
         {

@@ -8,7 +8,8 @@ namespace nVe.UserControls
     public partial class PortSetCfgSerMaster : UserControl
     {
         /// <summary>
-        /// Serial master panel: only the setting name text, with no IP list.
+        /// Serial master panel: setting name, serial port, baud, parity, data and stop bits, slave
+        /// address, scan rate and the default-codes option.
         /// </summary>
         public PortSetCfgSerMaster()
         {

@@ -8,7 +8,7 @@ namespace nVe.UserControls
     public partial class PortSetCfgSerServLink : UserControl
     {
         /// <summary>
-        /// Holds only a setting name text block declared in XAML.
+        /// Serial ServLink panel: setting name, serial port, baud and the link status.
         /// </summary>
         public PortSetCfgSerServLink()
         {

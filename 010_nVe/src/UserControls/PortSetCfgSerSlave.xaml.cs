@@ -8,7 +8,7 @@ namespace nVe.UserControls
     public partial class PortSetCfgSerSlave : UserControl
     {
         /// <summary>
-        /// Serial slave panel with just the setting name text block.
+        /// Serial slave panel: setting name, serial port, baud, parity, data and stop bits, and mode.
         /// </summary>
         public PortSetCfgSerSlave()
         {

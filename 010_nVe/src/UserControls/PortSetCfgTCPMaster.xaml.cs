@@ -8,7 +8,8 @@ namespace nVe.UserControls
     public partial class PortSetCfgTCPMaster : UserControl
     {
         /// <summary>
-        /// TCP master panel: setting name text above an IP list.
+        /// TCP master panel: setting name, IP address, slave address, scan rate, the default-codes
+        /// option and the port's IP list.
         /// </summary>
         public PortSetCfgTCPMaster()
         {

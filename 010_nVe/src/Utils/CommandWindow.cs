@@ -1,5 +1,7 @@
 using System.Windows;
+using System.Windows.Data;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace nVe.Utils
 {
@@ -28,6 +30,30 @@ namespace nVe.Utils
         {
             // Closes this window whichever command or sender triggered the binding.
             SystemCommands.CloseWindow(this);
+        }
+
+        /// <summary>
+        /// The dialog's content takes its view model's TransformScale (Options > Scaling), as the
+        /// dialog's size does.
+        /// </summary>
+        protected override void OnContentChanged(object oldContent, object newContent)
+        {
+            base.OnContentChanged(oldContent, newContent);
+            ScaleByTransformScale(newContent as FrameworkElement);
+        }
+
+        /// <summary>
+        /// Scales an element by its data context's TransformScale.
+        /// </summary>
+        public static void ScaleByTransformScale(FrameworkElement content)
+        {
+            if (content != null)
+            {
+                ScaleTransform scale = new ScaleTransform();
+                BindingOperations.SetBinding(scale, ScaleTransform.ScaleXProperty, new Binding("TransformScale"));
+                BindingOperations.SetBinding(scale, ScaleTransform.ScaleYProperty, new Binding("TransformScale"));
+                content.LayoutTransform = scale;
+            }
         }
     }
 }

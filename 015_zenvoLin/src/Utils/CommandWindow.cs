@@ -17,5 +17,15 @@ namespace zenvoLin.Utils
         {
             SystemCommands.CloseWindow(this);
         }
+
+        /// <summary>
+        /// The dialog's content takes its view model's TransformScale (Options > Scaling), as the
+        /// dialog's size does.
+        /// </summary>
+        protected override void OnContentChanged(object oldContent, object newContent)
+        {
+            base.OnContentChanged(oldContent, newContent);
+            nVe.Utils.CommandWindow.ScaleByTransformScale(newContent as FrameworkElement);
+        }
     }
 }

@@ -218,7 +218,7 @@ namespace zenvoLin.Views
                     ScalingSetting = "Large";
                     OptionLarge.IsChecked = true;
                     vm.SetScale(1.0);
-                    Application.Current.Resources["GES_Scale"] = 1.0;
+                    Application.Current.Resources["View_Scale"] = 1.0;
                     break;
             }
         }

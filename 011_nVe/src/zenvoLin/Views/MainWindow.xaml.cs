@@ -190,7 +190,7 @@ namespace nVe.Views {
                     ScalingSetting = "Large";
                     OptionLarge.IsChecked = true;
                     main.SetScale(1);
-                    Application.Current.Resources["GES_Scale"] = 1.0;
+                    Application.Current.Resources["View_Scale"] = 1.0;
                     break;
             }
         }

@@ -408,7 +408,7 @@ namespace nVe.Views
                     ScalingSetting = "Large";
                     OptionLarge.IsChecked = true;
                     mainVM.SetScale(1.00);
-                    Application.Current.Resources["GES_Scale"] = 1.00;
+                    Application.Current.Resources["View_Scale"] = 1.00;
                     break;
             }
         }
