@@ -23,7 +23,9 @@ namespace MvvmDialogs
 
         /// <summary>
         /// Shows a modal dialog of type T. While it is open, each change of the view model's
-        /// DialogResult is passed to the window, which closes it with that result.
+        /// DialogResult is passed to the window, which closes it with that result. The answer is the
+        /// view model's DialogResult, so a dialog closed without a choice (Cancel, Esc, the title-bar
+        /// X) returns the null that its Init set.
         /// </summary>
         public bool? ShowDialog<T>(INotifyPropertyChanged ownerViewModel, IModalDialogViewModel viewModel) where T : Window
         {
@@ -41,7 +43,8 @@ namespace MvvmDialogs
             dialog.Closed += (s, e) => viewModel.PropertyChanged -= OnViewModelChanged;
             try
             {
-                return dialog.ShowDialog();
+                dialog.ShowDialog();
+                return viewModel.DialogResult;
             }
             finally
             {
