@@ -551,7 +551,7 @@ namespace Nve_API
                                     FileInfo fileInfo = new FileInfo(filePath);
                                     var keyString = fileInfo.Name.Remove(fileInfo.Name.Length - fileInfo.Extension.Length);
                                     // A RamLog file with the same base name as one in the main
-                                    // folder makes the second Add throw.
+                                    // folder is skipped, keeping the main folder entry.
                                     fileList.Add(keyString, fileInfo.FullName);
                                 }
 
@@ -578,7 +578,8 @@ namespace Nve_API
                                 {
                                     FileInfo fileInfo = new FileInfo(filePath);
                                     var keyString = fileInfo.Name.Remove(fileInfo.Name.Length - fileInfo.Extension.Length);
-                                    fileList.Add(keyString, fileInfo.FullName);
+                                    if (!fileList.ContainsKey(keyString))
+                                        fileList.Add(keyString, fileInfo.FullName);
                                 }
 
                                 break;
@@ -607,7 +608,7 @@ namespace Nve_API
                 if (string.IsNullOrEmpty(atPath))
                     defaultATPath = Path.Combine(info.DirectoryName, "AT");
                 else
-                    defaultATPath = Path.Combine(new[] { info.DirectoryName + atPath });
+                    defaultATPath = Path.Combine(info.DirectoryName, atPath.TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
 
                 if (Directory.Exists(defaultATPath))
                     files = Directory.GetFiles(defaultATPath, "*.xml", SearchOption.AllDirectories);
@@ -847,11 +848,12 @@ namespace Nve_API
                 lock (messageLogLock)
                 {
                     int logLineCount = LogMessages.Count;
-                    // Past the cap, a warning line is returned and nothing is removed, so the
-                    // queue stays over the cap until it is drained some other way.
+                    // Past the cap, a warning line is returned in place of the oldest line, which
+                    // is dropped so the queue drops back under the cap.
                     if (logLineCount > MAX_MESSAGES)
                     {
                         strValue = $"More than {MAX_MESSAGES} in the queue." + " Messages will be lost";
+                        LogMessages.RemoveAt(0);
                     }
                     else if (logLineCount > 0)
                     {
