@@ -334,10 +334,17 @@ public class NodeDataService : INodeDataService
                             tempName = Regex.Replace(tempName, @"\s+", string.Empty);
                             varNamesClean.Add(tempName);
 
-                            // Unlike the input-switch branch, a duplicate here is not caught. The
-                            // ArgumentException propagates out of PopulateATScriptData.
-                            varNamesMap.Add(variable.VarName.ToUpper(), variable.Extra.ToUpper());
-                            varNamesMap.Add(variable.Extra.ToUpper(), variable.VarName.ToUpper());
+                            // As in the input-switch branch, a duplicate here is only logged, and
+                            // the rest of the row's mappings are skipped.
+                            try
+                            {
+                                varNamesMap.Add(variable.VarName.ToUpper(), variable.Extra.ToUpper());
+                                varNamesMap.Add(variable.Extra.ToUpper(), variable.VarName.ToUpper());
+                            }
+                            catch (ArgumentException)
+                            {
+                                NLogW($"Bad data on line {varNames.Count}" + $" of the spreadsheet for node {ni.NodeName}. Run the spreadsheet utility to fix.");
+                            }
                         }
 
                         sdi.VariableListsOutSw.Add(varNames);
