@@ -301,8 +301,13 @@ namespace zenvoLin.Utility.GapApi
                 {
                     // go through the list of processes and look for a match
                     _uri = API.Uri(process.Id);
-                    _api = CreateApiClient(_uri);
-                    FileInfo source = new FileInfo(_api.GetProjectFileName().Value);
+                    _api = CreateApiClient(_uri, true);
+                    if (_api == null)
+                        continue;
+                    string gap3FileName = _api.GetProjectFileName().Value;
+                    if (string.IsNullOrEmpty(gap3FileName))
+                        continue;
+                    FileInfo source = new FileInfo(gap3FileName);
                     if (destination.FullName == source.FullName)
                     {
                         errorMessage = string.Empty;
@@ -316,7 +321,7 @@ namespace zenvoLin.Utility.GapApi
                 {
                     // go through the list of processes and look for a match
                     _uri = API.Uri(process.Id);
-                    _api = CreateApiClient(_uri);
+                    _api = CreateApiClient(_uri, true);
                     if (_api != null)
                     {
                         string gapFileName = _api.GetProjectFileName().Value;
@@ -978,7 +983,7 @@ namespace zenvoLin.Utility.GapApi
         /// <returns>GAP executable path</returns>
         private static string GapPath(GapType gapType, out string errorMessage, out GapType gapTypeUsed)
         {
-            // Any non-empty errorMessage, including the GAP3-to-GAP4 fallback notice, makes
+            // Any non-empty errorMessage, except the GAP3-to-GAP4 fallback notice, makes
             // CreateGap stop.
             errorMessage = string.Empty;
             gapTypeUsed = gapType;
@@ -1062,8 +1067,9 @@ namespace zenvoLin.Utility.GapApi
             {
                 _gapProcess.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
                 string path = GapPath(gapType, out errorMessage, out gapTypeUsed);
-                // A non-empty message from GapPath ends the attempt before any process is started.
-                if (!string.IsNullOrEmpty(errorMessage))
+                // A non-empty message from GapPath ends the attempt before any process is started,
+                // unless GapPath fell back to a different GAP type.
+                if (!string.IsNullOrEmpty(errorMessage) && gapTypeUsed == gapType)
                     return false;
 
                 _gapProcess.StartInfo.FileName = path;
