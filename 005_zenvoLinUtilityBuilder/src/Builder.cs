@@ -488,7 +488,7 @@ namespace zenvoLin.Utility.Builder
             row["Rules"] = new CellData("AO_DEFAULT");
             // allModelBlks must already hold an entry at this index, or this throws.
             row["GAP Block Name"] = new CellData(allModelBlks[index]);  // 8.1, Has to be CATBLK not GRP_CATBLK
-            row["Description"] = new CellData(spreadsheetDescription.ToString());
+            row["Description"] = new CellData(spreadsheetDescription ?? string.Empty);
             row["WX"] = new CellData("WX" + string.Format("{0}", index + 1));
 
             tableModelGapOutputs.Rows.Add(row);
