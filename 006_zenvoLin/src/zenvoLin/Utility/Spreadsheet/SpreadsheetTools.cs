@@ -318,7 +318,7 @@ namespace zenvoLin.Utility.Spreadsheet
                         }
 
                         DataRow rowCopy = dtTabData?.NewRow();
-                        BuildDataRow(ref rowCopy, sprsIndex, list, extraDesc, descriptionNoNumber, category, block, gapInfoCollection, useStruct);
+                        BuildDataRow(ref rowCopy, sprsIndex, list, descriptionNoNumber, extraDesc, category, block, gapInfoCollection, useStruct);
 
                         dtTabData.Rows.Add(rowCopy);
                     }
@@ -498,7 +498,10 @@ namespace zenvoLin.Utility.Spreadsheet
                     // Each spreadsheet's interface path is resolved against that spreadsheet's own
                     // folder. Different relative texts therefore still match if they resolve to
                     // the same full path.
-                    GetInterfaceFileInfo(spreadsheetFile, out string interfaceFileRelative, ref errorMessage);
+                    if (!GetInterfaceFileInfo(spreadsheetFile, out string interfaceFileRelative, ref errorMessage))
+                    {
+                        return false;
+                    }
 
                     FileInfo fiIntrFull = new FileInfo(interfaceFileRelative);
                     if (!fiIntrFull.FullName.Equals(fi.FullName, StringComparison.CurrentCultureIgnoreCase))
