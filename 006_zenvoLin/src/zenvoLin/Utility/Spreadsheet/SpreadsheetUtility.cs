@@ -437,12 +437,14 @@ namespace zenvoLin.Utility.Spreadsheet
                         dt.Columns[index].ColumnName = "C2";
                         break;
 
-                    // Both conversion placeholders map to the same name. If both appear, the
-                    // second rename clashes with the first, because a DataTable rejects duplicate
-                    // column names.
+                    // Both conversion placeholders map to the same name. If both appear, only the
+                    // first is renamed, because a DataTable rejects duplicate column names.
                     case "<CONV_BEFORE_SW>":
                     case "<CONV_AFTER_SW>":
-                        dt.Columns[index].ColumnName = "Extra Rules";
+                        if (!dt.Columns.Contains("Extra Rules"))
+                        {
+                            dt.Columns[index].ColumnName = "Extra Rules";
+                        }
                         break;
                 }
 
@@ -592,11 +594,15 @@ namespace zenvoLin.Utility.Spreadsheet
                 // build the key from the fields selected for matching...see BuildKey above.
                 StringBuilder sbModvarKey = new();
 
-                // If we can't build a key, skip this row.
+                // If we can't build a key, hold this row's position with an empty key.
                 if (BuildKey(dr, mustMatchStruct, sbModvarKey))
                 {
                     // add it to the existing keys and we'll use that to look up and match during our new spreadsheet build.
                     existingKeys.Add(XlsxUtils.SimplifyDescriptions(sbModvarKey.ToString()));
+                }
+                else
+                {
+                    existingKeys.Add(string.Empty);
                 }
             }
 
