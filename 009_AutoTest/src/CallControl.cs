@@ -43,6 +43,7 @@ namespace AutoTest
          {
             Module1.ataa(m_CurrentCallParameters);
             Module1.delete(this.m_CurrentCallParameters, (uint)sizeof(std.bi));
+            this.m_CurrentCallParameters = null;
          }
       }
 
