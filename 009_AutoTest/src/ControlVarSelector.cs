@@ -429,7 +429,7 @@ namespace AutoTest
 			// Clear only detaches the pages; the fields still hold them, so they can be added
 			// again below. The order of the Add calls sets the order of the tabs.
 			tabControlGetVar.Controls.Clear();
-			if (m_CENumber == 0)
+			if (m_CENumber <= 0)
 			{
 				GAPTune.Text = "Control Tunables";
 				GAP.Text = "Control Variables";
@@ -584,8 +584,8 @@ namespace AutoTest
 		{
 			if (e.KeyChar == 13)
 			{
-				OKbutton_Click(sender, e);
 				this.DialogResult = DialogResult.OK;
+				OKbutton_Click(sender, e);
 			}
 		}
 	}	// end of class ControlVarSelector
