@@ -774,6 +774,10 @@ namespace AutoTest
 		{
 			// Uses the selected node; NodeMouseClick has already selected it on the click before
 			// the double click.
+			if (scriptTree.SelectedNode.Tag == null)
+			{
+				return;
+			}
 			TagInfo currentTag = new TagInfo((TagInfo)scriptTree.SelectedNode.Tag);
 
 			ScriptTreeNode type = currentTag.treeNode;
