@@ -54,6 +54,7 @@ namespace AutoTest
 			//  This call is required by the Windows.Forms Designer.
 			InitializeComponent();
 			m_numVariables = 1;
+			buttonRemove.Enabled = false;
 			
 			//  This will load the remaining math variable controls with the default exception of validate
 			Point oldPos= textBoxCalc.Location;
