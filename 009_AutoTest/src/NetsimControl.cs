@@ -492,7 +492,7 @@ namespace AutoTest
                     retVal = ((NetsimReadTcControl)m_Control).GetErrorActString();
                     break;
                 default:
-                    retVal = m_ip1String;
+                    retVal = m_ErrorActString;
                     break;
             }
             return retVal;
