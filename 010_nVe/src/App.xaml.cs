@@ -227,7 +227,10 @@ namespace nVe
                     // e.g. "-r15" would be saying run for 15 minutes
                     if (!arg.Equals("-r", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        ProjectRunMinutes = int.Parse(arg.Remove(0, 2));
+                        if (int.TryParse(arg.Remove(0, 2), out int runMinutes))
+                        {
+                            ProjectRunMinutes = runMinutes;
+                        }
                     }
                 }
                     
