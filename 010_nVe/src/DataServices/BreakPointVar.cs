@@ -230,7 +230,6 @@ namespace nVe.DataServices
             {
                 if (_isHit == value) return;
                 _isHit = value;
-                _isAnalog = !value;
                 OnPropertyChanged("IsHit");
             }
         }
@@ -313,7 +312,6 @@ namespace nVe.DataServices
                     else VarCompareValue = "True";
                 }
             }
-            else if (VarType == "B") VarCompareValue = "True";
         }
     } // end class BreakPointVar
 }
