@@ -103,10 +103,7 @@ namespace nVe.DataServices
         public override Collection<NodeSetting> GetStartupSettings()
         {
             //  Check if we have actual loaded settings
-            if (Sections.Count == 0)
-            {
-                LoadStartupSettingsFromXcf();
-            }
+            LoadStartupSettingsFromXcf();
             // This stays null when no loaded "startup" section exists, so callers must handle a
             // null result.
             Collection<NodeSetting> settings = null;
@@ -174,10 +171,10 @@ namespace nVe.DataServices
                         {
                             val = Sections[ix].Settings[jx].Value;
                             name = Sections[ix].Settings[jx].SettingName;
-                            // The return value of a change call does not affect the result of this
-                            // method.
+                            // A failed change call makes this method return false.
                             if (!NativeMethodAccessors.ChangeNodeCfgSetting(NodeID, section, name, val))
                             {
+                                nOK = 0;
                                 // This exits only the inner loop. The remaining settings of this
                                 // section are skipped, but later sections are still written.
                                 break;
