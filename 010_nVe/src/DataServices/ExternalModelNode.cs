@@ -202,10 +202,7 @@ namespace nVe.DataServices
         /// <returns>The node's startup settings</returns>
         public override System.Collections.ObjectModel.Collection<NodeSetting> GetStartupSettings()
         {
-            if (this.Sections.Count == 0)
-            {
-                this.LoadStartupSettingsFromXcf();
-            }
+            this.LoadStartupSettingsFromXcf();
 
             System.Collections.ObjectModel.Collection<NodeSetting> settings = null;
 
@@ -293,6 +290,7 @@ namespace nVe.DataServices
                             if (!VWF.NativeMethodAccessors.ChangeNodeCfgSetting(
                                 this.NodeID, sectionName, settingName, settingValue))
                             {
+                                nOK = 0;
                                 break;
                             }
                         }
@@ -300,7 +298,7 @@ namespace nVe.DataServices
                 }
             }
 
-            // nOK is cleared only by this save's error callback.
+            // nOK is also cleared by this save's error callback.
             this.ConfigDataService.SaveProjectNode(
                     this.NodeID,
                     err =>
