@@ -37,7 +37,7 @@ namespace nVe.DataServices
             this.SetNodeIPs(ni.GetNodeIPs());
             this.SetNodeManualStart(ni.GetNodeManualStart());
             this.SetNodeModelExe(ni.GetNodeModelExe());
-            this.SetNodeManualStart(ni.GetNodeManualStart());
+            this.SetNodeStartAT(ni.GetNodeStartAT());
             this.SetNodeControlInstance(ni.GetNodeControlInstance());
             this.SetNodeDisableGapVars(ni.GetNodeDisableGapVars());
         }
@@ -392,8 +392,9 @@ namespace nVe.DataServices
         /// </summary>
         public override void SetInternalMode()
         {
-            // Examples: "" becomes "-i" and "-x 3" becomes "-i -x 3". A string already containing
-            // "-i" is left unchanged.
+            // Examples: "" becomes "-i" and "-x 3" becomes "-i -x 3". A "-ni" flag is removed
+            // first; a string then still containing "-i" is left unchanged.
+            this.StartupArgs = RemoveStartupArg(this.StartupArgs, "-ni");
             if (this.StartupArgs.Length == 0)
             {
                 this.StartupArgs = "-i";
@@ -410,8 +411,9 @@ namespace nVe.DataServices
         /// </summary>
         public override void SetExternalMode()
         {
-            // Examples: "" becomes "-ni" and "-x 3" becomes "-ni -x 3". The "-ni" flag is added in
-            // front only when it is absent.
+            // Examples: "" becomes "-ni" and "-x 3" becomes "-ni -x 3". A "-i" flag is removed
+            // first; the "-ni" flag is added in front only when it is absent.
+            this.StartupArgs = RemoveStartupArg(this.StartupArgs, "-i");
             if (this.StartupArgs.Length == 0)
             {
                 this.StartupArgs = "-ni";
@@ -476,10 +478,7 @@ namespace nVe.DataServices
         /// <returns>The node's startup settings</returns>
         public override System.Collections.ObjectModel.Collection<NodeSetting> GetStartupSettings()
         {
-            if (this.Sections.Count == 0)
-            {
-                this.LoadStartupSettingsFromXcf();
-            }
+            this.LoadStartupSettingsFromXcf();
 
             System.Collections.ObjectModel.Collection<NodeSetting> settings = null;
 
@@ -582,6 +581,7 @@ namespace nVe.DataServices
                             if (!VWF.NativeMethodAccessors.ChangeNodeCfgSetting(
                                 this.NodeID, sectionName, settingName, settingValue))
                             {
+                                nOK = 0;
                                 break;
                             }
                         }
@@ -589,7 +589,7 @@ namespace nVe.DataServices
                 }
             }
 
-            // nOK is cleared only by this save's error callback.
+            // nOK is also cleared by this save's error callback.
             this.ConfigDataService.SaveProjectNode(
                     this.NodeID,
                     err =>
