@@ -112,9 +112,9 @@ namespace nVe.DataServices
 
         /// <summary>
         /// This builds this port's settings, or its child ports, from the node's name/value list.
-        /// Problems in the Modbus path are returned, not thrown. The ServLink, ladder-logic, OPC-UA
-        /// and unindexed EGD paths throw NveException instead. Other port types only empty the
-        /// child list and return null.
+        /// Problems in the Modbus and indexed EGD paths are returned, not thrown. The ServLink,
+        /// ladder-logic, OPC-UA and unindexed EGD paths throw NveException instead. Other port
+        /// types only empty the child list and return null.
         /// </summary>
         public NveException LoadSettings(int startAtIndex, NodeSetting[] sets)
         {
@@ -173,7 +173,7 @@ namespace nVe.DataServices
                         || p.SettingName.StartsWith("egdprodname", StringComparison.InvariantCultureIgnoreCase))
                .OrderBy(x => x.Value).Select(g => g).ToList();
 
-                AddEgdPortSettings(lsNodeSets, lstPortNames);
+                exc = AddEgdPortSettings(lsNodeSets, lstPortNames);
                 
             }
             // new OPC-UA section
@@ -1169,10 +1169,10 @@ namespace nVe.DataServices
         {
             if (PortType == EnPortType.PORT_MODBUS || PortType == EnPortType.PORT_EGD)
             {
-                // This matches the parent name, optional spaces and bracketed text anywhere in the
-                // value, so "Net1" matches "Net1 (Port 3)" and "Net1(Port 3)". Other types require
-                // the whole value to equal the parent, ignoring case.
-                string pattern = sParent + @"\s*\(.+\)";
+                // This matches the parent name, taken literally, at the start of the value, then
+                // optional spaces and bracketed text, so "Net1" matches "Net1 (Port 3)" and
+                // "Net1(Port 3)". Other types require the whole value to equal the parent, ignoring case.
+                string pattern = @"^\s*" + Regex.Escape(sParent) + @"\s*\(.+\)";
                 return Regex.IsMatch(sVal, pattern);
             }
             else
