@@ -999,8 +999,8 @@ namespace nVe.Utils
                                         // "pump.log" is listed as "pump". The value is the full
                                         // path.
                                         var logName = info.Name.Remove(info.Name.Length - info.Extension.Length);
-                                        // Dictionary.Add throws on a repeated name, including the
-                                        // same name appearing in both folders.
+                                        // A name already listed from this folder is kept when the
+                                        // same name appears in the RamLog subfolder.
                                         fileList.Add(logName, info.FullName);
                                     }
                                     // The loop body runs at most once. The while only skips an
@@ -1030,7 +1030,8 @@ namespace nVe.Utils
                                     {
                                         FileInfo info = new FileInfo(file);
                                         var logName = info.Name.Remove(info.Name.Length - info.Extension.Length);
-                                        fileList.Add(logName, info.FullName);
+                                        if (!fileList.ContainsKey(logName))
+                                            fileList.Add(logName, info.FullName);
                                     }
                                     break; // Don't read past the first 1024 characters
                                 }
@@ -1064,7 +1065,7 @@ namespace nVe.Utils
                     }
                     else
                     {
-                        atFolderPath = Path.Combine(projectInfo.DirectoryName + atPath);
+                        atFolderPath = Path.Combine(projectInfo.DirectoryName, atPath.TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
                     }
                     if (Directory.Exists(atFolderPath))
                     {
@@ -1398,10 +1399,11 @@ namespace nVe.Utils
                     lock (messageLogLock)
                     {
                         // While the queue holds more than MAX_MESSAGES entries, a fixed overflow
-                        // notice goes to the parser instead and nothing is removed.
+                        // notice goes to the parser instead and the oldest entry is dropped.
                         if (LogMessages.Count > MAX_MESSAGES)
                         {
                             logString = $"More than {MAX_MESSAGES} in the queue." + " Messages will be lost";
+                            LogMessages.RemoveAt(0);
                         }
                         else if (LogMessages.Count > 0)
                         {
