@@ -314,6 +314,8 @@ namespace nVe.ViewModel
       {
       // Because the list indexes are 0-based and the instructions are 1-based,
       // the breakpoints will be set on the previous indexes. This is intended.
+        if (SelectedVarItem == null)
+          return;
         var config = Config.Instance;
         config.ToggleBreakpoint(TabName, _selectedVarIndex);
         SelectedVarItemBpEnabled = config.IsBreakPointSet(TabName, _selectedVarIndex);
@@ -940,7 +942,7 @@ namespace nVe.ViewModel
                         // keeps script order whatever the selection order was.
                         ViewModelLocator.AT.CopiedSteps.Sort((p1, p2) =>
                         {
-                            return (TestSteps.IndexOf(p1) > TestSteps.IndexOf(p2)) ? 1 : -1;
+                            return TestSteps.IndexOf(p1).CompareTo(TestSteps.IndexOf(p2));
                         });
 
                     }
