@@ -1505,7 +1505,7 @@ namespace nVe.ViewModel {
                             if (updateFiles) {
                                 CommandList cl = SP.Commands;
                                 Config.Config cfg = Config.Config.Instance;
-                                SP.WriteFullXmlFile(sb.FullPath, cl, cfg.IsLockedScript(sb.FullPath));
+                                SP.WriteFullXmlFile(sb.FullPath, cl, cfg.IsLockedScript(sb.ScriptName));
                             }
                             anyWithOldFormat = true;
                         }
@@ -1921,7 +1921,7 @@ namespace nVe.ViewModel {
                     }
                 }
 
-            } else {
+            } else if (save != FileSaveOptions.FILESAVE_YES_TO_ALL) {
                 save = FileSaveOptions.FILESAVE_YES;
             }
 
