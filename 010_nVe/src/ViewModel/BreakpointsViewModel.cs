@@ -391,7 +391,7 @@ namespace nVe.ViewModel
         /// </summary>
         private readonly List<string> _varnameslist = new List<string>();
         /// <summary>
-        /// Cache of the unfiltered tree. It is built on the first unfiltered load and then reused.
+        /// Cache of the unfiltered tree. It is built on the first unfiltered load after each variable load and then reused.
         /// </summary>
         private readonly ObservableCollection<ControlVarTreeItemViewModel> _fullVarList = new ObservableCollection<ControlVarTreeItemViewModel>();
 
@@ -539,6 +539,7 @@ namespace nVe.ViewModel
                 // The name list is rebuilt from scratch on every load, whereas ControlVars is
                 // cleared only by the caller.
                 _varnameslist.Clear();
+                _fullVarList.Clear();
                 foreach (var var in item)
                 {
                     ControlVars.Add(new GapVar(var));
