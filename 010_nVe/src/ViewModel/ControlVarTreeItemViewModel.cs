@@ -201,6 +201,10 @@ namespace nVe.ViewModel
             VarsList.Clear();
             for (var i = 0; i < gapItemGroups.Count; i++)
             {
+                if (gapItemGroups[i].Key.Length == 0)
+                {
+                    continue;
+                }
                 VarsList.Add(new ControlVarTreeItemViewModel(gapItemGroups[i].Key, this, gapItemGroups[i].ToList()));
             }
         }
