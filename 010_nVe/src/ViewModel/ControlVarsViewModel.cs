@@ -300,8 +300,8 @@ namespace nVe.ViewModel
                     {
                         // A name containing a comma would split into extra fields when read back,
                         // so it is wrapped in a marker pair that ReadVarsFromFile looks for before
-                        // splitting. Comments are written unwrapped, so they are split on commas
-                        // like any other field.
+                        // splitting. Comments are written unwrapped; the reader keeps everything
+                        // after the value as the comment.
                         vName = "!UnI^qUe!" + vName + "!UnI^qUe!";
                     }
                     lines[i] = vName + "," + SelectedVars[i].VarValue + "," + SelectedVars[i].Comment;
@@ -369,6 +369,7 @@ namespace nVe.ViewModel
             _refreshTreeCommand ?? (_refreshTreeCommand = new RelayCommand(() =>
             {
                 // reload variables for refresh
+                _fullVarList.Clear();
                 GetGapControlVars(true);
             }));
 
@@ -1066,7 +1067,7 @@ namespace nVe.ViewModel
                     // "!UnI^qUe!a,b!UnI^qUe!,1.5,note", first is 0 and last is 12, so the name is
                     // 3 characters from index 9, "a,b", and the remainder from index 22 splits
                     // into "1.5" and "note".
-                    string[] terms = readLines[i].Substring(last + "!UnI^qUe!".Length + 1).Split(',');
+                    string[] terms = readLines[i].Substring(last + "!UnI^qUe!".Length + 1).Split(new[] { ',' }, 2);
                     if (terms.Length > 0)
                     {
                         varValue = terms[0];
@@ -1084,9 +1085,9 @@ namespace nVe.ViewModel
                 }
                 else
                 {
-                    // Plain line layout is name,value,comment. Any fields after the third are
-                    // ignored.
-                    string[] terms = readLines[i].Split(',');
+                    // Plain line layout is name,value,comment. Everything after the second comma
+                    // belongs to the comment.
+                    string[] terms = readLines[i].Split(new[] { ',' }, 3);
                     if (terms.Length > 0) { varName = terms[0]; }
                     if (terms.Length > 1)
                     {
