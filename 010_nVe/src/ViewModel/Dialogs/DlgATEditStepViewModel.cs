@@ -220,7 +220,7 @@ namespace nVe.ViewModel.Dialogs
                 }
                 else
                 {
-                    _variableListsGAP.Clear();
+                    _variableListsGAP = new ObservableCollection<string>();
                 }
                 return _variableListsGAP;
             }
@@ -240,7 +240,7 @@ namespace nVe.ViewModel.Dialogs
                 }
                 else
                 {
-                    _variableListsGAPTune.Clear();
+                    _variableListsGAPTune = new ObservableCollection<string>();
                 }
                 return _variableListsGAPTune;
             }
@@ -260,7 +260,7 @@ namespace nVe.ViewModel.Dialogs
                 }
                 else
                 {
-                    _variableListsInSw.Clear();
+                    _variableListsInSw = new ObservableCollection<string>();
                 }
                 return _variableListsInSw;
             }
@@ -277,7 +277,7 @@ namespace nVe.ViewModel.Dialogs
                 }
                 else
                 {
-                    _variableListsOutSw.Clear();
+                    _variableListsOutSw = new ObservableCollection<string>();
                 }
                 return _variableListsOutSw;
             }
@@ -294,7 +294,7 @@ namespace nVe.ViewModel.Dialogs
                 }
                 else
                 {
-                    _variableListsXrefInSw.Clear();
+                    _variableListsXrefInSw = new ObservableCollection<string>();
                 }
                 return _variableListsXrefInSw;
             }
@@ -311,7 +311,7 @@ namespace nVe.ViewModel.Dialogs
                 }
                 else
                 {
-                    _variableListsXrefOutSw.Clear();
+                    _variableListsXrefOutSw = new ObservableCollection<string>();
                 }
                 return _variableListsXrefOutSw;
             }
@@ -417,8 +417,8 @@ namespace nVe.ViewModel.Dialogs
 
 
         /// <summary>
-        /// After a save this holds the command that was built. After a discard during Previous or
-        /// Next it holds the unchanged StepCommand, and after choosing to correct it holds null.
+        /// After a save this holds the command that was built. After a discard during OK, Previous
+        /// or Next it holds the unchanged StepCommand, and after choosing to correct it holds null.
         /// </summary>
         public BaseCommand OutputCommand { get; private set; }
 
@@ -2172,7 +2172,7 @@ namespace nVe.ViewModel.Dialogs
                 }
                 else
                 {
-                    _variableListsAllComms.Clear();
+                    _variableListsAllComms = new ObservableCollection<string>();
                 }
                 return _variableListsAllComms;
             }
@@ -2206,7 +2206,7 @@ namespace nVe.ViewModel.Dialogs
                 }
                 else
                 {
-                    _variableListsModbus.Clear();
+                    _variableListsModbus = new ObservableCollection<string>();
                 }
                 return _variableListsModbus;
             }
@@ -3835,7 +3835,7 @@ namespace nVe.ViewModel.Dialogs
         /// </summary>
         string ValidateLocalVar()
         {
-            if (UseFile)
+            if (SelectedLocalVarType.Equals("FILE"))
             {
                 if (String.IsNullOrEmpty(FileName))
                 {
@@ -5254,6 +5254,10 @@ namespace nVe.ViewModel.Dialogs
             CreateOutputCommand(ref success, ref tryAgain);
             if (success || !tryAgain)
             {
+                if (!success)
+                {
+                    OutputCommand = StepCommand;
+                }
                 DialogResult = true;
             }
 
