@@ -1333,7 +1333,10 @@ namespace nVe.ViewModel.Dialogs
           {
             // Sets NewNodeItem through the callback. The lines below assume the callback ran
             // before this returns.
+            NewNodeItem = null;
             AddExistingXcfNode();
+            if (NewNodeItem == null)
+              return;
             //If the node is already in the project the file should be in use, so this code shouldn't be reached
 
             int controlInstance = NewNodeItem.GetNodeControlInstance();
@@ -1683,6 +1686,7 @@ namespace nVe.ViewModel.Dialogs
       {
         IsErrorConition = (int)DialogError.Warning;
         WarningMessage = "Add a DLL for the Node";
+        valid = false;
       }
       else if (NodeDescription.Length == 0)
       {
@@ -1716,6 +1720,7 @@ namespace nVe.ViewModel.Dialogs
       {
         IsErrorConition = (int)DialogError.Warning;
         WarningMessage = "Add a DLL for the Node";
+        valid = false;
       }
       else if (NodeDescription.Length == 0)
       {
