@@ -473,6 +473,8 @@ namespace nVe.ViewModel.Dialogs
 
                 _settingsChanged = value;
                 OnPropertyChanged(nameof(SettingsChanged));
+                _okCommand?.NotifyCanExecuteChanged();
+                _applyCommand?.NotifyCanExecuteChanged();
             }
         }
 
