@@ -77,6 +77,7 @@ namespace nVe.ViewModel.Dialogs
                         if (IP1 < 0 || IP1 > 255)
                         {
                             _isIPNum1OK = false;
+                            _okCommand?.NotifyCanExecuteChanged();
                             return "IP octet must be 0-255";
                         }
                         _isIPNum1OK = true;
@@ -86,6 +87,7 @@ namespace nVe.ViewModel.Dialogs
                         if (IP2 < 0 || IP2 > 255)
                         {
                             _isIPNum2OK = false;
+                            _okCommand?.NotifyCanExecuteChanged();
                             return "IP octet must be 0-255";
                         }
                         _isIPNum2OK = true;
@@ -95,6 +97,7 @@ namespace nVe.ViewModel.Dialogs
                         if (IP3 < 0 || IP3 > 255)
                         {
                             _isIPNum3OK = false;
+                            _okCommand?.NotifyCanExecuteChanged();
                             return "IP octet must be 0-255";
                         }
                         _isIPNum3OK = true;
@@ -104,6 +107,7 @@ namespace nVe.ViewModel.Dialogs
                         if (IP4 < 0 || IP4 > 255)
                         {
                             _isIPNum4OK = false;
+                            _okCommand?.NotifyCanExecuteChanged();
                             return "IP octet must be 0-255";
                         }
                         _isIPNum4OK = true;
@@ -113,12 +117,14 @@ namespace nVe.ViewModel.Dialogs
                         if (PortNum < 0 || PortNum > 65535)
                         {
                             _isPortNumOK = false;
+                            _okCommand?.NotifyCanExecuteChanged();
                             return "Port range is 0 - 65535";
                         }
                         _isPortNumOK = true;
                         break;
                 }
 
+                _okCommand?.NotifyCanExecuteChanged();
                 return string.Empty;
             }
         }
@@ -306,6 +312,7 @@ namespace nVe.ViewModel.Dialogs
                             // IsErrorConition is 0 after a successful write and 2 otherwise. The
                             // dialog closes with true in both cases, so callers have to check
                             // IsErrorConition.
+                            ConvertIPNum();
                             if (UpdateConfigData())
                                 IsErrorConition = 0;
                             else
