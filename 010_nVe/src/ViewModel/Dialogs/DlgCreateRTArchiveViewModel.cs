@@ -264,6 +264,7 @@ namespace nVe.ViewModel.Dialogs
                 if (_isArchiveValid == value) return;
                 _isArchiveValid = value;
                 OnPropertyChanged("IsArchiveValid");
+                _buildCommand?.NotifyCanExecuteChanged();
             }
         }
         public bool IsArchiveBuilt
@@ -274,6 +275,7 @@ namespace nVe.ViewModel.Dialogs
                 if (_isArchiveBuilt == value) return;
                 _isArchiveBuilt = value;
                 OnPropertyChanged("IsArchiveBuilt");
+                _openCommand?.NotifyCanExecuteChanged();
             }
         }
         public bool IsProjectArchivable
