@@ -366,6 +366,7 @@ namespace nVe.ViewModel.Dialogs
 				if (_varFilter == value) { return; }
 				_varFilter = value;
 				OnPropertyChanged(nameof(VarFilter));
+				FilterCommand.NotifyCanExecuteChanged();
 			}
 		}
 
