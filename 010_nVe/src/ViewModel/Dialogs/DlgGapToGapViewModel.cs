@@ -96,6 +96,8 @@ namespace nVe.ViewModel.Dialogs
 
             GapFiles.Clear();
             GapFiles.Add("");
+            IsBuildEnabled = false;
+            IsUpdateEnabled = false;
 
             var mainVM = ViewModelLocator.Main;
             TransformScale = mainVM.TransformScale; // for using screen utilizations other than 1
@@ -395,6 +397,7 @@ namespace nVe.ViewModel.Dialogs
 
                 _isUpdateEnabled = value;
                 OnPropertyChanged("IsUpdateEnabled");
+                _updateCommand?.NotifyCanExecuteChanged();
             }
         }
 
@@ -784,7 +787,7 @@ namespace nVe.ViewModel.Dialogs
                 string.Concat(ModelName.Reverse().TakeWhile(char.IsNumber).ToArray().Reverse());
             if ((tstr != null) && (tstr.Length > 0))
             {
-                var iVal = int.Parse(tstr, CultureInfo.CurrentCulture);
+                int.TryParse(tstr, NumberStyles.Integer, CultureInfo.CurrentCulture, out var iVal);
                 var modIdx1 = ModelName.ToLower(CultureInfo.CurrentCulture).LastIndexOf($"_rev{tstr}", StringComparison.CurrentCulture);
                 var modIdx2 = ModelName.ToLower(CultureInfo.CurrentCulture).LastIndexOf($"rev{tstr}", StringComparison.CurrentCulture);
                 // Strips a trailing "_revN" or "revN" to get the base name passed to the builder.
@@ -888,13 +891,13 @@ namespace nVe.ViewModel.Dialogs
                             string.Concat(ModelName.Reverse().TakeWhile(char.IsNumber).ToArray().Reverse());
                         if ((tstr != null) && (tstr.Length > 0))
                         {
-                            var iVal = Convert.ToInt32(tstr, CultureInfo.InvariantCulture);
                             // Next revision name: "Model_rev0" gives "Model_rev1" and "Pumprev9"
                             // gives "Pumprev10". A name ending in digits without "rev", like
                             // "Pump7", gives "Pump7_rev1", and a name with no digits also just
                             // gains "_rev1".
                             if (ModelName.EndsWith($"rev{tstr}", StringComparison.CurrentCultureIgnoreCase))
                             {
+                                var iVal = Convert.ToInt32(tstr, CultureInfo.InvariantCulture);
                                 // The digits end the name, so their last occurrence is the suffix
                                 // being replaced.
                                 var modIdx = ModelName.LastIndexOf($"{tstr}", StringComparison.InvariantCulture);
@@ -958,9 +961,10 @@ namespace nVe.ViewModel.Dialogs
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception exception)
                     {
-                        // ignored
+                        mainVM?.ShowOkDialog(MessageBoxTitle, exception.Message, DIALOG_ICON.Error);
+                        return;
                     }
 
 
@@ -1073,6 +1077,7 @@ namespace nVe.ViewModel.Dialogs
                     // The new control's number is the new count, keeping control numbers equal to
                     // position plus one.
                     GapToGapControls.Add(new GapToGapControl(GapToGapControls.Count + 1));
+                    _removeCommand?.NotifyCanExecuteChanged();
                     TabFolders.Add("");
                     GapFiles.Add("");
                     AreTabFoldersGood.Add(false);
@@ -1097,6 +1102,7 @@ namespace nVe.ViewModel.Dialogs
                 return _removeCommand ?? (_removeCommand = new RelayCommand(() =>
                 {
                     GapToGapControls.RemoveAt(GapToGapControls.Count - 1);
+                    _removeCommand?.NotifyCanExecuteChanged();
                     TabFolders.RemoveAt(TabFolders.Count - 1);
                     GapFiles.RemoveAt(GapFiles.Count - 1);
                     AreTabFoldersGood.RemoveAt(AreTabFoldersGood.Count - 1);
@@ -1166,6 +1172,7 @@ namespace nVe.ViewModel.Dialogs
                     OnPropertyChanged("TabFolders");
 
                     AreTabFoldersGood[index] = isFolderGood;
+                    _selectGapFileCommand?.NotifyCanExecuteChanged();
                     OnPropertyChanged("AreTabFoldersGood");
                     ValidateEnables();
                 }));
