@@ -57,6 +57,7 @@ namespace nVe.ViewModel.Dialogs
             this._tabFolder = string.Empty;
             this._tmplSpreadFile = string.Empty;
             this.IsTabFolderGood = false;
+            this.IsBuildEnabled = false;
 
         }
 
@@ -126,6 +127,7 @@ namespace nVe.ViewModel.Dialogs
                 else
                 {
                     IsTabFolderGood = false;
+                    ValidateBuildEnable();
                 }
             }
         }
@@ -155,12 +157,12 @@ namespace nVe.ViewModel.Dialogs
 
                 FileInfo fInfo = new FileInfo(value);
                 // Trailing digits of the file name without its extension, e.g. "IO_Sheet12.xlsm"
-                // gives "12". A digit run beyond int range makes Convert.ToInt32 throw.
+                // gives "12".
                 string numSufix = new string(fInfo.Name.Replace(fInfo.Extension, "").ToArray().Reverse().TakeWhile(char.IsNumber).Reverse().ToArray());
-                // A name with no trailing digits leaves NewSpreadFile unchanged.
-                if (numSufix != null && numSufix.Length > 0)
+                // A name with no trailing digits, or with a digit run beyond int range, leaves
+                // NewSpreadFile unchanged.
+                if (numSufix != null && numSufix.Length > 0 && int.TryParse(numSufix, NumberStyles.Integer, CultureInfo.InvariantCulture, out int num))
                 {
-                    int num = Convert.ToInt32(numSufix, CultureInfo.InvariantCulture);
                     // Strips the extension and digits from the full path and appends the next
                     // number, so "C:\Proj\IO_Sheet12.xlsm" becomes "C:\Proj\IO_Sheet13.xlsx". The
                     // result is always .xlsx, and leading zeros are lost: "007" becomes "8".
@@ -554,11 +556,11 @@ namespace nVe.ViewModel.Dialogs
                 return _selectTmplSpreadCommand ?? (_selectTmplSpreadCommand =
               new RelayCommand(() =>
               {
-                  _ = new DirectoryInfo(TabFolder).Parent.Name;
+                  _ = string.IsNullOrEmpty(TabFolder) ? null : new DirectoryInfo(TabFolder).Parent.Name;
                   OpenFileDialogSettings dlgSettings = new OpenFileDialogSettings
                   {
                       Title = "Select Template Spreadsheet",
-                      InitialDirectory = new FileInfo(TabFolder).DirectoryName,
+                      InitialDirectory = string.IsNullOrEmpty(TabFolder) ? string.Empty : new FileInfo(TabFolder).DirectoryName,
                       Filter = "Excel files (*.xlsx;*.xlsm)|*.xlsx;*.xlsm",
                       CheckFileExists = true
                   };
@@ -587,7 +589,7 @@ namespace nVe.ViewModel.Dialogs
                   OpenFileDialogSettings dlgSettings = new OpenFileDialogSettings
                   {
                       Title = "Select New Spreadsheet",
-                      InitialDirectory = new FileInfo(TabFolder).DirectoryName,
+                      InitialDirectory = string.IsNullOrEmpty(TabFolder) ? string.Empty : new FileInfo(TabFolder).DirectoryName,
                       Filter = "Excel files (*.xlsx)|*.xlsx",
                       CheckFileExists = false
                   };
