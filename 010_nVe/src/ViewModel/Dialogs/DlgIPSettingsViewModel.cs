@@ -155,12 +155,16 @@ namespace nVe.ViewModel.Dialogs
                 }
 
                 IPSettings.Clear();
+                for (int slot = 0; slot < 8; slot++)
+                {
+                    IPNumber[slot] = null;
+                }
                 foreach (IPSetting ipNum in ipnums)
                 {
                     IPSettings.Add(ipNum);
                     // Setting numbers are 1-based and IPNumber is 0-based: Number 1 goes to slot
-                    // 0, Number 8 to slot 7. Only returned slots are written; the others keep
-                    // earlier text.
+                    // 0, Number 8 to slot 7. Only returned slots are written; the others are
+                    // left empty.
                     IPNumber[ipNum.Number - 1] = ipNum.IP;
                 }
             });
