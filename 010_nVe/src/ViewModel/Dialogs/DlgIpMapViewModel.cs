@@ -20,8 +20,8 @@ namespace nVe.ViewModel.Dialogs
 {
     /// <summary>
     /// Lets the user edit the IP addresses of each project node. IpMapVars holds the rows being
-    /// edited. IpMapVarsClean holds a copy taken when the dialog opens, so that on save only the
-    /// changed addresses are sent to the native side.
+    /// edited. IpMapVarsClean holds a copy taken when the dialog opens and updated by each save, so
+    /// that on save only the changed addresses are sent to the native side.
     /// </summary>
     public class DlgIpMapViewModel : NveVMBase, IModalDialogViewModel
     {
@@ -299,7 +299,7 @@ namespace nVe.ViewModel.Dialogs
                 }
 
                 // Empty IPs are allowed for the additional ports
-                int numIpsSupported = ConfigDataService.GetNumIpsSupported((UInt32)(nodeIndex + 1));
+                int numIpsSupported = ConfigDataService.GetNumIpsSupported((UInt32)cp.NodeNumber);
                 for (int i = 1; i < numIpsSupported; i++)
                 {
                     bool testNum = true;
@@ -335,12 +335,16 @@ namespace nVe.ViewModel.Dialogs
                 int nodeIndex = 0;
                 foreach (ControlIpList dlg in IpMapVars)
                 {
-                    for (int i=0; i<ConfigDataService.GetNumIpsSupported((UInt32)(nodeIndex + 1)); i++)
+                    for (int i=0; i<ConfigDataService.GetNumIpsSupported((UInt32)dlg.NodeNumber); i++)
                     {
                         if (String.Compare( dlg.IPNumber[i], IpMapVarsClean[nodeIndex]?.IPNumber[i], true) != 0) // the IPs are different
                         {
                             // The native side numbers IPs from 1, so slot 0 is sent as IP 1.
                             NativeMethodAccessors.SetIpAddr(dlg.NodeNumber, i + 1, dlg.IPNumber[i]);
+                            if (IpMapVarsClean[nodeIndex] != null)
+                            {
+                                IpMapVarsClean[nodeIndex].IPNumber[i] = dlg.IPNumber[i];
+                            }
                         }
                     }
                     nodeIndex++;
