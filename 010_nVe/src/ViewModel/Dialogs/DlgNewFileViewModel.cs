@@ -86,6 +86,7 @@ namespace nVe.ViewModel.Dialogs
                 if (_newFileName == value) return;
                 _newFileName = value;
                 OnPropertyChanged("NewFileName");
+                _okCommand?.NotifyCanExecuteChanged();
             }
         }
 
