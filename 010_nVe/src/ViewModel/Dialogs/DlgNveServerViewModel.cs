@@ -275,7 +275,7 @@ public class DlgNveServerViewModel : NveVMBase, IModalDialogViewModel, INotifyPr
                             {
                                 if (node.Name.Equals("ip", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    _serverIP = node.InnerText;
+                                    ServerIP = node.InnerText;
                                 }
                             }
 
@@ -382,13 +382,20 @@ public class DlgNveServerViewModel : NveVMBase, IModalDialogViewModel, INotifyPr
             return;
         }
 
-        using var lClient = new TcpClient();
-        await lClient.ConnectAsync(ipAtClient, 41400);
-        using var lNetStream = lClient.GetStream();
-        var msg = (atFile.ExitCode == 0) ? "Success!" : "Failure.";
+        try
+        {
+            using var lClient = new TcpClient();
+            await lClient.ConnectAsync(ipAtClient, 41400);
+            using var lNetStream = lClient.GetStream();
+            var msg = (atFile.ExitCode == 0) ? "Success!" : "Failure.";
 
-        byte[] outputToAT = new ASCIIEncoding().GetBytes(msg);
-        lNetStream.Write(outputToAT, 0, outputToAT.Length);
+            byte[] outputToAT = new ASCIIEncoding().GetBytes(msg);
+            lNetStream.Write(outputToAT, 0, outputToAT.Length);
+        }
+        catch (Exception ex)
+        {
+            NativeMethodAccessors.NLogE("Failed to send AT result to client. Exception: " + ex);
+        }
     }
 
     public int AddProject(string projectName, string projectPath)
