@@ -129,6 +129,7 @@ namespace nVe.ViewModel.Dialogs
 
                 _openFileName = value;
                 OnPropertyChanged(nameof(OpenFileName));
+                _okCommand?.NotifyCanExecuteChanged();
             }
         }
     
