@@ -660,7 +660,7 @@ namespace nVe.ViewModel.Dialogs
                 WelcomeImage = val;
                 val = ConfigDataService.GetProjectSetting(NveConst.ConstVals.VWFS_PRJ_AT_PATH, "", "Project AT Path. Default blank");
                 if (val.Length == 0) ATPath = "";
-                else ATPath = Location + val;
+                else ATPath = Path.Combine(Location, val.TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
             }
             catch (NveException nvex)
             {
@@ -797,7 +797,7 @@ namespace nVe.ViewModel.Dialogs
                                 NveException.HandleCfgDataException(setErr, true);
                                 return;
                             }
-                            ProjectInfo.ATPath = val;
+                            ProjectInfo.ATPath = save;
                         });
                 }
 
