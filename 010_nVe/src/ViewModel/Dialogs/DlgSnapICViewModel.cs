@@ -144,7 +144,7 @@ namespace nVe.ViewModel.Dialogs
                 // The search pattern can also return files whose extension only begins with
                 // FileExt, such as ".xls" matching ".xlsx". This exact, case-insensitive
                 // comparison removes them.
-                if (f.Extension.Equals("." + FileExt, StringComparison.CurrentCultureIgnoreCase))
+                if (FileExt.Length == 0 || f.Extension.Equals("." + FileExt, StringComparison.CurrentCultureIgnoreCase))
                 {
                     string n = Path.GetFileNameWithoutExtension(s);
                     // "__nce_boot" is hidden only when ICType has its default value. Every other
