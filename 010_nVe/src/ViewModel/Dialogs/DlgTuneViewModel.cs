@@ -91,12 +91,12 @@ namespace nVe.ViewModel.Dialogs
             if(IsTypeBool)
             {
                 NewSetting = GetLastSetting();
+            }
+            // CurrentSetting is updated only when the service reports success.
+            if (NodeDataService.SetGapValueByIndex(ControlVariable.NodeID, ControlVariable.Index, NewSetting))
+            {
                 CurrentSetting = NewSetting;
             }
-            // The service result is ignored here, so CurrentSetting follows NewSetting even if the
-            // write fails.
-            NodeDataService.SetGapValueByIndex(ControlVariable.NodeID, ControlVariable.Index, NewSetting);
-            CurrentSetting = NewSetting;
         }, () => IsTunable));
 
         public RelayCommand OKCommand => _okCommand ?? (_okCommand = new RelayCommand(() =>
