@@ -131,7 +131,8 @@ namespace nVe.ViewModel
                         NodeProducerStatusOK = false;
                         NodeConsumerStatusOK = false;
 
-                        consumerRateMs = -1;                        
+                        NodeConsumerRate = -1;
+                        return;
                     }
 
                     NodeProducerStatus = producerStatus;
@@ -223,11 +224,11 @@ namespace nVe.ViewModel
                         if (!doIt) return;
                     }
 
-                    // The check uses the definition path still stored on the node, because the
-                    // edited values are copied into it only further down.
+                    // The check uses the edited definition path, because the edited values are
+                    // copied into the node only further down.
                     if (app?.IsProjectLoaded == true || app?.IsProjectLoadedOrLoading() == true)
                     {
-                        if (app?.CanIoDefinitionLoad(Node.GetConfigPath().CombinePathClean(Node.GetNodeEgdDefinition()), Node.NodeName) == false)
+                        if (app?.CanIoDefinitionLoad(Node.GetConfigPath().CombinePathClean(NodeEgdDefinition), Node.NodeName) == false)
                         {
                             // Cannot update as errors in a running project
                             app?.ShowOkDialog("Save EGD Model Node Properties", $"Cannot save these settings while running due to an error", DIALOG_ICON.Error);
