@@ -144,10 +144,12 @@ namespace nVe.ViewModel
                     NodeProducerStatusOK = false;
                     NodeConsumerStatusOK = false;
                     consumerRateMs = -1;
-                } // Doesn't need to implicitly return here, will catch here only to log the error
+                    NodeConsumerRate = consumerRateMs;
+                    return;
+                } // Returns here so the failure values above stay visible
 
-                // These assignments run after the error branch as well. Because consumerRateMs was
-                // set to -1 there, NodeConsumerRate reads -1 after a failed status call.
+                // These assignments run only when the status call succeeded. After a failed status
+                // call, NodeConsumerRate reads -1 from the error branch.
                 NodeProducerStatus = producerStatus;
                 NodeConsumerStatus = consumerStatus;
                 NodeProducerTime = producerTime;
@@ -282,10 +284,10 @@ namespace nVe.ViewModel
 
                     if (vm?.IsProjectLoaded == true || vm?.IsProjectLoadedOrLoading() == true)
                     {
-                        // This check uses the definition path currently stored on the node. The
-                        // edited values are only applied by the setters further down.
+                        // This check uses the edited definition path. The edited values are only
+                        // applied by the setters further down.
                         if (vm?.CanIoDefinitionLoad(
-                          NetSimUtils.CombinePathClean(Node.GetConfigPath(), Node.GetNodeEgdDefinition()),
+                          NetSimUtils.CombinePathClean(Node.GetConfigPath(), NodeEgdDefinition),
                           Node.NodeName) == false)
                         {
                             vm?.ShowOkDialog("Save EGD Model Node Properties", "Cannot save these settings while running due to an error", Dialogs.DIALOG_ICON.Error);
