@@ -352,7 +352,7 @@ public class GapDiagnosticsViewModel : WorkspaceViewModel
 			if (numMrr > 0)
 			{
 				// With 4 modes, a request of 9 becomes 3.
-				if (ret > numMrr)
+				if (ret >= numMrr)
 				{
 					ret = numMrr - 1;
 				}
@@ -391,7 +391,7 @@ public class GapDiagnosticsViewModel : WorkspaceViewModel
 			int numMrI = NodeDataService.GetNumMrI(Node.NodeID);
 			if (numMrI > 0)
 			{
-				if (ret > numMrI)
+				if (ret >= numMrI)
 				{
 					ret = numMrI - 1;
 				}
@@ -435,7 +435,7 @@ public class GapDiagnosticsViewModel : WorkspaceViewModel
 			
 			if (numMrB > 0)
 			{
-				if (ret > numMrB)
+				if (ret >= numMrB)
 				{
 					ret = numMrB - 1;
 				}
