@@ -1496,7 +1496,7 @@ namespace nVe.ViewModel
      
       XmlReaderSettings settings = new XmlReaderSettings();
 
-      XmlReader reader = XmlReader.Create(pathname,settings);
+      using XmlReader reader = XmlReader.Create(pathname,settings);
 
 
       int oVrd =0;
@@ -1617,7 +1617,7 @@ namespace nVe.ViewModel
     private void LoadPinsFromXMLFile(string filepath)
     {
       XmlReaderSettings settings = new XmlReaderSettings();
-      XmlReader reader = XmlReader.Create(filepath, settings);
+      using XmlReader reader = XmlReader.Create(filepath, settings);
       // Pins are collected by their saved PINNED_POSITION so they come back in the saved order.
       // Example: positions 2, 0, 1 are added to PinnedIoVars as 0, 1, 2. If two variables share a
       // position, Add throws. The catch then reports it, and the IsPinned flags already set stay
@@ -1710,11 +1710,12 @@ namespace nVe.ViewModel
 
         int numVars = fileLines.Count;
         int numVarsInList = IoVars.Count;
-        // A text pins file whose line count no longer matches the list is deleted outright and
-        // nothing is pinned. On the next save, an XML file is written in its place.
+        // A text pins file whose line count no longer matches a non-empty list is deleted outright
+        // and nothing is pinned. On the next save, an XML file is written in its place.
         if (numVars != numVarsInList)
         {
-          File.Delete(pathname);
+          if (numVarsInList > 0)
+            File.Delete(pathname);
           return;
         }
 
