@@ -1293,10 +1293,13 @@ namespace nVe.ViewModel
                         // clear the treeview
                         ClearTreeView();
                         ReLoadTreeView();
-                        // Project is dereferenced straight after the reload. This relies on
-                        // ReLoadTreeView's GetProject callback having assigned a project before
+                        // Project is expanded straight after the reload, but only when
+                        // ReLoadTreeView's GetProject callback has assigned a project before
                         // this line runs.
-                        Project.IsExpanded = true;
+                        if (Project != null)
+                        {
+                            Project.IsExpanded = true;
+                        }
                     });
             }
         }
