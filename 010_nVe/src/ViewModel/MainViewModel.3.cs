@@ -617,7 +617,7 @@ namespace nVe.ViewModel
         #endregion // IPCSProjectBuildCommand
 
         /// <summary>
-        /// Writes every archive entry under baseFolder, overwriting files that already exist. The
+        /// Writes every file entry of the archive under baseFolder, overwriting files that already exist. The
         /// directories must already exist, which ExtractArchive guarantees.
         /// </summary>
         private static void ExtractFiles(string baseFolder, ZipArchive zipArchive)
@@ -640,7 +640,10 @@ namespace nVe.ViewModel
                 }
                 // The overwrite flag is true, so existing files are replaced. That is why the
                 // read-only attribute is cleared first.
-                entry.ExtractToFile(path, true);
+                if (entry.Name.Length > 0)
+                {
+                    entry.ExtractToFile(path, true);
+                }
             }
         }
 
