@@ -133,6 +133,7 @@ namespace nVe.ViewModel
 
             if (!string.IsNullOrEmpty(errorMessage))
             {
+                RaiseCustomStatusCloseEvent(false);
                 ShowOkDialog("Go To Gap Error", errorMessage, Dialogs.DIALOG_ICON.Error);
                 return;
             }
