@@ -773,8 +773,10 @@ namespace nVe.ViewModel
 
         void SaveNveProjectFile()
         {
+            bool saveFailed = false;
             ConfigDataService.SaveProject(error => {
                 if (error != null) {
+                    saveFailed = true;
                     NveException.HandleCfgDataException(error, true);
                 }
             });
@@ -782,8 +784,10 @@ namespace nVe.ViewModel
             // Write log settings to config
             SaveLogSettings();
 
-            // The dirty flag is cleared after the save call and the log settings write.
-            IsProjectDirty = false;
+            // The dirty flag is cleared after the save call and the log settings write, only when the save reported no error.
+            if (!saveFailed) {
+                IsProjectDirty = false;
+            }
         }
         #endregion
 
