@@ -323,7 +323,7 @@ namespace nVe.ViewModel
                     () =>
                     {
                         var prjInfo = GetProjectInfo();
-                        System.IO.FileInfo fileInfo = new System.IO.FileInfo(prjInfo?.FilePath);
+                        System.IO.FileInfo fileInfo = string.IsNullOrEmpty(prjInfo?.FilePath) ? null : new System.IO.FileInfo(prjInfo.FilePath);
                         string projectLocation = GetProjectPath();
                         // An empty project path stops here with a message before any folder is
                         // opened.
