@@ -497,6 +497,7 @@ namespace nVe.ViewModel
                      RepeatValue = intval,
                      ForceEnabled = false
                   };
+                  mv.SetEnabledFlagFromInput(enabled);
                   ForceList.Add(mv);  
                }
                else
