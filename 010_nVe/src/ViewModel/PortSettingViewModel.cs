@@ -124,8 +124,8 @@ namespace nVe.ViewModel
         #region Constructors
         public PortSettingViewModel(PortSetCfgViewModel psvm, PortSetting portSet, IConfigDataService cfgData, INodeDataService nodeData) : this(psvm, portSet, null, cfgData, nodeData)
         {
-            SLUseIP = new List<string>();
-            for (int i = 0; i < 8; i++)
+            SLUseIP = new List<string>(SLUseIP);
+            for (int i = SLUseIP.Count; i < 8; i++)
             {
                 SLUseIP.Add("0");
             }
@@ -1018,6 +1018,7 @@ namespace nVe.ViewModel
                                         IpNumbers[ncur - 1].Enabled = true;
                                     } 
                                     IpNumbers.Remove(IpNumbers[ncur]);
+                                    ncur--;
                                 }
                                 else
                                 {
@@ -1029,15 +1030,15 @@ namespace nVe.ViewModel
                         {
                             // Positions past the current list are new addresses. They are added
                             // only if their Number is within the node's supported count and the
-                            // address is not empty. Their checked state comes from SLUseIP at the
-                            // same position, so that position must be below 8.
+                            // address is not empty. Their checked state comes from SLUseIP at
+                            // Number - 1, so Number must be 8 or below.
                             if ((ip.Number <= ConfigDataService.GetNumIpsSupported(_portSet.PortSetNodeID)) && (ip.IP.Length > 0))
                             {
                                 // two objects are being used so that
                                 // the drop down in port settings and the drop
                                 // down for diags.do not interfere with each other
                                 // exampel the Node Ip1 flag and the Loopback Ip1 flag
-                                ip.Enabled = SLUseIP[ncur].Equals("1", StringComparison.InvariantCultureIgnoreCase);
+                                ip.Enabled = SLUseIP[ip.Number - 1].Equals("1", StringComparison.InvariantCultureIgnoreCase);
                                 IpNumbers.Add(ip);
                             }
                         }
@@ -1050,7 +1051,7 @@ namespace nVe.ViewModel
                         IpNumbers[0].CanBeUnChecked = false;
                         IpNumbers[0].Enabled = true;
                     }
-                    else
+                    else if (IpNumbers.Count > 0)
                     {
                         IpNumbers[0].CanBeUnChecked = true;
                     }
@@ -1620,10 +1621,10 @@ namespace nVe.ViewModel
             _portSet.Medium = PortMedium;
             _portSet.SetEnabledFlag(PortEnabled);
             _portSet.PortLL = PortLL;
-            _portSet.UDPPort = PortUDP;
+            _portSet.UDPPort = _portUDP;
             _portSet.ScanRate = PortRate;
-            _portSet.SlaveAdd = PortSlaveAddr;
-            _portSet.IPAddress = PortIPAddr;
+            _portSet.SlaveAdd = _portSlaveAddr;
+            _portSet.IPAddress = _portIPAddr;
             _portSet.Port = GetSerialPortSettingString();
             _portSet.Baud = GetSerialBaudSettingString();
             _portSet.Parity = SerialParity;
