@@ -161,6 +161,7 @@ namespace nVe.ViewModel.UserControls
 
                 // set the display string to Realtime
                 DesiredRunSpeed = (int)CESpeed.CES_REAL_TIME;
+                LastRunSpeedEnumValue = CESpeed.CES_REAL_TIME;
               }
             }
           }
