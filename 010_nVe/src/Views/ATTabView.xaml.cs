@@ -90,7 +90,7 @@ namespace nVe.Views
                     // transfer the selected variables linked to the selected steps to the same list as the steps
                     selectedList.AddRange(this.ViewModel.SelectedVarList);
                     // sort by position the steps occur in the step table
-                    selectedList.Sort((p1, p2) => this.ViewModel.TestSteps.IndexOf(p1) > this.ViewModel.TestSteps.IndexOf(p2) ? 1 : -1);
+                    selectedList.Sort((p1, p2) => this.ViewModel.TestSteps.IndexOf(p1).CompareTo(this.ViewModel.TestSteps.IndexOf(p2)));
                     //make the sorted list visible to the GUI
                     foreach (var item in selectedList)
                     {
@@ -163,6 +163,11 @@ namespace nVe.Views
         /// </summary>
         private void TestSteps_Loaded(object sender, RoutedEventArgs e)
         {
+            if (this.ViewModel != null)
+            {
+                this.ViewModel.UpdateSelectedList -= this.UpdateSelected;
+                this.ViewModel.UpdateSelectedList += this.UpdateSelected;
+            }
             this.UpdateSelected();
         }
         /// <summary>
