@@ -138,6 +138,7 @@ namespace nVe.Views
                 document.ContentEnd);
 
             source.Save(stream, DataFormats.Xaml);
+            stream.Position = 0;
 
             FlowDocument documentCopy = new FlowDocument();
             TextRange dest = new TextRange(documentCopy.ContentStart,
