@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 
 
 namespace nVe.Views.Dialogs
@@ -29,10 +30,16 @@ namespace nVe.Views.Dialogs
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Once registered, class handlers apply to every TextBox in the application, not only
-            // to this window's.
-            EventManager.RegisterClassHandler(typeof(TextBox), UIElement.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
-            EventManager.RegisterClassHandler(typeof(TextBox), UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
+            // The handlers are attached to this window, so they apply only to its own text boxes.
+            this.AddHandler(UIElement.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
+            this.AddHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
+        }
+
+        private static TextBox FindTextBox(DependencyObject d)
+        {
+            while (d != null && !(d is TextBox))
+                d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
+            return d as TextBox;
         }
 
         /// <summary>
@@ -40,7 +47,9 @@ namespace nVe.Views.Dialogs
         /// </summary>
         void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
-            (sender as TextBox).SelectAll();
+            TextBox tb = e.OriginalSource as TextBox;
+            if (tb == null) return;
+            tb.SelectAll();
         }
 
         /// <summary>
@@ -50,8 +59,8 @@ namespace nVe.Views.Dialogs
         /// </summary>
         void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            TextBox tb = (TextBox)sender;
-            if (!tb.IsKeyboardFocusWithin) {
+            TextBox tb = FindTextBox(e.OriginalSource as DependencyObject);
+            if (tb != null && !tb.IsKeyboardFocusWithin) {
                 tb.Focus();
                 e.Handled = true;
             }
