@@ -42,7 +42,7 @@ namespace nVe.Views.Dialogs
                     {
                         // Rows are compared by their generated container, not by the data item.
                         DataGridRow dataGridRow = grid.ItemContainerGenerator.ContainerFromItem(grid.SelectedItem) as DataGridRow;
-                        if (SelectedCommsRow == dataGridRow)
+                        if (dataGridRow != null && SelectedCommsRow == dataGridRow)
                         {
                             dataGridRow.IsSelected = false;
                             SelectedCommsRow = null;
