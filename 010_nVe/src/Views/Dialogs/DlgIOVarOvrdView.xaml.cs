@@ -21,15 +21,24 @@ namespace nVe.Views.Dialogs
             Init();
         }
 
+        private bool baseSizeSet = false;
+        private double baseWidth;
+        private double baseHeight;
+
         /// <summary>
-        /// Multiplies the current size by the main view's zoom. For example, 200 high at 1.25
+        /// Multiplies the original size by the main view's zoom. For example, 200 high at 1.25
         /// becomes 250.
         /// </summary>
         private void Init()
         {
             var MainViewModel = nVe.ViewModel.ViewModelLocator.Main;
-            this.Width = this.Width * MainViewModel.TransformScale;
-            this.Height = this.Height * MainViewModel.TransformScale;
+            if (!baseSizeSet) {
+                baseWidth = this.Width;
+                baseHeight = this.Height;
+                baseSizeSet = true;
+            }
+            this.Width = baseWidth * MainViewModel.TransformScale;
+            this.Height = baseHeight * MainViewModel.TransformScale;
         }
 
         /// <summary>
