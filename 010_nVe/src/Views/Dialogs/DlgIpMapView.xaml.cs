@@ -42,7 +42,7 @@ namespace nVe.Views.Dialogs
             var rows = (Clipboard.GetText()).Split(new char[] { '\r' });
             // Rows split on newline and cells on tab. A trailing \r or comma is cut from each
             // cell, and rows with no text are dropped, so a final line break adds no row.
-            string[][] rowValues = (Clipboard.GetData(DataFormats.Text) as string)
+            string[][] rowValues = (Clipboard.GetData(DataFormats.Text) as string ?? "")
                 .Split(new char[] { '\n' })
                 .Select(row => row.Split(new char[] { '\t' })
                     .Select(cell => cell.Length > 0 && 
@@ -66,7 +66,7 @@ namespace nVe.Views.Dialogs
                 .SkipWhile(column => column != this.IpMapGrid.CurrentCell.Column).Take(rowValues.Max(row => row.Length)).ToArray();
             for (var rowIndex = 0; rowIndex < rowContainers.Length; rowIndex++)
             {
-                var row = rowValues[rowIndex];
+                var row = rowValues[this.IpMapGrid.ItemContainerGenerator.IndexFromContainer(rowContainers[rowIndex]) - firstCutPasteRowIndex];
                 for (var columnIndex = 0; columnIndex < columns.Length; columnIndex++)
                 {
                     // Shorter clipboard rows pass an empty string to the remaining columns.
