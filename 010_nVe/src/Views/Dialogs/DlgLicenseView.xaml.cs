@@ -4,6 +4,7 @@ using nVe.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace nVe.Views.Dialogs
 {
@@ -29,24 +30,26 @@ namespace nVe.Views.Dialogs
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Class handlers apply to every TextBox in the application, not only this window, and
-            // each load registers them again.
-            EventManager.RegisterClassHandler(typeof(TextBox),
-                GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
+            // Handlers are attached to this window only, so they apply to the TextBoxes it contains,
+            // and a repeated load does not register them twice.
+            RemoveHandler(TextBox.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
+            AddHandler(TextBox.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
 
-            EventManager.RegisterClassHandler(typeof(TextBox),
-                PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
+            RemoveHandler(TextBox.PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
+            AddHandler(TextBox.PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
         }
 
         private void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             // select the whole text so the value can be copied easily
-            (sender as TextBox).SelectAll();
+            (e.OriginalSource as TextBox)?.SelectAll();
         }
 
         private void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            var textBox = (TextBox)sender;
+            var textBox = FindTextBox(e.OriginalSource);
+            if (textBox == null)
+                return;
             // A click on an unfocused box only focuses it. Marking the event handled stops the
             // click from placing the caret and undoing the select-all.
             if (!textBox.IsKeyboardFocusWithin)
@@ -54,6 +57,14 @@ namespace nVe.Views.Dialogs
                 textBox.Focus();
                 e.Handled = true;
             }
+        }
+
+        private static TextBox FindTextBox(object source)
+        {
+            var d = source as DependencyObject;
+            while (d != null && !(d is TextBox))
+                d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
+            return d as TextBox;
         }
     }
 }
