@@ -32,10 +32,10 @@ namespace nVe.Views.Dialogs
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Registered for the TextBox class, after the constructor has already focused and
+            // Registered on the input box, after the constructor has already focused and
             // selected the input.
-            EventManager.RegisterClassHandler(typeof(TextBox), UIElement.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
-            EventManager.RegisterClassHandler(typeof(TextBox), UIElement.PreviewMouseDownEvent,
+            this.updateRateInput.AddHandler(UIElement.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
+            this.updateRateInput.AddHandler(UIElement.PreviewMouseDownEvent,
                     new MouseButtonEventHandler(TextBox_PreviewMouseDown));
         }
 
