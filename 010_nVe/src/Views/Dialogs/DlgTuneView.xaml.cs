@@ -21,15 +21,22 @@ namespace nVe.Views.Dialogs
             Init();
         }
 
+        private double baseWidth = double.NaN;
+        private double baseHeight = double.NaN;
+
         /// <summary>
-        /// Multiplies the current size by the main view's zoom. For example, 200 high at 1.25
+        /// Multiplies the original size by the main view's zoom. For example, 200 high at 1.25
         /// becomes 250.
         /// </summary>
         private void Init()
         {
             var MainViewModel = nVe.ViewModel.ViewModelLocator.Main;
-            this.Width= this.Width * MainViewModel.TransformScale;
-            this.Height = this.Height * MainViewModel.TransformScale;
+            if (double.IsNaN(baseWidth) && double.IsNaN(baseHeight)) {
+                baseWidth = this.Width;
+                baseHeight = this.Height;
+            }
+            this.Width= baseWidth * MainViewModel.TransformScale;
+            this.Height = baseHeight * MainViewModel.TransformScale;
 
             // DataContext must already be a DlgTuneViewModel at this point. A null or other type
             // makes this throw. The title follows the tuned value's type.
