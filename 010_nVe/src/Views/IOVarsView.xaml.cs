@@ -30,7 +30,8 @@ namespace nVe.Views
 
         private void PinnedList_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            ((IOVarsViewModel) this.DataContext).ListHeightUpdate += UpdateHeight;
+            IOVarsViewModel viewModel = (IOVarsViewModel) this.DataContext;
+            if (viewModel != null) viewModel.ListHeightUpdate += UpdateHeight;
         }
 
         /// <summary>
