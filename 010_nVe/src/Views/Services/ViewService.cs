@@ -30,12 +30,13 @@ namespace nVe.Views.Services {
          CustomStatusShown = false;
       }
       internal static void ShowCustomStatus(Window owner, CustomStatusViewModel vm) {
-         // Further calls do nothing until CloseCustomStatus clears the flag, even if the owner or
-         // view model differs.
+         // Further calls do nothing until CloseCustomStatus or closing the window clears the flag,
+         // even if the owner or view model differs.
          if (CustomStatusShown) return;
 
          CustomStatus = new CustomStatusView();
          CustomStatusShown = true;
+         CustomStatus.Closed += (s, e) => CustomStatusShown = false;
          CustomStatus.Owner = owner;
          CustomStatus.DataContext = vm;
          CustomStatus.Show();
@@ -47,11 +48,13 @@ namespace nVe.Views.Services {
       /// </summary>
       /// <param name="owner"></param>
       internal static void ShowAtLocalVar(Window owner, AtLocalVarViewModel vm) {
-         // Once the flag is set, later calls are ignored and the first view model stays bound.
+         // While the flag is set (until the window closes), later calls are ignored and the first
+         // view model stays bound.
          if (AtLocalVarShown) return;
 
          AtLocalVar = new AtLocalVarView();
          AtLocalVarShown = true;
+         AtLocalVar.Closed += (s, e) => { AtLocalVarShown = false; if (ReferenceEquals(AtLocalVar, s)) AtLocalVar = null; };
          AtLocalVar.Owner = owner;
          AtLocalVar.DataContext = vm;
          AtLocalVar.Show();
@@ -108,6 +111,7 @@ namespace nVe.Views.Services {
             // Subscribed only when the window is created, so repeated calls never add a second
             // handler.
             vm.RequestClose += DlgError.Close;
+            DlgError.Closed += (s, e) => { vm.RequestClose -= ((Window)s).Close; DlgError = null; };
          }
          DlgError.Show();
          // Runs on every call, so reopening refreshes the summary.
@@ -125,6 +129,7 @@ namespace nVe.Views.Services {
                 DataContext = vm
             };
             vm.RequestClose += DlgFindResults.Close;
+            DlgFindResults.Closed += (s, e) => { vm.RequestClose -= ((Window)s).Close; DlgFindResults = null; };
             DlgFindResults.Show();
          }
 
@@ -154,6 +159,7 @@ namespace nVe.Views.Services {
                 DataContext = vm
             };
             vm.RequestClose += DlgGapTune.Close;
+            DlgGapTune.Closed += (s, e) => { vm.RequestClose -= ((Window)s).Close; DlgGapTune = null; };
             DlgGapTune.Show();
          }
 
@@ -174,6 +180,7 @@ namespace nVe.Views.Services {
                 DataContext = vm
             };
             vm.RequestClose += DlgIOVarOvrd.Close;
+            DlgIOVarOvrd.Closed += (s, e) => { vm.RequestClose -= ((Window)s).Close; DlgIOVarOvrd = null; };
             DlgIOVarOvrd.Show();
          }
 
@@ -194,6 +201,7 @@ namespace nVe.Views.Services {
                 DataContext = vm
             };
             vm.RequestClose += DlgFind.Close;
+            DlgFind.Closed += (s, e) => { vm.RequestClose -= ((Window)s).Close; DlgFind = null; };
             DlgFind.Show();
          }
 
@@ -216,6 +224,7 @@ namespace nVe.Views.Services {
                 DataContext = vm
             };
             vm.RequestClose += AtLocalVar.Close;
+            AtLocalVar.Closed += (s, e) => { vm.RequestClose -= ((Window)s).Close; if (ReferenceEquals(AtLocalVar, s)) AtLocalVar = null; };
             AtLocalVar.Show();
          }
 
