@@ -9,6 +9,8 @@ namespace nVe.Views
     /// </summary>
     public partial class EgdModelView : UserControl
     {
+        private static bool classHandlersRegistered;
+
         public EgdModelView()
         {
             InitializeComponent();
@@ -27,7 +29,7 @@ namespace nVe.Views
                 dataGrid.BeginEdit();
                 // Flipping the box on focus lets a single click change the value of a checkbox
                 // cell.
-                if (((DataGridCell)e.OriginalSource).Content is CheckBox checkbox)
+                if (Mouse.LeftButton == MouseButtonState.Pressed && ((DataGridCell)e.OriginalSource).Content is CheckBox checkbox)
                     checkbox.IsChecked = !checkbox.IsChecked;
             }
         }
@@ -36,16 +38,19 @@ namespace nVe.Views
         {
             // Class handlers cover every TextBox in the application, not just those in this view,
             // and they stay registered once added.
+            if (classHandlersRegistered)
+                return;
+            classHandlersRegistered = true;
             EventManager.RegisterClassHandler(typeof(TextBox), GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
             EventManager.RegisterClassHandler(typeof(TextBox), PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
         }
 
-        private void TextBox_GotFocus(object sender, RoutedEventArgs e)
+        private static void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             (sender as TextBox).SelectAll();
         }
     
-        private void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        private static void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             TextBox textBox = (TextBox)sender;
             // Swallowing the first click stops the caret placement from clearing the selection
