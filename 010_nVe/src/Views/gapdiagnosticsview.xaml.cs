@@ -27,25 +27,30 @@ namespace nVe.Views
                 dataGrid.BeginEdit();
                 // Flipping the box on focus lets a single click change the value of a checkbox
                 // cell.
-                if (((DataGridCell)e.OriginalSource).Content is CheckBox checkbox)
+                if (Mouse.LeftButton == MouseButtonState.Pressed && ((DataGridCell)e.OriginalSource).Content is CheckBox checkbox)
                     checkbox.IsChecked = !checkbox.IsChecked;
             }
         }
 
+        private static bool _classHandlersRegistered;
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            if (_classHandlersRegistered)
+                return;
+            _classHandlersRegistered = true;
             // Class handlers reach every TextBox in the application, not only those in this view,
             // and they stay registered once added.
             EventManager.RegisterClassHandler(typeof(TextBox), GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
             EventManager.RegisterClassHandler(typeof(TextBox), PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
         }
 
-        private void TextBox_GotFocus(object sender, RoutedEventArgs e)
+        private static void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             (sender as TextBox).SelectAll();
         }
     
-        private void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        private static void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             TextBox textBox = (TextBox)sender;
             // Only the first click on an unfocused box is consumed, so the text selected on focus
