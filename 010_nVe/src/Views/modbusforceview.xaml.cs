@@ -29,7 +29,7 @@ namespace nVe.Views
         private void DataGridVars_GotFocus(object sender, RoutedEventArgs e)
         {
             var dataGrid = sender as DataGrid;
-            if (e.OriginalSource is DataGridCell {Column: DataGridCheckBoxColumn})
+            if (e.OriginalSource is DataGridCell {Column: DataGridCheckBoxColumn} && Mouse.LeftButton == MouseButtonState.Pressed)
             {
                 // Without BeginEdit() and CommitEdit(), the checkbox values in the grid will not update
                 // the underlying value.
@@ -40,19 +40,24 @@ namespace nVe.Views
             }
         }
 
+        private static bool textBoxHandlersRegistered;
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            if (textBoxHandlersRegistered)
+                return;
+            textBoxHandlersRegistered = true;
             EventManager.RegisterClassHandler(typeof(TextBox), GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
             EventManager.RegisterClassHandler(typeof(TextBox), PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
         }
 
 
-        private void TextBox_GotFocus(object sender, RoutedEventArgs e)
+        private static void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             (sender as TextBox).SelectAll();
         }
     
-        private void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        private static void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             TextBox textBox = (TextBox)sender;
             if (!textBox.IsKeyboardFocusWithin)
