@@ -24,7 +24,14 @@ namespace ObveMex
         /// </summary>
         internal static void InitializeClient(string serverIp)
         {
-            obveMex?.Close();
+            try
+            {
+                obveMex?.Close();
+            }
+            catch
+            {
+                obveMex.Abort();
+            }
 
             var binding = new BasicHttpBinding();
             // Buffer, message, string and array limits are all set to 10,000,000 bytes. Responses
