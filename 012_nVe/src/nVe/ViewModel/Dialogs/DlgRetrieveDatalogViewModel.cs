@@ -333,6 +333,7 @@ namespace nVe.ViewModel.Dialogs
 
                 _selectedFileFullPath = value;
                 OnPropertyChanged("SelectedFileFullPath");
+                _retrieveCommand?.NotifyCanExecuteChanged();
             }
         }
 
