@@ -120,6 +120,7 @@ namespace nVe.ViewModel.Dialogs
                         if (ViewModelLocator.Main.BrowseFileCommand(settings))
                         {
                             SelectedFile = settings.FileName;
+                            UpdateCommand.NotifyCanExecuteChanged();
                         }
                         
                     },
