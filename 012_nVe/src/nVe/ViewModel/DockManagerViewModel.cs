@@ -29,6 +29,7 @@ namespace nVe.ViewModel
                 foreach (var wvm in workspaceViewModels)
                 {
                     wvm.PropertyChanged += DockWindowViewModel_PropertyChanged;
+                    Workspaces.Add(wvm);
                 }
             }
         }
