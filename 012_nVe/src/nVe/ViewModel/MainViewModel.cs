@@ -44,8 +44,8 @@ namespace nVe.ViewModel
         private FlowDocument _projectLogFlow = new FlowDocument();
         private FlowDocument _commandLogFlow = new FlowDocument();
 
-        private string _ServerIp = Settings.Default.ServerIp;
-        private string _ClientIp = Settings.Default.ClientIp;
+        private string _ServerIp;
+        private string _ClientIp;
 
         private string _nveStatusString = APICalls.GetProjectStatusString(VWF.NveStatus.PROJ_DISCONNECTED);
         private NveStatus _nveStatus = NveStatus.PROJ_DISCONNECTED;
@@ -86,9 +86,9 @@ namespace nVe.ViewModel
 
             DockManagerViewModel = new DockManagerViewModel(new List<WorkspaceViewModel>(), DialogService);
 
-            Telemetry?.ObveMexOpened(Settings.Default.ColorTheme);
-
             InitMain();
+
+            Telemetry?.ObveMexOpened(Settings.Default.ColorTheme);
 
             APICalls.InitializeClient(ServerIp);
 
@@ -114,6 +114,8 @@ namespace nVe.ViewModel
                     Settings.Default.Upgrade();
                     Settings.Default.UpgradeRequired = false;
                 }
+                _ServerIp = Settings.Default.ServerIp;
+                _ClientIp = Settings.Default.ClientIp;
                 ShowDateTime = Settings.Default.ShowDateTimeLogView;
                 ShowErrors = Settings.Default.ShowErrors;
                 ShowWarnings = Settings.Default.ShowWarnings;
@@ -507,7 +509,7 @@ namespace nVe.ViewModel
             {
                 APICalls.Initialize();
             }
-            // Each call creates and starts a new timer.
+            // Each call stops the previous timer and starts a new one.
             InitLogRefreshTimer(500);
         }, () => IsServerReadyToConnect());
 
@@ -948,6 +950,7 @@ namespace nVe.ViewModel
 
         private void InitLogRefreshTimer(int msec)
         {
+            FormUpdateTimer?.Stop();
             FormUpdateTimer = new DispatcherTimer();
             FormUpdateTimer.Tick += FormUpdateTimer_Tick;
             FormUpdateTimer.Interval = new TimeSpan(0, 0, 0, 0, msec);
@@ -1118,6 +1121,7 @@ namespace nVe.ViewModel
             catch (Exception ex)
             {
                 ShowOkDialog("Zipping Data", "Error: " + ex.Message, DIALOG_ICON.Error);
+                return RET_CODE.PROJECT_NOT_LOADED;
             }
             return APICalls.UpdateNodeFile(fileData, node.Item2);
         }
