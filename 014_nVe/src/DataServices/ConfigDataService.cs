@@ -273,10 +273,11 @@ namespace nVe.DataServices
             string result = fullString.ToLower(CultureInfo.CurrentCulture).Replace(subString.ToLower(CultureInfo.CurrentCulture) + "\\", "");
             // When subString occurs anywhere, the first subString.Length + 1 characters are cut
             // off, on the assumption that fullString begins with subString followed by one
-            // separator. Example: "C:\Prj\Node1" with "C:\Prj" gives "Node1".
+            // separator. Example: "C:\Prj\Node1" with "C:\Prj" gives "Node1". A fullString no
+            // longer than subString gives an empty result.
             if (fullString.Contains(subString, StringComparison.CurrentCultureIgnoreCase))
             {
-                result = fullString.Remove(0, subString.Length + 1);
+                result = fullString.Length > subString.Length ? fullString.Remove(0, subString.Length + 1) : string.Empty;
             }
             return result;
         }
@@ -685,10 +686,10 @@ namespace nVe.DataServices
         {
             if (callback == null) { throw new ArgumentNullException("callback"); }
             NveException nvex = null;
-            // Every call replaces the current project with a fresh placeholder and reloads its
-            // nodes, dropping the previous item, including what CreateProject stored, and the
-            // FilePath and Location that SaveAsProject reads.
-            _currentProject = new ProjectItem("Dummy", "Dummy");
+            // Every call clears the current project's nodes and reloads them; a placeholder is
+            // created only when no project item exists yet.
+            _currentProject = _currentProject ?? new ProjectItem("Dummy", "Dummy");
+            _currentProject.NodeItems.Clear();
             
             if (!IsNveProjectOpened())
             {
@@ -831,6 +832,7 @@ namespace nVe.DataServices
             // we have valid number of nodes to get
             if (sectIndex > 0)
             {
+                node.Sections.Clear();
                 // for each section in this node
                 for (uint x = 1; x <= sectIndex; x++)
                 {
@@ -938,16 +940,15 @@ namespace nVe.DataServices
                 for (uint x = 1; x <= settIndex; x++)
                 {
                     NodeSetting newSetting = GetNodeSetting(section.NodeID, section.SectionNumber, x, section.SectionName, ref nvex);
-                    // The failing setting, possibly null, is added before the break, so the array
-                    // can hold a null entry.
-                    section.Settings.Add(newSetting);
+                    // The failing setting is not added; the loop stops at the first error.
                     if (nvex != null)
                     {
                         break;
                     }
+                    section.Settings.Add(newSetting);
                 }
-                // The error is dropped here: a partial list is returned with a null exception.
-                callback.Invoke(section.Settings.ToArray(), null);
+                // On an error the settings read so far are returned together with the error.
+                callback.Invoke(section.Settings.ToArray(), nvex);
                 return;
             }
 
@@ -989,9 +990,8 @@ namespace nVe.DataServices
                         // get setting value
                         ns.Value = NativeMethodAccessors.GetNodeCfgItemSettingEx(nid, sectionName, settingName, ref def, ref type, ref descr, ref unit, ref min, ref max);
                         
-                        // String settings take a default only when it is empty; ns.DefValue stays
-                        // unset in every other string case, while other types copy the default as
-                        // given.
+                        // String settings turn the undefined marker into an empty default; all
+                        // other defaults are copied as given.
                         if (type == "string")
                         {
                             // The library's undefined-default marker for strings is turned into an
@@ -999,6 +999,10 @@ namespace nVe.DataServices
                             if (def == NveAppAttributes.ConfigStrDefaultUndef)
                             {
                                 ns.DefValue = string.Empty;
+                            }
+                            else
+                            {
+                                ns.DefValue = def;
                             }
                         }
                         else
@@ -1249,11 +1253,10 @@ namespace nVe.DataServices
             if (callback == null) { throw new ArgumentNullException("callback"); }
             NveException nvex = null;
             // Obtanix model processes are killed only when a project item exists; on failure the
-            // error callback fires, but the close continues and the callback fires a second time
-            // with null.
+            // close continues and the callback receives the error once at the end.
             if (_currentProject != null && !NativeMethodAccessors.KillProjectObtanixModels())
             {
-                callback.Invoke(new NveException("Failed to close project: " + _prjName + ". Refer to the LogView for details"));
+                nvex = new NveException("Failed to close project: " + _prjName + ". Refer to the LogView for details");
             }
             NativeMethodAccessors.CloseProject(_prjName);
             ProjectItem pi = new ProjectItem(NveAppAttributes.ProjectEmpty);
