@@ -125,9 +125,9 @@ namespace nVe.DataServices
         /// </summary>
         public override Collection<NodeSetting> GetStartupSettings()
         {
-            // A node with no sections has nothing to load, so this call does nothing and the
-            // result below stays null.
-            if (Sections.Count == 0)
+            // A startup section that is not yet loaded is loaded here; sections already loaded
+            // are left as they are.
+            if (Sections.Count > 0)
             {
                 // Load if a default wasn't specified in the project
                 LoadStartupSettingsFromXcf();
@@ -204,8 +204,7 @@ namespace nVe.DataServices
 
         public override bool UpdateNodeStartupSettings()
         {
-            // This is cleared only by a failed project node save; failed setting writes above do
-            // not change it.
+            // This is cleared by a failed setting write or a failed project node save.
             int nOK = 1;            // Assume this method is implemented properly
 
             string setting_value = string.Empty;
@@ -230,6 +229,7 @@ namespace nVe.DataServices
                             // this section are skipped, and the next section is still written.
                             if (!VWF.NativeMethodAccessors.ChangeNodeCfgSetting(NodeID, setting_section, setting_name, setting_value))
                             {
+                                nOK = 0;
                                 break;
                             }
                         }
