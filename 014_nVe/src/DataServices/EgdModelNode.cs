@@ -120,12 +120,9 @@ namespace nVe.DataServices
         /// </summary>
         public override Collection<NodeSetting> GetStartupSettings()
         {
-            // A node with no sections has nothing to load, so the result below stays null.
-            if (Sections.Count == 0)
-            {
-                // Load if a default wasn't specified in the project
-                LoadStartupSettingsFromXcf();
-            }
+            // A startup section that is not yet loaded is loaded here; a node with no sections
+            // gets null.
+            LoadStartupSettingsFromXcf();
 
             // Null is returned when no startup section has been loaded.
             Collection<NodeSetting> ns = null;
@@ -196,7 +193,7 @@ namespace nVe.DataServices
 
         public override bool UpdateNodeStartupSettings()
         {
-            // This is cleared only by a failed save; failed setting writes do not change it.
+            // This is cleared by a failed setting write or a failed save.
             int nOK = 1;            // Assume this method is implemented properly
 
             string setting_value = string.Empty;
@@ -221,6 +218,7 @@ namespace nVe.DataServices
                             // is still written.
                             if (!VWF.NativeMethodAccessors.ChangeNodeCfgSetting(NodeID, setting_section, setting_name, setting_value))
                             {
+                                nOK = 0;
                                 break;
                             }
                         }
