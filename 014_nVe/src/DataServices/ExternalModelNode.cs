@@ -210,12 +210,9 @@ namespace nVe.DataServices
         /// <returns>The <value>NodeSettingsCollection</value> the node is serialized on the main form.</returns>
         public override Collection<NodeSetting> GetStartupSettings()
         {
-            // A node with no sections has nothing to load, so null is returned.
-            if (Sections.Count == 0)
-            {
-                // Load if a default wasn't specified in the project
-                LoadStartupSettingsFromXcf();
-            }
+            // A startup section that is not yet loaded is loaded here; a node with no sections
+            // gets null.
+            LoadStartupSettingsFromXcf();
 
             Collection<NodeSetting> ns = null;
 
@@ -285,7 +282,7 @@ namespace nVe.DataServices
 
         public override bool UpdateNodeStartupSettings()
         {
-            // This is cleared only by a failed save; failed setting writes do not change it.
+            // This is cleared by a failed setting write or a failed save.
             int nOK = 1;            // Assume this method is implemented properly
 
             string setting_value = string.Empty;
@@ -309,6 +306,7 @@ namespace nVe.DataServices
                             // A failed write skips only the rest of this section.
                             if (!VWF.NativeMethodAccessors.ChangeNodeCfgSetting(NodeID, setting_section, setting_name, setting_value))
                             {
+                                nOK = 0;
                                 break;
                             }
                         }
