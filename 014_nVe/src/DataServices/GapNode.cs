@@ -58,7 +58,7 @@ namespace nVe.DataServices
             SetNodeIPs(ni.GetNodeIPs());
             SetNodeManualStart(ni.GetNodeManualStart());
             SetNodeModelExe(ni.GetNodeModelExe());
-            SetNodeManualStart(ni.GetNodeManualStart());
+            SetNodeStartAT(ni.GetNodeStartAT());
             SetNodeControlInstance(ni.GetNodeControlInstance());
             SetNodeDisableGapVars(ni.GetNodeDisableGapVars());
         }
@@ -275,7 +275,9 @@ namespace nVe.DataServices
 
         public override void SetInternalMode()
         {
-            // An empty argument string becomes just "-i"; otherwise "-i" is put in front once.
+            // An empty argument string becomes just "-i"; otherwise "-i" is put in front once,
+            // after a "-ni" flag is removed.
+            StartupArgs = RemoveStartupArg(StartupArgs, "-ni");
             if (StartupArgs.Length == 0)
             {
                 StartupArgs = "-i";
@@ -287,6 +289,7 @@ namespace nVe.DataServices
         }
         public override void SetExternalMode()
         {
+            StartupArgs = RemoveStartupArg(StartupArgs, "-i");
             if (StartupArgs.Length == 0)
             {
                 StartupArgs = "-ni";
@@ -334,10 +337,7 @@ namespace nVe.DataServices
         public override Collection<NodeSetting> GetStartupSettings()
         {
             // With no sections the load call finds nothing, so the method returns null.
-            if (Sections.Count == 0)
-            {
-                LoadStartupSettingsFromXcf();
-            }
+            LoadStartupSettingsFromXcf();
             Collection<NodeSetting> settings = null;
             int nSections = Sections.Count;
             if (nSections > 0)
@@ -384,7 +384,7 @@ namespace nVe.DataServices
             int nSections = Sections.Count;
             if (nSections > 0)
             {
-                for (int i = 0; i < nSections; i++)
+                for (int i = 0; i < nSections && nOK == 1; i++)
                 {
                     section = Sections[i].SectionName;
                     int nSettings = Sections[i].Settings.Count;
@@ -395,13 +395,13 @@ namespace nVe.DataServices
                             // update the in-memory node settings
                             val = Sections[i].Settings[j].Value;
                             setting = Sections[i].Settings[j].SettingName;
-                            // A failed change stops only the current section; later sections are
-                            // still written and the project node is saved anyway, so the result
-                            // reflects only the save.
+                            // A failed change stops the remaining writes and makes the result
+                            // false; the project node is still saved.
                             bool ok = VWF.NativeMethodAccessors.ChangeNodeCfgSetting(NodeID, section, setting, val);
 
                             if (!ok)
                             {
+                                nOK = 0;
                                 break;
                             }
                         }               
