@@ -45,6 +45,7 @@ namespace nVe.DataServices
             NodeType = ni.NodeType;
             Description = ni.Description;
             IOVarsCfgFile = ni.IOVarsCfgFile;
+            GapVarsCfgFile = ni.GapVarsCfgFile;
             NodeGAP = ni.NodeGAP;
             XCfg = ni.XCfg;
             StartupArgs = ni.StartupArgs;
@@ -292,6 +293,12 @@ namespace nVe.DataServices
         {  }
         public virtual void SetExternalMode()
         { }
+
+        protected static string RemoveStartupArg(string args, string flag)
+        {
+            var parts = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            return string.Join(" ", Array.FindAll(parts, p => p != flag));
+        }
 
         public virtual void GetAllNodeSettings()
         {
