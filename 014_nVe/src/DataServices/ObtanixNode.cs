@@ -109,14 +109,12 @@ namespace nVe.DataServices
         }
 
         /// <summary>
-        /// Returns null unless a startup section is already loaded.
+        /// Loads the startup section first if needed; returns null when no loaded startup section
+        /// exists.
         /// </summary>
         public override Collection<NodeSetting> GetStartupSettings()
         {
-            if (Sections.Count == 0)
-            {
-                LoadStartupSettingsFromXcf();
-            }
+            LoadStartupSettingsFromXcf();
             Collection<NodeSetting> settings = null;
             Int32 i = Sections.Count;
             if (i > 0)
@@ -192,7 +190,7 @@ namespace nVe.DataServices
                             if (!fOK)
                             {
                                 //some sub error here....abort
-                                break;
+                                return false;
                             }
                         }
                     }
