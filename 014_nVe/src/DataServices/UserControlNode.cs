@@ -193,6 +193,7 @@ namespace nVe.DataServices
         /// </summary>
         public override void SetInternalMode()
         {
+            this.StartupArgs = RemoveStartupArg(this.StartupArgs, "-ni");
             if (this.StartupArgs.Length == 0)
             {
                 this.StartupArgs = "-i";
@@ -201,11 +202,12 @@ namespace nVe.DataServices
         }
 
         /// <summary>
-        /// Same pattern with "-ni"; note "-ni" contains "-i", so switching modes can leave both
-        /// flags in place.
+        /// Same pattern with "-ni"; a "-i" flag is removed first, so the two flags never stand
+        /// together.
         /// </summary>
         public override void SetExternalMode()
         {
+            this.StartupArgs = RemoveStartupArg(this.StartupArgs, "-i");
             if (this.StartupArgs.Length == 0)
             {
                 this.StartupArgs = "-ni";
@@ -248,12 +250,9 @@ namespace nVe.DataServices
         }
         public override Collection<NodeSetting> GetStartupSettings()
         {
-            // Only attempts a load when there are no sections, in which case the loader does
-            // nothing; returns null when no loaded startup section exists.
-            if (Sections.Count == 0)
-            {
-                LoadStartupSettingsFromXcf();
-            }
+            // Loads the startup section first if needed; returns null when no loaded startup
+            // section exists.
+            LoadStartupSettingsFromXcf();
             Collection<NodeSetting> settings=null;
             Int32 i = Sections.Count;
             if (i > 0)
@@ -342,7 +341,7 @@ namespace nVe.DataServices
                             if (!fOK)
                             {
                                 //some sub error here....abort
-                                break;
+                                return false;
                             }
                         }
                     }
