@@ -141,6 +141,7 @@ namespace nVe.ViewModel.Dialogs
                 if (_selectedIndex == value) return;
                 _selectedIndex = value;
                 OnPropertyChanged(nameof(SelectedIndex));
+                _RemoveCommand?.NotifyCanExecuteChanged();
             }
         }
         int _selectedIndex = -1;
