@@ -582,7 +582,7 @@ namespace nVe.ViewModel
                 // The dialog is modal, so the caller, including the constructor, waits until it is
                 // dismissed.
                 ShowOkDialog("Error", "Unable to start nVe server. Program will not work. Exception: " + exc.ToString(), DIALOG_ICON.Error);
-                Host?.Close();
+                Host?.Abort();
             }
         }
 
