@@ -152,6 +152,12 @@ namespace zenvoLin.Utility.Spreadsheet
                             throw new Exception(errText);
                         }
 
+                        //an empty sheet has no dimension and gives an empty table
+                        if (ws.Dimension == null)
+                        {
+                            continue;
+                        }
+
                         //don't let the user ask for more columns than are present
                         int numColumnsUsed = Math.Min(numColumns, ws.Dimension.End.Column);
 
@@ -315,9 +321,9 @@ namespace zenvoLin.Utility.Spreadsheet
                                                        string sheetName,
                                                        ref string errorMessage)
         {
-            // The package is disposed when this method returns, so the worksheet handed back
-            // belongs to a disposed package.
-            using (ExcelPackage pck = new ExcelPackage())
+            // The package stays open on success so the worksheet handed back remains usable;
+            // it is disposed when no worksheet is returned.
+            ExcelPackage pck = new ExcelPackage();
             {
                 ExcelWorksheet ws = null;
                 try
@@ -335,12 +341,14 @@ namespace zenvoLin.Utility.Spreadsheet
                     if (ws == null)
                     {
                         errorMessage = "Couldn't open the " + sheetName + " tab of " + spreadsheetFileWithPath + ".";
+                        pck.Dispose();
                         return null;
                     }
                  }
                 catch (Exception e)
                 {
                     errorMessage = "Couldn't write the interface file location in the General tab of " + spreadsheetFileWithPath + ". " + e.Message;
+                    pck.Dispose();
                     return null;
                 }
 
