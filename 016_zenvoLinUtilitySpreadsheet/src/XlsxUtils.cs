@@ -137,13 +137,12 @@ namespace zenvoLin.Utility.Spreadsheet
                                         CellStyle cellStyle = cellData.CellStyle;
                                         if (cellStyle != null)
                                         {
-                                            if (cellStyle.Fill.BackgroundColor.Rgb != null)
+                                            if (cellStyle.Fill.BackgroundColor.Rgb != null && !String.IsNullOrEmpty(cellStyle.Fill.BackgroundColor.Rgb))
                                             {
                                                 // The stored Rgb is a hex string without "#", so it
-                                                // is prefixed for FromHtml. An empty string passes
-                                                // the null check here and makes FromHtml throw,
-                                                // which aborts the whole save through the catch
-                                                // below.
+                                                // is prefixed for FromHtml. An empty string is
+                                                // skipped here, so FromHtml only sees a non-empty
+                                                // hex string.
                                                 System.Drawing.Color color = ColorTranslator.FromHtml("#" + cellStyle.Fill.BackgroundColor.Rgb);
                                                 ewsheet.Cells[i + 2, j + 1].Style.Fill.PatternType = cellStyle.Fill.PatternType;
                                                 ewsheet.Cells[i + 2, j + 1].Style.Fill.BackgroundColor.SetColor(color);
@@ -152,7 +151,7 @@ namespace zenvoLin.Utility.Spreadsheet
                                             // italic and similar font flags fall back to the
                                             // System.Drawing.Font defaults.
                                             ewsheet.Cells[i + 2, j + 1].Style.Font.SetFromFont(new System.Drawing.Font(cellStyle.Font.Name, cellStyle.Font.Size));
-                                            if (cellStyle.Font.Color.Rgb != null)
+                                            if (cellStyle.Font.Color.Rgb != null && !String.IsNullOrEmpty(cellStyle.Font.Color.Rgb))
                                             {
                                                 System.Drawing.Color color = ColorTranslator.FromHtml("#" + cellStyle.Font.Color.Rgb);
                                                 ewsheet.Cells[i + 2, j + 1].Style.Font.Color.SetColor(color);
@@ -553,22 +552,16 @@ namespace zenvoLin.Utility.Spreadsheet
                     if (mustMatchStruct.MustMatchCategory || mustMatchStruct.MustMatchBlockName)
                     {
                         int iIndex = dr["GAP Block Name"].ToString().IndexOf(".", StringComparison.InvariantCultureIgnoreCase);
-                        if (iIndex == -1)
-                        {
-                            // A block name with no dot cannot be split into category and name. The
-                            // row is skipped completely, so it is never copied into the output
-                            // table and never logged as missing, and the output has fewer rows
-                            // than the input.
-                            continue;
-                        }
+                        // A block name with no dot cannot be split into category and name, so
+                        // it adds nothing to the key, and the row is still copied to the output.
                         string temp;
-                        if (mustMatchStruct.MustMatchCategory)
+                        if (mustMatchStruct.MustMatchCategory && iIndex != -1)
                         {
                             temp = (dr["GAP Block Name"].ToString().Substring(0, iIndex)).Trim();
                             compositeKey.Append(temp);
                             compKey2.Append(temp);
                         }
-                        if (mustMatchStruct.MustMatchBlockName)
+                        if (mustMatchStruct.MustMatchBlockName && iIndex != -1)
                         {
                             temp = (dr["GAP Block Name"].ToString().Substring(iIndex + 1)).Trim();
                             compositeKey.Append(temp);
@@ -626,8 +619,8 @@ namespace zenvoLin.Utility.Spreadsheet
                         numMissing++;
                         // myRowIndex starts at 1 for the first data row, so adding 1 gives the
                         // sheet line with the header in line 1. The first row is logged as "Line
-                        // 2". Rows skipped above do not advance myRowIndex, so after a skip the
-                        // logged line numbers drift from the sheet rows.
+                        // 2". Every row advances myRowIndex, so the logged line numbers follow
+                        // the sheet rows.
                         missingDataFileSW.WriteLine("Line {0}", myRowIndex + 1);
                     }
                 }
