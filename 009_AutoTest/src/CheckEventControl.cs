@@ -99,6 +99,7 @@ namespace AutoTest
 			nceNumberCombo.Name = "nceNumberCombo";
 			nceNumberCombo.Size = new Size(140, 21);
 			nceNumberCombo.TabIndex = 0;
+			nceNumberCombo.TextChanged += nceNumberCombo_SelectedIndexChanged;
 			nceNumberCombo.SelectedIndexChanged += nceNumberCombo_SelectedIndexChanged;
 			label3.AutoSize = true;
 			label3.Location = new Point(5, 5);

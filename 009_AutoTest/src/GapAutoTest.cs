@@ -150,6 +150,7 @@ namespace AutoTest
             this.nceNumberCombo.Name = "nceNumberCombo";
             this.nceNumberCombo.Size = new System.Drawing.Size(140, 21);
             this.nceNumberCombo.TabIndex = 0;
+            this.nceNumberCombo.TextChanged += new System.EventHandler(this.nceNumberCombo_SelectedIndexChanged);
             this.nceNumberCombo.SelectedIndexChanged += new System.EventHandler(this.nceNumberCombo_SelectedIndexChanged);
             // 
             // label3
@@ -472,6 +473,7 @@ namespace AutoTest
             this.nceNumberCombo.Name = "nceNumberCombo";
             this.nceNumberCombo.Size = new System.Drawing.Size(140, 21);
             this.nceNumberCombo.TabIndex = 0;
+            this.nceNumberCombo.TextChanged += new System.EventHandler(this.nceNumberCombo_SelectedIndexChanged);
             this.nceNumberCombo.SelectedIndexChanged += new System.EventHandler(this.nceNumberCombo_SelectedIndexChanged);
             // 
             // label3
