@@ -89,6 +89,7 @@ namespace AutoTest
                     // order must be kept.
                     Module1.ataa((std.bi*)ptr);
                     Module1.delete((void*)ptr, 12U);
+                    this.m_TableData = null;
                 }
             }
             GC.KeepAlive(this);
