@@ -309,8 +309,8 @@ namespace nVe.DataServices
         /// string, which keeps its casing, so subString must be a leading prefix followed by
         /// exactly one separator. Example: D:\Sims\Plant\Node1 with d:\sims\plant gives Node1,
         /// because 13 + 1 characters are removed. When subString is not found, the lowercased
-        /// fullString comes back. A fullString equal to subString makes Remove run past the end and
-        /// throw, and a null fullString throws as well. Every caller catches these.
+        /// fullString comes back. A fullString no longer than subString gives an empty result; a
+        /// null fullString throws, and every caller catches that.
         /// </summary>
         private static string RemoveSubstring(string fullString, string subString)
         {
@@ -321,7 +321,7 @@ namespace nVe.DataServices
 
             if (fullString.Contains(subString, StringComparison.CurrentCultureIgnoreCase))
             {
-                nodePath = fullString.Remove(0, subString.Length + 1);
+                nodePath = fullString.Length > subString.Length ? fullString.Remove(0, subString.Length + 1) : string.Empty;
             }
 
             return nodePath;
@@ -500,8 +500,7 @@ namespace nVe.DataServices
             try
             {
                 string nodePath = string.Empty;
-                // A node whose configuration sits directly in the project folder is handled here,
-                // because RemoveSubstring throws when the two paths are equal.
+                // A node whose configuration sits directly in the project folder is handled here.
                 if (string.Compare(dirInfo.Parent?.FullName, projectPath, StringComparison.CurrentCultureIgnoreCase) ==
                     0)
                 {
@@ -1026,7 +1025,8 @@ namespace nVe.DataServices
 
         /// <summary>
         /// Appends settings 1 to the native count to section.Settings without clearing the list
-        /// first.
+        /// first. The first failing setting is not added; it stops the loop and its error goes to
+        /// the callback with the settings read so far.
         /// </summary>
         public void GetSettings(NodeSection section, Action<NodeSetting[], NveException> callback)
         {
@@ -1077,12 +1077,12 @@ namespace nVe.DataServices
                 for (uint n = 1; n <= settingCount; n++)
                 {
                     NodeSetting newset = GetNodeSetting(section.NodeID, section.SectionNumber, n, section.SectionName, ref eGet);
-                    section.Settings.Add(newset);
                     if (eGet != null)
                         break;
+                    section.Settings.Add(newset);
                 }
 
-                callback(section.Settings.ToList().ToArray(), null);
+                callback(section.Settings.ToList().ToArray(), eGet);
                 return;
 
             }
