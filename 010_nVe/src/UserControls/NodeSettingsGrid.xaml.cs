@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace nVe.UserControls {
   /// <summary>
@@ -21,7 +22,7 @@ namespace nVe.UserControls {
         currentGrid.BeginEdit();
         CheckBox currentCheckBox = currentCell.Content as CheckBox;
         // Negating a null IsChecked leaves it null.
-        if ( currentCheckBox != null )
+        if ( currentCheckBox != null && Mouse.LeftButton == MouseButtonState.Pressed )
           currentCheckBox.IsChecked = !currentCheckBox.IsChecked;
       }
     }

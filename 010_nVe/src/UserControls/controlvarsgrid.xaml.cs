@@ -33,7 +33,7 @@ namespace nVe.UserControls
             if (e.OriginalSource is DataGridCell cell && cell.Column is DataGridCheckBoxColumn)
             {
                 grid.BeginEdit();
-                if (cell.Content is CheckBox)
+                if (Mouse.LeftButton == MouseButtonState.Pressed && cell.Content is CheckBox)
                 {
                     CheckBox c = cell.Content as CheckBox;
                     c.IsChecked = !c.IsChecked;

@@ -36,7 +36,7 @@ namespace nVe.Views
                 dataGrid.BeginEdit();
                 // Flipping the box on focus lets a single click change the value of a checkbox
                 // cell.
-                if (((DataGridCell)e.OriginalSource).Content is CheckBox checkbox)
+                if (Mouse.LeftButton == MouseButtonState.Pressed && ((DataGridCell)e.OriginalSource).Content is CheckBox checkbox)
                     checkbox.IsChecked = !checkbox.IsChecked;
             }
         }

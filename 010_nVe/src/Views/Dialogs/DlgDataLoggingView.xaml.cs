@@ -41,7 +41,7 @@ public partial class DlgDataLoggingView : Utils.CommandWindow
         // Enters edit mode first so the toggle reaches the editing checkbox.
         dgv.BeginEdit();
         
-        if (dgCell.Content is not CheckBox c)
+        if (Mouse.LeftButton != MouseButtonState.Pressed || dgCell.Content is not CheckBox c)
             return;
 
         // A null IsChecked stays null, because negating a nullable bool keeps null.
