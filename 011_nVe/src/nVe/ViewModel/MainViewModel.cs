@@ -30,8 +30,8 @@ namespace nVe.ViewModel
             DialogService = dialogService;
             Telemetry = telemetry;
             WindowTitle = "IP Maintenance";
-            Telemetry?.ProgramOpened(WindowTitle, Settings.Default.ColorTheme);
             InitMain();
+            Telemetry?.ProgramOpened(WindowTitle, Settings.Default.ColorTheme);
             FindIPAddresses();
         }
 
