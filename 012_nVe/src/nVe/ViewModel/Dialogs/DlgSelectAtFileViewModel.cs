@@ -138,6 +138,7 @@ namespace nVe.ViewModel.Dialogs
 
                 _selectedFileIndex = value;
                 OnPropertyChanged("SelectedFileIndex");
+                _RunCommand?.NotifyCanExecuteChanged();
             }
         }
 
