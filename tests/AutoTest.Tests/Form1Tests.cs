@@ -128,6 +128,34 @@ namespace AutoTest.Tests {
       Directory.Delete(dir + ".cfg", true);
     }
 
+    // A call step's editor keeps a native block of its parameters; disposing the editor again,
+    // as Dispose allows, frees nothing more.
+    [Fact]
+    public unsafe void CallControl_DisposedTwice_FreesItsParametersOnce() {
+      CallControl call = new CallControl();
+      Assert.True(call.GetParameters() != null);
+      call.Dispose();
+      call.Dispose();
+    }
+
+    // A node number typed as a negative number shows the selector's pages as for a variable node.
+    [Fact]
+    public void ControlVarSelector_NegativeNodeNumber_ShowsThePages() {
+      string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+      Directory.CreateDirectory(dir);
+      VWF.AT.Config.Config.ConfigFile = Path.Combine(dir + ".cfg", "ATConfig.xml");
+      VWF.AT.Config.Config.Instance.SetProjectScriptLocation(dir);
+      string[][] none = { new string[0] };
+      using (Form1 form = new Form1())
+      using (ControlVarSelector selector = new ControlVarSelector(none, none, none, none, none, none, new int[] { 0 })) {
+        selector.FillList(-1);
+        selector.DisplayChoices(false, false, true, true);
+        Assert.Equal("Control Variables", selector.Controls.Find("GAP", true)[0].Text);
+      }
+      Directory.Delete(dir, true);
+      Directory.Delete(dir + ".cfg", true);
+    }
+
     // AutoTest.exe is run as its users run it, in a process of its own (with the display the
     // tests have), its settings and the engine's project in a temp home.
     [Fact]

@@ -270,6 +270,46 @@ namespace DataServices.Tests
         }
 
         [Fact]
+        public void GetStartupSettings_SectionsReadButNotLoaded_LoadsThem()
+        {
+            using (var p = new TestProject().Node("GAP1", GapType, Gap).Node("UC1", EvwNodeType.VWF_USERCONTROL_NODE, Gap)
+                .Node("EGDC1", EvwNodeType.VWF_EGD_NODE, "[startup]\negd_definition=egd.xlsx\n").Node("OBX1", Obtanix, "[startup]\nmodel=plant.exe\n")
+                .Node("EXT1", EvwNodeType.VWF_EXTERNALMODEL_NODE, "[startup]\nmodel=sim.exe\n").Node("EGDM1", EvwNodeType.VWF_MOKU_EGD_MODEL_NODE, "[startup]\negd_definition=egd.xlsx\n"))
+            {
+                // PortSetCfgViewModel.ResetView reads a node's sections; DlgNodePropertiesViewModel then lists its startup settings
+                var cds = Open(p);
+                uint id = 0;
+                foreach (var n in new NodeItem[] { new GapNode(cds), new UserControlNode(cds), new EgdControlNode(cds), new ObtanixNode(cds), new ExternalModelNode(cds), new EgdModelNode(cds) })
+                {
+                    n.NodeID = ++id;
+                    Assert.Null(Got<NodeSection[]>(cb => cds.GetSections(n, cb)).Error);
+                    Assert.Equal((n.GetType(), true), (n.GetType(), n.GetStartupSettings()?.Count > 0));
+                }
+            }
+        }
+
+        [Fact]
+        public void StartupModes_SwitchingReplacesTheOtherFlag_CopiesKeepStartAtAndGapVarsFile()
+        {
+            var cds = new ConfigDataService();
+            foreach (var n in new NodeItem[] { new GapNode(cds), new UserControlNode(cds) })
+            {
+                n.StartupArgs = "-ni -x 3";
+                n.SetInternalMode();
+                Assert.Equal("-i -x 3", n.StartupArgs);
+                n.SetExternalMode();
+                Assert.Equal("-ni -x 3", n.StartupArgs);
+            }
+
+            // ConfigDataService.CreateProjectNode copies the Add Node dialog's node into a typed item
+            var gap = new GapNode(cds) { GapVarsCfgFile = "gapvars.xlsx" };
+            gap.SetNodeStartAT(true);
+            var copy = new GapNode(gap);
+            Assert.True(copy.GetNodeStartAT());
+            Assert.Equal("gapvars.xlsx", copy.GapVarsCfgFile);
+        }
+
+        [Fact]
         public void RemoveProjectNode_ThenAddProjectNode_AddsItsNodeFileBack()
         {
             using (var p = new TestProject().Node("Model1", Obtanix))
@@ -365,6 +405,21 @@ namespace DataServices.Tests
         }
 
         [Fact]
+        public void ArchiveQuestions_NodeFilesInTheProjectFolder_AreAnswered()
+        {
+            using (var p = new TestProject().Node("Model1", Obtanix, "[startup]\nmodel=model1.exe\n").Node("UC1", EvwNodeType.VWF_USERCONTROL_NODE, Gap))
+            {
+                p.Write("helper.exe", "helper.exe");
+                p.Write("Hot.nsi", "Hot.nsi");
+                var cds = Open(p);
+                Nodes(cds);
+                var ao = new ArchiveOptions();
+                Assert.True(cds.GetRuntimeArchiveCommandQuestions(p.Dir, ao, e => Assert.Null(e)));
+                Assert.True(ao.ExtraModels && ao.SnapshotFiles);
+            }
+        }
+
+        [Fact]
         public void ATInfo_SetIsReadBack()
         {
             string AtInfo(ConfigDataService c)
@@ -448,6 +503,34 @@ namespace DataServices.Tests
                 Assert.True(show);
                 Fails("Model number 0 is not 1 or more", cb => Assert.False(cds.ValidateEgdMSpreadsheet("defs/egd.xlsx", p.Dir, 0, cb)));
             }
+        }
+
+        [Fact]
+        public void BreakPoints_ReadBackKeepTheirCompareValue_AHitKeepsTheType()
+        {
+            // BreakpointsViewModel.ReadBreakpointsFromConfig on a breakpoint stored with the text False
+            var b = new BreakPointVar(new ControlVar { VarName = "PUMP_ON", VarType = "B" });
+            b.SetCompareValueFromInput("False");
+            Assert.Equal("False", b.VarCompareValue);
+            // BreakpointsViewModel marks the breakpoint that was hit
+            var a = new BreakPointVar(new ControlVar { VarName = "LEVEL", VarType = "A" });
+            a.IsHit = true;
+            Assert.True(a.IsAnalog);
+        }
+
+        [Fact]
+        public void EgdPorts_MissingSettingIsReported_AGroupTakesOnlyItsOwnPorts()
+        {
+            // PortSetCfgViewModel.ParseCfgSettings on an EGD node's port settings
+            NodeSetting S(string name, string value) => new NodeSetting(1, 1, 1, name) { Value = value };
+            var egd = new PortSetting("_default", "EGD", "", 0, EnPortType.PORT_EGD, 1);
+            Assert.NotNull(egd.LoadSettings(0, new[] { S("egdconsname001", "Net1 (Port 1)") }));
+
+            var sets = new[] { ("001", "Net1 (Port 1)"), ("002", "Net1 (Port 2)"), ("003", "MyNet1 (Port 3)") }
+                .SelectMany(x => new[] { S("egdconsname" + x.Item1, x.Item2), S("egdconswhichipnum" + x.Item1, "1") }).ToArray();
+            Assert.Null(egd.LoadSettings(0, sets));
+            Assert.Equal(new[] { "MyNet1 (Port 3)", "Net1" }, egd.ListSettings.Select(x => x.PortSetName));
+            Assert.Equal(2, egd.ListSettings[1].ListSettings.Count);
         }
 
         [Fact]

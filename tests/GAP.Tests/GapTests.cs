@@ -128,6 +128,12 @@ namespace GAP.Tests
             {
                 Environment.SetEnvironmentVariable("ProgramFiles(x86)", _install.Folder);
             }
+
+            // A GAP3 asked for where only GAP4 is installed is built as a GAP4.
+            string gap = Path.Combine(NewFolder("fallback"), "Pump.GAP4");
+            Assert.True(GapApiMethods.CreateMicronet102Gap(Path.ChangeExtension(gap, "GAP3"), "PUMP", false, out string fallbackError), fallbackError);
+            Assert.True(GapApiMethods.CloseGap(gap, out fallbackError), fallbackError);
+            Assert.True(File.Exists(gap));
         }
 
         [Fact]

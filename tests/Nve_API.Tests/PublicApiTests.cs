@@ -199,5 +199,41 @@ namespace Nve_API.Tests
             PublicAPI.CloseProject();
             Assert.Null(PublicAPI.RetrieveDataLog(files["run1"]));
         }
+
+        [Fact]
+        public void GetDataLogFiles_KeepsTheMainFolderEntry_WhenRamLogHasTheSameName()
+        {
+            var logs = Path.Combine(_dir, "DataLogs", "GAP1");
+            Directory.CreateDirectory(Path.Combine(logs, "RamLog"));
+            File.WriteAllText(Path.Combine(logs, "run1.log"), "Obtanix Binary Datalog File\n");
+            File.WriteAllText(Path.Combine(logs, "RamLog", "run1.log"), "Obtanix Binary Datalog File\n");
+            Open();
+
+            Assert.Equal(Path.Combine(logs, "run1.log"), Assert.Single(PublicAPI.GetDataLogFiles(1)).Value);
+        }
+
+        [Fact]
+        public void GetATFiles_ReadsTheFolderOfARelativeAtPathSetting()
+        {
+            File.WriteAllText(_project, File.ReadAllText(_project).Replace("description=Two node demo\n", "description=Two node demo\nat_path=Scripts\n"));
+            Directory.CreateDirectory(Path.Combine(_dir, "Scripts"));
+            File.WriteAllText(Path.Combine(_dir, "Scripts", "Check.xml"), "<Script/>");
+            Open();
+
+            Assert.Equal(Path.Combine(_dir, "Scripts", "Check.xml"), Assert.Single(PublicAPI.GetATFiles()));
+        }
+
+        [Fact]
+        public void GetLogValue_DrainsAQueueThatReachedItsCap()
+        {
+            Open();
+            for (var i = 0; i < 1100; i++) NativeMethodAccessors.NLogI("line " + i);
+            Pump(600);
+
+            var remaining = 1;
+            for (var reads = 0; reads < 3000 && remaining > 0; reads++)
+                PublicAPI.GetLogValue(ref remaining, out _, out _, out _, out _);
+            Assert.Equal(0, remaining);
+        }
     }
 }

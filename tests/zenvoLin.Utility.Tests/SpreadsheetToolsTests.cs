@@ -76,5 +76,38 @@ namespace zenvoLin.Utility.Tests
                 Assert.False(SpreadsheetTools.ValidateEgdMSpreadsheet("egd.xlsx", files.Dir, "XREFIN_XREFOUT.xlsx", 0, ref error));
             }
         }
+
+        [Fact]
+        public void GetTabData_gives_the_description_without_its_number()
+        {
+            using (var files = new TestFiles())
+            {
+                string tab = files.PathOf("tmp_itab.txt");
+                File.WriteAllLines(tab, new[] { TestFiles.TabLine(1, "AI", "", "PUMP.SPD", "A", "DIRECT", "Pump speed") });
+                var dt = new System.Data.DataTable();
+                XlsxConfig.SetupGapSheetDataTable(dt);
+                using (var sr = new StreamReader(tab))
+                    Assert.True(SpreadsheetTools.GetTabData(sr, new System.Collections.ObjectModel.Collection<GapBlock>(), new UseStruct(), dt, out string error), error);
+
+                Assert.Equal("Pump speed", dt.Rows[0]["Description"].ToString());
+            }
+        }
+
+        [Fact]
+        public void ValidateAllIoSpreadsheets_fails_when_a_second_spreadsheet_has_no_General_sheet()
+        {
+            using (var files = new TestFiles())
+            {
+                string book = ControlSpreadsheet(files, "VALVE_CMD");
+                string second = files.PathOf("io2.xlsx");
+                TestFiles.Workbook(second, new Dictionary<string, string[][]> { { "Gap Inputs", new[] { TestFiles.GapHeader } } });
+                string error = null, interfaceFull = null;
+                bool showLog = false, isWarning = false;
+
+                Assert.False(SpreadsheetTools.ValidateAllIoSpreadsheets(files.PathOf("check.log"), new List<string> { book, second },
+                    ref error, ref showLog, ref interfaceFull, ref isWarning));
+                Assert.Contains("General", error);
+            }
+        }
     }
 }

@@ -48,5 +48,26 @@ namespace zenvoLin.Utility.Tests
                 Assert.False(XlsxReadWrite.UpdateGeneralSheet(files.PathOf("io.xls"), "x.xlsx", out error));
             }
         }
+
+        [Fact]
+        public void ReadExcel_of_an_empty_sheet_gives_an_empty_table_and_GetExcelWorksheet_a_usable_sheet()
+        {
+            using (var files = new TestFiles())
+            {
+                string book = files.PathOf("io.xlsx");
+                TestFiles.Workbook(book, new Dictionary<string, string[][]>
+                {
+                    { "General", TestFiles.General("x.xlsx") },
+                    { "Gap Outputs", new string[0][] },
+                });
+
+                var read = new DataTable();
+                XlsxReadWrite.ReadExcel(book, "Gap Outputs", true, read);
+                Assert.Empty(read.Rows);
+
+                string error = null;
+                Assert.Equal("x.xlsx", XlsxReadWrite.GetExcelWorksheet(book, "General", ref error).Cells[8, 3].Text);
+            }
+        }
     }
 }

@@ -76,5 +76,44 @@ namespace zenvoLin.Utility.Tests
                 Assert.Equal("VALVE_POS", read.Rows[1]["Model Variable"].ToString());
             }
         }
+
+        [Fact]
+        public void UpdateGapInputOutputSheet_writes_rows_read_with_their_styles_from_a_sheet_with_indexed_colours()
+        {
+            using (var files = new TestFiles())
+            {
+                string book = files.PathOf("io.xlsx");
+                TestFiles.Workbook(book, new Dictionary<string, string[][]>
+                    { { "Gap Inputs", new[] { TestFiles.GapHeader, TestFiles.GapRow(1, "PUMP.SPD", "PUMP_SPEED", "DIRECT", "AI", "A") } } });
+                // An indexed (not RGB) font colour reads back with an empty Rgb.
+                using (var pck = new OfficeOpenXml.ExcelPackage(new FileInfo(book)))
+                {
+                    pck.Workbook.Worksheets["Gap Inputs"].Cells[2, 2].Style.Font.Color.Indexed = 3;
+                    pck.Save();
+                }
+                var dt = new DataTable();
+                XlsxReadWrite.ReadExcel(book, "Gap Inputs", true, dt);
+
+                Assert.True(XlsxUtils.UpdateGapInputOutputSheet(book, "Gap Inputs", dt, out string error), error);
+            }
+        }
+
+        [Fact]
+        public void BuildDatatable_keeps_a_row_whose_block_name_has_no_dot()
+        {
+            var dt = new DataTable();
+            XlsxConfig.SetupGapSheetDataTable(dt);
+            foreach (var block in new[] { "SPARE", "PUMP.SPD" })
+            {
+                DataRow row = dt.Rows.Add();
+                row["GAP Block Name"] = new CellData(block);
+            }
+            uint numMissing = 0;
+
+            DataTable built = XlsxUtils.BuildDatatable(dt, new DataTable(), new List<string> { "NOMATCH" }, true,
+                new MustMatchStruct { MustMatchCategory = true }, false, false, ref numMissing, null);
+
+            Assert.Equal(new[] { "SPARE", "PUMP.SPD" }, new[] { built.Rows[0]["GAP Block Name"].ToString(), built.Rows[1]["GAP Block Name"].ToString() });
+        }
     }
 }
