@@ -39,9 +39,9 @@ namespace zenvoLin.ViewModel
             this.DialogService = dialogService;
             this.Telemetry = telemetry;
 
-            this.Telemetry?.ProgramOpened(this.WindowTitle, Properties.Settings.Default.ColorTheme);
             // Settings are reloaded and possibly upgraded before any path is read from them below.
             InitMain();
+            this.Telemetry?.ProgramOpened(this.WindowTitle, Properties.Settings.Default.ColorTheme);
 
             // The backing fields are assigned directly so loading a value does not save settings
             // again. An empty value opens the chooser, and cancelling it with no value exits the
