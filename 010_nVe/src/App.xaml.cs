@@ -325,7 +325,7 @@ namespace nVe
                     atvm.StopCommand.Execute(null);
                 }
 
-                ViewModelLocator.ToolBarRunCommands.InitRunSpeed();     // set run speed = realtime per issue 2834
+                ViewModelLocator.ToolBarRunCommands.InitRunSpeed();     // set run speed = realtime
 
                 if (ViewModelLocator.Main.PauseCommand.CanExecute(null))
                 {

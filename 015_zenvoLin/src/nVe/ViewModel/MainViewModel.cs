@@ -195,8 +195,8 @@ namespace zenvoLin.ViewModel
 
                 _ATReadyToRun = value;
                 OnPropertyChanged(nameof(ATReadyToRun));
-                // Mended: these RelayCommands re-ask CanExecute only when told, so the buttons gated
-                // on this value never enabled.
+                // These RelayCommands re-ask CanExecute only when told, so the buttons gated on this
+                // value are told here.
                 RestoreSnapshotCommand.NotifyCanExecuteChanged();
                 SetLoadCommand.NotifyCanExecuteChanged();
                 ResetSimCommand.NotifyCanExecuteChanged();
