@@ -4,7 +4,6 @@ using System.Windows.Input;
 using nVe.DataServices;
 using nVe.Notifications;
 using VWF.VWF_Common;
-using InputToolkit = nVe;
 using CommunityToolkit.Mvvm.Messaging;
 using MessagingToolkit = CommunityToolkit.Mvvm.Messaging;
 using nVe.Utils;
@@ -26,10 +25,10 @@ namespace nVe.ViewModel.UserControls
     /// </summary>
     private int _singleStepSize = -1;
     private int _desiredRunSpeed = -1;
-    private InputToolkit.RelayCommand _runCommand;
-    private InputToolkit.RelayCommand  _pauseCommand;
-    private InputToolkit.RelayCommand  _singleStepCommand;
-    private InputToolkit.RelayCommand  _unloadProjectCommand;
+    private RelayCommand _runCommand;
+    private RelayCommand  _pauseCommand;
+    private RelayCommand  _singleStepCommand;
+    private RelayCommand  _unloadProjectCommand;
     private NdMsg.EStatus _nodeStatus;
 
     private CESpeed _lastRunSpeedEnumValue = 0;
@@ -169,8 +168,8 @@ namespace nVe.ViewModel.UserControls
       }
     }
 
-    public InputToolkit.RelayCommand RunCommand => _runCommand
-          ?? (_runCommand = new InputToolkit.RelayCommand(() =>
+    public RelayCommand RunCommand => _runCommand
+          ?? (_runCommand = new RelayCommand(() =>
           {
             MainViewModel mainVM = ViewModelLocator.Main;
             // If a project is open but neither loaded nor loading, all nodes are loaded first.
@@ -210,8 +209,8 @@ namespace nVe.ViewModel.UserControls
           }));
 
 
-    public InputToolkit.RelayCommand PauseCommand => _pauseCommand
-          ?? (_pauseCommand = new InputToolkit.RelayCommand(() =>
+    public RelayCommand PauseCommand => _pauseCommand
+          ?? (_pauseCommand = new RelayCommand(() =>
           {
             MainViewModel mainVM = ViewModelLocator.Main;
             if (mainVM.PauseCommand.CanExecute(null))
@@ -225,8 +224,8 @@ namespace nVe.ViewModel.UserControls
           }));
 
 
-    public InputToolkit.RelayCommand SingleStepCommand => _singleStepCommand
-          ?? (_singleStepCommand = new InputToolkit.RelayCommand(() =>
+    public RelayCommand SingleStepCommand => _singleStepCommand
+          ?? (_singleStepCommand = new RelayCommand(() =>
           {
             MainViewModel mainVM = ViewModelLocator.Main;
             if (mainVM.SingleStepCommand.CanExecute(SingleStepSize))
@@ -239,8 +238,8 @@ namespace nVe.ViewModel.UserControls
             return ViewModelLocator.Main?.SingleStepCommand.CanExecute(SingleStepSize) ?? false;
           }));
 
-    public InputToolkit.RelayCommand UnloadProjectCommand => _unloadProjectCommand
-          ?? (_unloadProjectCommand = new InputToolkit.RelayCommand(() =>
+    public RelayCommand UnloadProjectCommand => _unloadProjectCommand
+          ?? (_unloadProjectCommand = new RelayCommand(() =>
           {
             MainViewModel mainVM = ViewModelLocator.Main;
             if (mainVM?.UnloadProjectCommand.CanExecute(null) == true)
