@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -54,6 +55,16 @@ namespace nVe.Utils
                 BindingOperations.SetBinding(scale, ScaleTransform.ScaleYProperty, new Binding("TransformScale"));
                 content.LayoutTransform = scale;
             }
+        }
+
+        /// <summary>
+        /// The TextBox that holds d (an event's original source), or null.
+        /// </summary>
+        protected static TextBox FindTextBox(DependencyObject d)
+        {
+            while (d != null && !(d is TextBox))
+                d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
+            return d as TextBox;
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 
 
 namespace nVe.Views.Dialogs
@@ -33,13 +32,6 @@ namespace nVe.Views.Dialogs
             // The handlers are attached to this window, so they apply only to its own text boxes.
             this.AddHandler(UIElement.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
             this.AddHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(TextBox_PreviewMouseDown));
-        }
-
-        private static TextBox FindTextBox(DependencyObject d)
-        {
-            while (d != null && !(d is TextBox))
-                d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
-            return d as TextBox;
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using nVe.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 
 namespace nVe.Views.Dialogs
 {
@@ -47,7 +46,7 @@ namespace nVe.Views.Dialogs
 
         private void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            var textBox = FindTextBox(e.OriginalSource);
+            var textBox = FindTextBox(e.OriginalSource as DependencyObject);
             if (textBox == null)
                 return;
             // A click on an unfocused box only focuses it. Marking the event handled stops the
@@ -57,14 +56,6 @@ namespace nVe.Views.Dialogs
                 textBox.Focus();
                 e.Handled = true;
             }
-        }
-
-        private static TextBox FindTextBox(object source)
-        {
-            var d = source as DependencyObject;
-            while (d != null && !(d is TextBox))
-                d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
-            return d as TextBox;
         }
     }
 }
