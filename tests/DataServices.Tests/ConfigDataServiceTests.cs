@@ -111,7 +111,7 @@ namespace DataServices.Tests
         [Fact]
         public void SaveAsProject_CopiesProjectAndNodeFileUnderTheNewName()
         {
-            using (var p = new TestProject().Node("GAP1", GapType, Gap))
+            using (var p = new TestProject().Node("GAP1", GapType, Gap).Node("GAP2", GapType, "[startup]\ncontrol_dll=gap2.dll\n"))
             {
                 var cds = Open(p);
                 var copy = Path.Combine(p.Dir, "Copy.nveprj");
@@ -121,6 +121,9 @@ namespace DataServices.Tests
                 Assert.Equal("Copy.nvenode", cds.GetProjectNodeSetting(1, "configfile", ""));
                 Assert.Contains("control_dll=gap1.dll", File.ReadAllText(Path.Combine(p.Dir, "Copy.nvenode")));
                 Assert.Contains("configfile=GAP1.nvenode", File.ReadAllText(p.File));
+                // a second node in the same folder gets its own copy
+                Assert.Equal("Copy_GAP2.nvenode", cds.GetProjectNodeSetting(2, "configfile", ""));
+                Assert.Contains("control_dll=gap2.dll", File.ReadAllText(Path.Combine(p.Dir, "Copy_GAP2.nvenode")));
 
                 Fails("Invalid project file name: NoDot", cb => cds.SaveAsProject(Path.Combine(p.Dir, "NoDot"), cb));
             }

@@ -1872,6 +1872,7 @@ namespace nVe.DataServices
             string projectFilePath = _currentProject.Location;
 
             var nodeCount = NativeMethodAccessors.GetNodeCount();
+            var newCfgFiles = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
             for (uint num = 1; ((int) num <= nodeCount); ++num)
             {
@@ -1890,13 +1891,19 @@ namespace nVe.DataServices
 
                 FileInfo nodeNewCfgFile ;
                 // Each node file is copied next to its original under the new project name plus
-                // NVENODEEXT. The old file stays in place.
-                string temp = nodeCfgFile.FullName.Replace( name, newProjectDescr+"."+NetsimDataConst.NVENODEEXT );
+                // NVENODEEXT. The old file stays in place. A later node in the same folder keeps
+                // its own name after the project's, e.g. Copy_GAP2.nvenode.
+                string newName = newProjectDescr+"."+NetsimDataConst.NVENODEEXT;
+                if (!newCfgFiles.Add(Path.Combine(nodeCfgFile.DirectoryName, newName)))
+                {
+                    newName = newProjectDescr + "_" + name;
+                }
+                string temp = nodeCfgFile.FullName.Replace( name, newName );
                 nodeNewCfgFile = new FileInfo( temp );
 
                 // The reference is updated before the copy. When the copy fails, the method
                 // returns before SaveCfgFile, so this call does not save the change.
-                NativeMethodAccessors.UpdateProjectNodeSetting(num, "configfile", cfgFilePath.Replace(name, newProjectDescr+"."+NetsimDataConst.NVENODEEXT));
+                NativeMethodAccessors.UpdateProjectNodeSetting(num, "configfile", cfgFilePath.Replace(name, newName));
 
                 try
                 {

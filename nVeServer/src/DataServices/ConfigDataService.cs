@@ -1515,6 +1515,7 @@ namespace nVe.DataServices
 
             // for each node config file referenced by current project
             var nn = NativeMethodAccessors.GetNodeCount();
+            var newCfgFiles = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
             for (uint x = 1; x <= nn; x++)
             {
                 if (NativeMethodAccessors.GetProjectNodeSetting(x, "configfile", string.Empty, "Reference to this Nodes .xcf formatted Configuration File", out var cfgNode))
@@ -1523,11 +1524,17 @@ namespace nVe.DataServices
                     var cfgFile = fileInfo.Name;
                     // Replace changes every occurrence of the file name in the full path, not only
                     // the last segment; each node config becomes prjName plus the node extension,
-                    // so several nodes in one folder map to the same file name.
-                    var newtmp = new FileInfo(fileInfo.FullName.Replace(cfgFile, prjName +"."+NetsimDataConst.NVENODEEXT));
+                    // and a later node in the same folder keeps its own name after prjName, e.g.
+                    // Copy_GAP2.nvenode.
+                    var newName = prjName + "." + NetsimDataConst.NVENODEEXT;
+                    if (!newCfgFiles.Add(Path.Combine(fileInfo.DirectoryName, newName)))
+                    {
+                        newName = prjName + "_" + cfgFile;
+                    }
+                    var newtmp = new FileInfo(fileInfo.FullName.Replace(cfgFile, newName));
                     // The project reference is changed before the copy, so a failed copy leaves
                     // the setting pointing at a file that does not exist.
-                    NativeMethodAccessors.UpdateProjectNodeSetting(x, "configfile", cfgNode.Replace(cfgFile, prjName + "." + NetsimDataConst.NVENODEEXT));
+                    NativeMethodAccessors.UpdateProjectNodeSetting(x, "configfile", cfgNode.Replace(cfgFile, newName));
 
                     try
                     {
