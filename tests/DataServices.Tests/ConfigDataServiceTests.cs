@@ -537,6 +537,20 @@ namespace DataServices.Tests
         }
 
         [Fact]
+        public void ModbusPorts_AGroupTakesOnlyThePortsOfItsRange()
+        {
+            // PortSetCfgViewModel.ParseCfgSettings loads the slaves (0-999) apart from the masters (1000-1999)
+            string[] fields = { "portname", "port", "stopbits", "parity", "medium", "mode", "baud", "databits", "slaveadd",
+                "udpport", "scanrate", "ipaddress", "enabled", "dflt_code", "hasnondefaultcodes", "whichipnum" };
+            var sets = new[] { (1, "Net1 (Port 1)"), (2, "Net1 (Port 2)"), (3, "Other (Port 3)"), (1001, "Net1 (Port 9)") }
+                .SelectMany(x => fields.Select(f => new NodeSetting(1, 1, 1, f + x.Item1.ToString("D4")) { Value = f == "portname" ? x.Item2 : "1" })).ToArray();
+            var slaves = new PortSetting("_default", "Modbus", "", 0, EnPortType.PORT_MODBUS, 1);
+            Assert.Null(slaves.LoadSettings(0, sets));
+            Assert.Equal(new[] { "Net1", "Other" }, slaves.ListSettings.Select(x => x.PortSetName));
+            Assert.Equal(2, slaves.ListSettings[0].ListSettings.Count);
+        }
+
+        [Fact]
         public void SetRunSpeed_ToolbarChoice_ReachesTheEngineOnlyWithAProject()
         {
             // ToolBarRunCommandsViewModel.SelectedRunSpeed sets MainViewModel.RunSpeedEnumValue, which calls this

@@ -276,12 +276,12 @@ namespace nVe.DataServices
                         int numDevs = -1;
                         if (PortType == EnPortType.PORT_MBMSTER)
                         {
-                            exc = AddChildrenToPortSetting(ref masterPortSetting, out numDevs, allSets, portNameVal);
+                            exc = AddChildrenToPortSetting(ref masterPortSetting, out numDevs, allSets, portNames, portNameVal);
                         }
                         else
                         {
                             // modbus
-                            exc = AddChildrenToPortSetting(ref masterPortSetting, out numDevs, allSets, portParts[0]);
+                            exc = AddChildrenToPortSetting(ref masterPortSetting, out numDevs, allSets, portNames, portParts[0]);
                         }
                                
                         if (exc != null) break;
@@ -313,16 +313,16 @@ namespace nVe.DataServices
             return exc;
         }
 
-        private NveException AddChildrenToPortSetting(ref PortSetting ps, out int numAdded, List<NodeSetting> allSets, string portNameValue)
+        private NveException AddChildrenToPortSetting(ref PortSetting ps, out int numAdded, List<NodeSetting> allSets, List<NodeSetting> portNames, string portNameValue)
         {
            
             NveException exc = null;
             numAdded = 0;
 
-            // Children come from all port names, not only the range filtered in LoadSettings. They
-            // are ordered by setting index rather than by value, and that order sets the "#n"
+            // Children come from the port names of the range filtered in LoadSettings. They are
+            // ordered by setting index rather than by value, and that order sets the "#n"
             // numbering.
-            var childSets = allSets
+            var childSets = portNames
                             .Where(p => p.SettingName.StartsWith("portname", StringComparison.InvariantCultureIgnoreCase))
                             .Where(s => IsNameMatching(portNameValue, s.Value)).OrderBy(x => GetSettingIndex(x.SettingName));
 
