@@ -5,6 +5,7 @@ using System.Data;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -222,6 +223,9 @@ namespace zenvoLin.ViewModel
         }
 
         private ObservableCollection<string> _actionToolTips = new ObservableCollection<string>();
+
+        // The sheet row number (1-based) of each ActionsList entry, which names its Scenario_n.xml.
+        private readonly List<int> _actionRows = new List<int>();
 
         public ObservableCollection<string> ActionToolTips
         {
@@ -796,9 +800,9 @@ namespace zenvoLin.ViewModel
                     {
                         ATReadyToRun = false;
                         StartedScript = 5;
-                        // The file name uses the list index plus one; index 0 gives
+                        // The file name uses the sheet row of the selected entry; row 1 gives
                         // "Scenario_1.xml".
-                        string actionPath = string.Format("{0}{1}Scenario_{2}.xml", ATPath, Path.DirectorySeparatorChar, SelectedActionIndex + 1);
+                        string actionPath = string.Format("{0}{1}Scenario_{2}.xml", ATPath, Path.DirectorySeparatorChar, _actionRows.ElementAtOrDefault(SelectedActionIndex));
                         // Same retry loop as the load command. Cancelling returns without starting
                         // nve, and readiness is restored by the status tick.
                         while (!File.Exists(actionPath))
@@ -806,7 +810,7 @@ namespace zenvoLin.ViewModel
                             if (ShowOkCancelDialog("Bad Path", $"Cannot find file {actionPath}. Press OK to browse for AT scripts folder", DIALOG_ICON.Error))
                             {
                                 SetATPathCommand.Execute(null);
-                                actionPath = string.Format("{0}{1}Scenario_{2}.xml", ATPath, Path.DirectorySeparatorChar, SelectedActionIndex + 1);
+                                actionPath = string.Format("{0}{1}Scenario_{2}.xml", ATPath, Path.DirectorySeparatorChar, _actionRows.ElementAtOrDefault(SelectedActionIndex));
                             }
                             else
                             {
@@ -889,6 +893,7 @@ namespace zenvoLin.ViewModel
                 int i = 0;
                 ActionsList.Clear();
                 ActionToolTips.Clear();
+                _actionRows.Clear();
 
                 foreach (DataRow row in dtActionList.Rows)
                 {
@@ -923,6 +928,7 @@ namespace zenvoLin.ViewModel
                             ActionToolTips.Add(String.Format("Scenario {0}", i + 1));
                             ActionsList.Add(String.Format("Scenario {0}", i + 1));
                         }
+                        _actionRows.Add(i + 1);
                     }
                     i++;
                 }
