@@ -172,9 +172,9 @@ namespace nVe.ViewModel.Dialogs
 						IsErrorConition = 0;
 						StatusMessage = "Log File Set: " + LogTmdFilePath;
 					}
-					else
+					else if (string.IsNullOrEmpty(_node.LogDataPath))
 					{
-						// Cancelling also clears the node's LogDataPath, so it is not a no-op.
+						// Cancelling with no log file set shows it as not set; a set path stays.
 						LogTmdFilePath = OUTPUT_NOT_SET;
 						_node.LogDataPath = string.Empty;
 					}
