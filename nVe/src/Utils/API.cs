@@ -538,8 +538,6 @@ namespace nVe.Utils
             /// <returns>Result of API call</returns>
             internal RET_CODE OpenProject(string projectWithPath, ref string projectName, ref string projectDescription)
             {
-                // Stored before the open is attempted, so GetATFiles uses this path even if the
-                // command below does not run.
                 this.ProjectNameWithPath = projectWithPath;
                 RET_CODE ret = RET_CODE.RC_OK;
 
@@ -1051,9 +1049,8 @@ namespace nVe.Utils
                 string[] atfiles = Array.Empty<string>();
                 if (NativeMethodAccessors.GetNveStatus() >= NveStatus.INITIALIZING)
                 {
-                    // Needs OpenProject to have set ProjectNameWithPath. If it has not, FileInfo
-                    // throws ArgumentNullException.
-                    var projectInfo = new FileInfo(this.ProjectNameWithPath);
+                    // The project open in nVe, whether the API or the user opened it.
+                    var projectInfo = new FileInfo(ViewModelLocator.Main.GetProjectInfo().FilePath);
 
                     // A blank at_path setting falls back to an "AT" folder beside the project
                     // file.
