@@ -21,7 +21,7 @@ namespace zenvoLin.UserControls.AT
    DependencyProperty.Register("AutoCompleteList", typeof(ObservableCollection<string>), typeof(UserControl), new FrameworkPropertyMetadata(null));
 
         public static readonly DependencyProperty IsReadOnlyProperty =
-          DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(UserControl), new FrameworkPropertyMetadata(false));
+          DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(UserControl), new FrameworkPropertyMetadata(false, OnIsReadOnlyChanged));
         public static readonly RoutedEvent TextUpdatedEvent =
    EventManager.RegisterRoutedEvent("TextUpdated", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(UserControl));
         public event RoutedEventHandler TextUpdated
@@ -44,6 +44,15 @@ namespace zenvoLin.UserControls.AT
                 box.ACTB.Text = (string)e.NewValue;
         }
 
+        /// <summary>
+        /// A value set in markup or bound reaches the inner text box.
+        /// </summary>
+        private static void OnIsReadOnlyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is AutoCompleteTextBox box)
+                box.ACTB.IsReadOnly = (bool)e.NewValue;
+        }
+
         public string TBVariable
         {
             get { return (string)GetValue(TBVariableProperty); }
@@ -58,8 +67,8 @@ namespace zenvoLin.UserControls.AT
 
         public bool IsReadOnly
         {
-            get { return ACTB.IsReadOnly; }
-            set { ACTB.IsReadOnly = value; }
+            get { return (bool)GetValue(IsReadOnlyProperty); }
+            set { SetValue(IsReadOnlyProperty, value); }
         }
 
         public AutoCompleteTextBox()
