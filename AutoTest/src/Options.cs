@@ -286,12 +286,19 @@ namespace AutoTest
         private void browseProjectDefaultScript_Click(object sender, EventArgs e)
         {
             // A relative location such as .\Project is resolved against the current working
-            // directory. An empty or malformed location makes Path.GetFullPath throw before the
-            // browser opens.
+            // directory. An empty or malformed location opens the browser with no folder selected.
+            string selectedPath = string.Empty;
+            try
+            {
+                selectedPath = Path.GetFullPath(projectDefaultScriptLocation.Text);
+            }
+            catch (Exception ex) when (ex is ArgumentException || ex is NotSupportedException || ex is PathTooLongException)
+            {
+            }
             VistaFolderBrowserDialog folderBrowserDialog1 = new VistaFolderBrowserDialog{
                 UseDescriptionForTitle = true,
                 Description = "Project Default Folder Browser",
-                SelectedPath = Path.GetFullPath(projectDefaultScriptLocation.Text),
+                SelectedPath = selectedPath,
                 ShowNewFolderButton = true
             };
 
