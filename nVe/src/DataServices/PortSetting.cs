@@ -323,7 +323,6 @@ namespace nVe.DataServices
             // ordered by setting index rather than by value, and that order sets the "#n"
             // numbering.
             var childSets = portNames
-                            .Where(p => p.SettingName.StartsWith("portname", StringComparison.InvariantCultureIgnoreCase))
                             .Where(s => IsNameMatching(portNameValue, s.Value)).OrderBy(x => GetSettingIndex(x.SettingName));
 
             foreach (var setting in childSets)
